@@ -1,0 +1,24 @@
+using System;
+using System.Windows.Forms;
+
+namespace DrameTro.OQ.GSP
+{
+  public partial class FormHtml : Form
+  {
+    public FormHtml()
+    {
+      CheckForIllegalCrossThreadCalls = false;
+      InitializeComponent();
+
+    }
+
+    /// <summary>
+    /// Replaces the whole page on every call; nothing is appended.
+    /// </summary>
+    public void ShowHtml(String title, String strHtml)
+    {
+      this.Text = title;
+      this.webBrowserHtml.DocumentText = strHtml;
+    }
+  }
+}
