@@ -15,6 +15,7 @@ using DrameTro.OQ.StrategyBase;
 using DrameTro.OQ.Common;
 using DrameTro.OQ.Share;
 using DrameTro.OQ.Pairs;
+using ErrorLevelType = DrameTro.OQ.Share.ErrorLevelType;
 
 namespace DrameTro.OQ.GSP
 {

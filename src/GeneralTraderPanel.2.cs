@@ -9,9 +9,9 @@ using DrameTro.OQ.GSP;
 using DrameTro.OQ.Pairs;
 using DrameTro.OQ.Common;
 using DrameTro.OQ.Share;
+using ErrorLevelType = DrameTro.OQ.Share.ErrorLevelType;
 using System.Drawing.Text;
 using System.Collections.Concurrent;
-using Bars = OpenQuant.API.Bars;
 
 namespace DrameTro.OQ.GSP
 {
@@ -24,7 +24,7 @@ namespace DrameTro.OQ.GSP
             int direction = side == PositionSide.Long ? 1 : -1;
             // Source grids lie outside the target band: below upGridIndex for longs and above
             // lowGridIndex for shorts. Only grids holding pair lots above their limit are taken.
-            List<Grid> usingMoveOutGrids = subTrader.Grids.List.Where(g => (g.GetPairLots(side) > 0 && g.GetLots(side) > g.LotsLimit) && (side == PositionSide.Long ? (g.Index < upGridIndex) : (g.Index > lowGridIndex)))
+            List<Grid> usingMoveOutGrids = subTrader.Grids.List.Where(g => (g.GetLots(side) > 0 && g.GetLots(side) > g.GridLotsLimit) && (side == PositionSide.Long ? (g.Index < upGridIndex) : (g.Index > lowGridIndex)))
                 .OrderBy(g => direction * g.Index)
                 .ToList();
             foreach (var moveOutGrid in usingMoveOutGrids)
@@ -90,7 +90,7 @@ namespace DrameTro.OQ.GSP
         private void CheckOverSizeGrid(SubTrader subTrader, int upGridIndex, int lowGridIndex, PositionSide side)
         {
             // Only reports the problem and changes nothing. The check covers the band [up, low].
-            List<Grid> overLotsGrids = subTrader.Grids.List.Where(g => g.Index >= upGridIndex && g.Index <= lowGridIndex && g.GetLots(side) > 0 && g.GetLots(side) > g.LotsLimit)
+            List<Grid> overLotsGrids = subTrader.Grids.List.Where(g => g.Index >= upGridIndex && g.Index <= lowGridIndex && g.GetLots(side) > 0 && g.GetLots(side) > g.GridLotsLimit)
                 .OrderBy(g => g.EntrySpread)
                 .ToList();
             if (overLotsGrids.Count > 0)

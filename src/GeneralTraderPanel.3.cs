@@ -10,7 +10,6 @@ using System.Text.RegularExpressions;
 using System.Web;
 
 using OpenQuant.API;
-using OpenQuant.API.Indicators;
 using DrameTro.OQ.StrategyBase;
 using DrameTro.OQ.Share;
 using DrameTro.OQ.Common;

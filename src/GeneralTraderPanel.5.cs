@@ -149,7 +149,7 @@ namespace DrameTro.OQ.GSP {
             var tradersNotInGrid = sharedDatas.Where(sd =>
                 sd.StrategyName == Trader.TraderID.StrategyName
                 && sd.StrategyType == Trader.TraderID.StrategyType
-                && sd.InstrumentFullSymbol == Trader.TraderID.InstrumentFullSymbol).Select(sd => sd.AccountID).ToList();
+                && sd.InstrumentFullSymbol == Trader.TraderID.InstrumentTitle).Select(sd => sd.AccountID).ToList();
             accountIDs.AddRange(tradersNotInGrid);
             comboBoxAddOrDeleteAccount.Items.Clear();
             comboBoxAddOrDeleteAccount.Items.AddRange(accountIDs.ToArray());
@@ -379,7 +379,7 @@ namespace DrameTro.OQ.GSP {
                         var newGrid = newGridList.List.Where(
                             grid => ((oldGrid.Index % 2 == 0 && grid.EntrySpread == oldGrid.EntrySpread && grid.Index % 2 == 0)
                                 || (oldGrid.Index % 2 == 1 && grid.EntrySpread == oldGrid.EntrySpread && grid.Index % 2 == 1))
-                                && grid.Position == oldGrid.Position).FirstOrDefault();
+                                && grid.EntrySpread == oldGrid.EntrySpread).FirstOrDefault();
                         // The mapping is kept so pairs can be moved to their new indices after the
                         // grid list is replaced.
                         oldGridIndex2NewGridIndex[oldGrid.Index] = newGrid.Index;
@@ -424,7 +424,7 @@ namespace DrameTro.OQ.GSP {
                         var originalInfo = subTrader.AccInfo;
                         // Accounts are matched by AccInfo.ID. Only MaxLotsTotal, MinAccAvailable
                         // and GridLotsLimit are copied, and each change is logged as old->new.
-                        var newInfo = accountInfos.Where(info => info.ID == originalInfo.ID).FirstOrDefault();
+                        var newInfo = accountInfos.Where(info => info.AccountID == originalInfo.AccountID).FirstOrDefault();
                         if (newInfo != null) {
                             string msg = string.Format("[{0}]", subTrader.AccountID); 
                             if (subTrader.AccInfo.MaxLotsTotal != newInfo.MaxLotsTotal) {

@@ -5,7 +5,6 @@ using DrameTro.OQ.Pairs;
 using System;
 using Newtonsoft.Json;
 using System.Xml.Serialization;
-using System.Web.UI;
 using System.Linq;
 using System.Text;
 using DrameTro.OQ.StrategyBase;
@@ -117,7 +116,7 @@ namespace DrameTro.OQ.GSP
 
         /// <summary>
         /// A closing pair is served from the opposite side's waiting list. Walks in sorted order,
-        /// drops pairs that are cancelling, rejected or filling, and stops at the first Submitted
+        /// drops pairs that are cancelling, rejected or filling, and stops at the first WaitTP
         /// one; pairs in any other status are skipped but kept.
         /// </summary>
         public Pair TryGetBestSetupPair(PositionSide closePairSide)
@@ -131,13 +130,13 @@ namespace DrameTro.OQ.GSP
             Pair bestPair = null;
             lock (setupPairs)
             {
-                #region 清除setupPairs中CancelSubmitted/Rejected/Filling状态的pair,找到第一个Submitted的pair
+                #region 清除setupPairs中CancelSubmitted/Rejected/Filling状态的pair,找到第一个WaitTP的pair
                 for (int i = 0; i < setupPairs.Count; i++)
                 {
                     Pair pair = setupPairs[i];
-                    if (pair.PairStatus == PairStatus.Submitted)
+                    if (pair.PairStatus == PairStatus.WaitTP)
                     {
-                        // Returns null when the list is empty or no Submitted pair comes before
+                        // Returns null when the list is empty or no WaitTP pair comes before
                         // the end.
                         bestPair = pair;//一定能触发成交的pair,先发出去，防止cancel后不发该trigger的pair
                         break;
@@ -157,7 +156,7 @@ namespace DrameTro.OQ.GSP
         }
 
         /// <summary>
-        /// Picks, for the given account only, the Submitted opposite pair with the lowest spread on
+        /// Picks, for the given account only, the WaitTP opposite pair with the lowest spread on
         /// the long side or the highest on the short side; null when none match.
         /// </summary>
         public Pair TryGetBestHedgePairByAccountID(PositionSide closePairSide, string accountID)
@@ -168,14 +167,14 @@ namespace DrameTro.OQ.GSP
             {
                 lock (SetupPairsLong)
                 {
-                    bestBTPair = SetupPairsLong.Where(p => p.PairStatus == PairStatus.Submitted && p.AccountID == accountID).OrderBy(p => p.SpreadOnAdjust).FirstOrDefault();
+                    bestBTPair = SetupPairsLong.Where(p => p.PairStatus == PairStatus.WaitTP && p.AccountID == accountID).OrderBy(p => p.SpreadOnAdjust).FirstOrDefault();
                 }
             }
             else
             {
                 lock (SetupPairsShort)
                 {
-                    bestBTPair = SetupPairsShort.Where(p => p.PairStatus == PairStatus.Submitted && p.AccountID == accountID).OrderByDescending(p => p.SpreadOnAdjust).FirstOrDefault();
+                    bestBTPair = SetupPairsShort.Where(p => p.PairStatus == PairStatus.WaitTP && p.AccountID == accountID).OrderByDescending(p => p.SpreadOnAdjust).FirstOrDefault();
                 }
             }
             return bestBTPair;
@@ -231,12 +230,12 @@ namespace DrameTro.OQ.GSP
         }
 
         /// <summary>
-        /// Only Submitted pairs are handled: an opening one joins the waiting list, a closing one
+        /// Only WaitTP pairs are handled: an opening one joins the waiting list, a closing one
         /// removes its opening pair from it.
         /// </summary>
         public void UpdatePairsOnFilled(Pair filledPair)
         {
-            if (filledPair.PairStatus == PairStatus.Submitted)
+            if (filledPair.PairStatus == PairStatus.WaitTP)
             {
                 if (filledPair.PairOffset == PairOffset.Open)
                 {
@@ -271,19 +270,19 @@ namespace DrameTro.OQ.GSP
         }
 
         /// <summary>
-        /// The waiting lists are not serialized, so they are rebuilt from Submitted opening pairs
+        /// The waiting lists are not serialized, so they are rebuilt from WaitTP opening pairs
         /// after loading.
         /// </summary>
         public void InitializeAfterDeserialize()
         {
-            this.List.Where(pair => pair.PairStatus == PairStatus.Submitted)
+            this.List.Where(pair => pair.PairStatus == PairStatus.WaitTP)
                 .Where(pair => pair.PairOffset == PairOffset.Open)
                 .ToList()
                 .ForEach(pair => AddPairToSetupPairs(pair));
         }
 
         /// <summary>
-        /// Pairs in any status other than those listed, such as Submitted, are not returned.
+        /// Pairs in any status other than those listed, such as WaitTP, are not returned.
         /// </summary>
         public List<Pair> GetPendingPairs()
         {
@@ -313,7 +312,7 @@ namespace DrameTro.OQ.GSP
 
             // The status lock on the waiting pair is taken last, so it is only taken once every
             // other condition holds; it is released below on every path that took it.
-            if (newPair.PairStatus == PairStatus.Submitted && newPair.PairOffset == PairOffset.Open
+            if (newPair.PairStatus == PairStatus.WaitTP && newPair.PairOffset == PairOffset.Open
                 && isDifferentBigAccountPos_OtherSidePos
                 && bestHedgePair.TryGetPairStatusLock()
                 )

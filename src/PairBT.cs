@@ -7,6 +7,7 @@ using DrameTro.OQ.Share;
 using DrameTro.OQ.Pairs;
 using DrameTro.OQ.StrategyBase;
 using DrameTro.OQ.Common;
+using ErrorLevelType = DrameTro.OQ.Common.ErrorLevelType;
 
 namespace DrameTro.OQ.GSP
 {
@@ -266,7 +267,7 @@ namespace DrameTro.OQ.GSP
                 // With this provider, DCE/CZCE orders whose ID carries no ordersysid= are treated
                 // as not cancellable.
                 if (Strategy.ExecutionProvider.Name == "MetaProvider"
-                    && (order.Instrument.Exchange == "DEC" || order.Instrument.Exchange == "CZCE")
+                    && (order.Instrument.Exchange == "DCE" || order.Instrument.Exchange == "CZCE")
                     && !order.OrderID.Contains("ordersysid="))
                     return false;
 
