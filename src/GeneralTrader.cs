@@ -94,7 +94,7 @@ namespace DrameTro.OQ.GSP
 
             if (isLoadFile) //载入文件
             {
-                string fileName = this.TraderID.FilePath + "\\" + this.TraderID.StrategyName + ".bak";
+                string fileName = this.TraderID.FilePath + "/" + this.TraderID.StrategyName + ".bak";
                 if (!File.Exists(fileName))
                 {
                     System.Windows.Forms.MessageBox.Show("载入备份文件不存在,无法启动,FileName=" + fileName);
@@ -123,20 +123,20 @@ namespace DrameTro.OQ.GSP
 
                 // On a fresh start, any existing .bak is copied into SnapShot with a timestamp
                 // before a later save overwrites it.
-                string snapshotDir = this.TraderID.FilePath + "\\SnapShot";
+                string snapshotDir = this.TraderID.FilePath + "/SnapShot";
                 if (!Directory.Exists(snapshotDir))
                 {
                     DirectoryInfo snapshotInfo = new DirectoryInfo(snapshotDir);
                     snapshotInfo.Create();
                 }
-                string bakLogFile = this.TraderID.FilePath + "\\" + this.TraderID.StrategyName + ".bak";
+                string bakLogFile = this.TraderID.FilePath + "/" + this.TraderID.StrategyName + ".bak";
                 if (File.Exists(bakLogFile))
                 {
-                    string snapshotFile = snapshotDir + "\\SnapShot." + this.TraderID.StrategyName + "." + DateTime.Now.ToString("yyyyMMdd_HHmmss") + ".bak";
+                    string snapshotFile = snapshotDir + "/SnapShot." + this.TraderID.StrategyName + "." + DateTime.Now.ToString("yyyyMMdd_HHmmss") + ".bak";
                     File.Copy(bakLogFile, snapshotFile,true);
                 }
          
-                string fileName = this.TraderID.FilePath + "\\" + this.TraderID.StrategyType + "_" + this.TraderID.InstrumentTitle + ".param";
+                string fileName = this.TraderID.FilePath + "/" + this.TraderID.StrategyType + "_" + this.TraderID.InstrumentTitle + ".param";
                 List<AccountInfo> tempAccs = new List<AccountInfo>();
                 if (!File.Exists(fileName))
                 {
@@ -255,7 +255,7 @@ namespace DrameTro.OQ.GSP
             // TraderParam must already be set before the first and latest legs can be chosen.
             InitializeFirstAndLatestContract();
 
-            this.TradingTimeManager.LoadFromFile(this.TraderID.FilePath + "\\TradingTimeManager.cfg");
+            this.TradingTimeManager.LoadFromFile(this.TraderID.FilePath + "/TradingTimeManager.cfg");
             var tradingTimeInstrument = this.TradingTimeManager.SelectTradingTimeInstrument(this.GetInstrumentList());
             var result = this.TradingTimeManager.InitializeTimeSetting(GetInstrumentTitle(tradingTimeInstrument.Symbol),tradingTimeInstrument.Exchange);
             this.Print("TimeSettingManager初始化完成,tradingTimeInstrument=" + tradingTimeInstrument.Symbol + ",result=" + result);
@@ -944,12 +944,12 @@ namespace DrameTro.OQ.GSP
                 gtd.SubTraders = this.SubTraders;
                 if (isDefaultParamFile)
                 {
-                    fileName = this.TraderID.FilePath + "\\" + this.TraderID.StrategyType + "_" + this.TraderID.InstrumentTitle + ".param";
+                    fileName = this.TraderID.FilePath + "/" + this.TraderID.StrategyType + "_" + this.TraderID.InstrumentTitle + ".param";
                 }
                 else
                 {
                     if (fileName == "")
-                        fileName = this.TraderID.FilePath + "\\" + this.TraderID.StrategyName + ".bak";
+                        fileName = this.TraderID.FilePath + "/" + this.TraderID.StrategyName + ".bak";
                 }
                 gtd.ToXMLFile(fileName);
                 this.Print("保存数据文件,FileName=" + fileName);
@@ -974,7 +974,7 @@ namespace DrameTro.OQ.GSP
                 //Copy默认参数
                 this.Print("载入DefaultParamFile");
 
-                string fileName = this.TraderID.FilePath + "\\" + this.TraderID.StrategyType + "_" + this.TraderID.InstrumentTitle + ".param";
+                string fileName = this.TraderID.FilePath + "/" + this.TraderID.StrategyType + "_" + this.TraderID.InstrumentTitle + ".param";
                 if (!File.Exists(fileName))
                 {
                     this.Print("载入DefaultParamFile出错,文件不存在,根据默认值构造Param");
@@ -1077,7 +1077,7 @@ namespace DrameTro.OQ.GSP
 
                     }
 
-                    string logPath = this.TraderID.FilePath + "\\Log";
+                    string logPath = this.TraderID.FilePath + "/Log";
                     if (!Directory.Exists(logPath))
                     {
                         DirectoryInfo info = new DirectoryInfo(logPath);
@@ -1086,7 +1086,7 @@ namespace DrameTro.OQ.GSP
                     // Live log names carry the minutes since start, for example "_95m"; other
                     // modes use "sim".
                     string sssLogTag = this.Strategy.IsLiveMode ? (Clock.Now-this.StrategyStartTime).TotalMinutes.ToString("F0")+"m": "sim";
-                    string fileName = logPath + "\\" + this.TraderID.StrategyName + this.StrategyStartTime.ToString("_yyMMdd_HHmmss_") + sssLogTag + ".slog";
+                    string fileName = logPath + "/" + this.TraderID.StrategyName + this.StrategyStartTime.ToString("_yyMMdd_HHmmss_") + sssLogTag + ".slog";
                     log.WriteLogFile(fileName);
 
                 }
@@ -1169,7 +1169,7 @@ namespace DrameTro.OQ.GSP
 
             try
             {
-                string logPath = this.TraderID.FilePath + "\\Log";
+                string logPath = this.TraderID.FilePath + "/Log";
                 if (!Directory.Exists(logPath))
                 {
                     DirectoryInfo info = new DirectoryInfo(logPath);
@@ -1179,7 +1179,7 @@ namespace DrameTro.OQ.GSP
                
 
                 string timeTag = isSaveFromLastTime? this.LastSaveQuotesAndTradesTime.ToString("yyMMdd-HHmm") + "_" + DateTime.Now.ToString("yyMMdd-HHmm"):this.StrategyStartTime.ToString("yyMMdd-HHmm") + "_" + DateTime.Now.ToString("yyMMdd-HHmm");
-                string dataFileDirectory = logPath + "\\" +this.TraderID.StrategyName+"_Ticks_" + timeTag;
+                string dataFileDirectory = logPath + "/" +this.TraderID.StrategyName+"_Ticks_" + timeTag;
 
                 Directory.CreateDirectory(dataFileDirectory);
 
@@ -1201,7 +1201,7 @@ namespace DrameTro.OQ.GSP
                             }
                         }
 
-                        string quoteFileName = dataFileDirectory + "\\Quotes_" + instrument.Symbol +"_"+ timeTag + ".csv";
+                        string quoteFileName = dataFileDirectory + "/Quotes_" + instrument.Symbol +"_"+ timeTag + ".csv";
                         Utility.WriteFile(quoteFileName, sb.ToString(), FileMode.Append);
                     }
 
@@ -1221,7 +1221,7 @@ namespace DrameTro.OQ.GSP
                             }
                         }
 
-                        string tradeFileName = dataFileDirectory + "\\Trades_" + instrument.Symbol + "_" + timeTag + ".csv";
+                        string tradeFileName = dataFileDirectory + "/Trades_" + instrument.Symbol + "_" + timeTag + ".csv";
                         Utility.WriteFile(tradeFileName, sb.ToString(), FileMode.Append);
                     }
 
@@ -1268,7 +1268,7 @@ namespace DrameTro.OQ.GSP
                         pairLogs.Add(pair.ToString());
                     }
                 }
-                File.AppendAllLines(logPath + "\\" + this.TraderID.StrategyName + "_PairLog_" + timeStamp + ".log", pairLogs);
+                File.AppendAllLines(logPath + "/" + this.TraderID.StrategyName + "_PairLog_" + timeStamp + ".log", pairLogs);
                 
                 pairLogs.Clear();
                 pairLogs.Add("Account\t" + this.SubTraders[0].Grids.List[0].GetPropertiesName());
@@ -1280,7 +1280,7 @@ namespace DrameTro.OQ.GSP
                         pairLogs.Add(subTrader.AccountID + "\t" + grid.GetPropertiesValue());
                     }
                 }
-                File.AppendAllLines(logPath + "\\" + this.TraderID.StrategyName + "_GridLog_" + timeStamp + ".log", pairLogs);
+                File.AppendAllLines(logPath + "/" + this.TraderID.StrategyName + "_GridLog_" + timeStamp + ".log", pairLogs);
 
                
                 pairLogs.Clear();
@@ -1289,7 +1289,7 @@ namespace DrameTro.OQ.GSP
                 {
                     pairLogs.Add(subTrader.AccountID + "\t" + subTrader.Grids.Position.GetPropertiesValue());
                 }
-                File.AppendAllLines(logPath + "\\" + this.TraderID.StrategyName + "_PositionLog_" + timeStamp + ".log", pairLogs);
+                File.AppendAllLines(logPath + "/" + this.TraderID.StrategyName + "_PositionLog_" + timeStamp + ".log", pairLogs);
 
                
                 pairLogs.Clear();
@@ -1298,7 +1298,7 @@ namespace DrameTro.OQ.GSP
                 {
                     pairLogs.Add(subTrader.AccInfo.GetPropertiesValue());
                 }
-                File.AppendAllLines(logPath + "\\" + this.TraderID.StrategyName + "_AccountInfoLog_" + timeStamp + ".log", pairLogs);
+                File.AppendAllLines(logPath + "/" + this.TraderID.StrategyName + "_AccountInfoLog_" + timeStamp + ".log", pairLogs);
 
                 pairLogs.Clear();
 
@@ -1316,14 +1316,14 @@ namespace DrameTro.OQ.GSP
         public void SaveOrderFilledLog()
         {
             string timeStamp = Clock.Now.ToString("yyyyMMddHHmmss");
-            string logPath = this.TraderID.FilePath + "\\Log";
+            string logPath = this.TraderID.FilePath + "/Log";
             if (!Directory.Exists(logPath))
             {
                 DirectoryInfo info = new DirectoryInfo(logPath);
                 info.Create();
             }
             var csvContent = this.OrderFilledLogs;
-            File.AppendAllLines(logPath + "\\" + this.TraderID.StrategyTitle + "_OrderFilledLog_" + timeStamp + ".csv", csvContent);
+            File.AppendAllLines(logPath + "/" + this.TraderID.StrategyTitle + "_OrderFilledLog_" + timeStamp + ".csv", csvContent);
             this.OrderFilledLogs.Clear();
         }
 
@@ -1332,7 +1332,7 @@ namespace DrameTro.OQ.GSP
             try
             {
                 string timeStamp = Clock.Now.ToString("yyyyMMddHHmmss");
-                string logPath = this.TraderID.FilePath + "\\Log";
+                string logPath = this.TraderID.FilePath + "/Log";
                 if (!Directory.Exists(logPath))
                 {
                     DirectoryInfo info = new DirectoryInfo(logPath);
@@ -1341,9 +1341,9 @@ namespace DrameTro.OQ.GSP
 
                 if (Strategy.Orders.Count > 0)
                 {
-                    Utility.WriteFile(logPath + "\\" + this.TraderID.StrategyTitle + "_OrderLog_" + timeStamp + ".csv",
+                    Utility.WriteFile(logPath + "/" + this.TraderID.StrategyTitle + "_OrderLog_" + timeStamp + ".csv",
                            GetOrderListLog(Strategy.Orders), FileMode.Append);
-                    Utility.WriteFile(logPath + "\\" + this.TraderID.StrategyTitle + "_ExReportLog_" + timeStamp + ".csv",
+                    Utility.WriteFile(logPath + "/" + this.TraderID.StrategyTitle + "_ExReportLog_" + timeStamp + ".csv",
                             GetOrderExReportLog(Strategy.Orders), FileMode.Append);
                 }
 
@@ -1427,7 +1427,7 @@ namespace DrameTro.OQ.GSP
         {
             try
             {
-                string logPath = this.TraderID.FilePath + "\\Log";
+                string logPath = this.TraderID.FilePath + "/Log";
                 if (Directory.Exists(logPath))
                 {
                     DirectoryInfo info = new DirectoryInfo(logPath);
@@ -1463,7 +1463,7 @@ namespace DrameTro.OQ.GSP
         /// </summary>
         private void SaveBackTestLogToFile()
         {
-            string logPath = this.TraderID.FilePath + "\\BackTest";
+            string logPath = this.TraderID.FilePath + "/BackTest";
             if (!Directory.Exists(logPath))
             {
                 DirectoryInfo info = new DirectoryInfo(logPath);
@@ -1480,7 +1480,7 @@ namespace DrameTro.OQ.GSP
                     if ((pair.PairStatus == PairStatus.DONE_BY_DIVERGE_CONVERGE || pair.PairStatus == PairStatus.DONE_BY_REV_DIVERGE_CONVERGE))
                         pairsInfo.Add(pair.ToString().Replace('\t', ','));
                 }
-                File.WriteAllLines(logPath + "\\" + this.TraderID.StrategyName + ".pairs.csv", pairsInfo.ToArray());
+                File.WriteAllLines(logPath + "/" + this.TraderID.StrategyName + ".pairs.csv", pairsInfo.ToArray());
 
             }
 
@@ -1489,7 +1489,7 @@ namespace DrameTro.OQ.GSP
             int netLots = subTrader.Grids.Position.LongLots - subTrader.Grids.Position.ShortLots;
             // The average spread is taken only while a net position is open, and only over pairs
             // closed by DONE_BY_DIVERGE_CONVERGE.
-            double avgSpread = Math.Abs(netLots) > 0 ?subTrader.Pairs.List.Where(p => p.PairStatus == PairStatus.DONE_BY_DIVERGE_CONVERGE).Average(p => p.SpreadOnAdjust):0;
+            double avgSpread = Math.Abs(netLots) > 0 ?subTrader.Pairs.List.Where(p => p.PairStatus == PairStatus.DONE_BY_DIVERGE_CONVERGE).Select(p => p.SpreadOnAdjust).DefaultIfEmpty(0).Average():0;
             double endingBuySpread = 0, endingSellSpread = 0;
             DateTime endestDate = DateTime.MinValue;
             // The ending spreads are medians over the last window of each series. They are
@@ -1518,7 +1518,7 @@ namespace DrameTro.OQ.GSP
                                                                     ,endestDate});
             
 
-            File.WriteAllText(logPath + "\\" + this.TraderID.StrategyName + ".statistics.csv",title+"\r\n"+content);
+            File.WriteAllText(logPath + "/" + this.TraderID.StrategyName + ".statistics.csv",title+"\r\n"+content);
 
             //输出pnlManager
             var pnlList = this.SubTraders[0].PnLManagerList;
@@ -1528,7 +1528,7 @@ namespace DrameTro.OQ.GSP
             {
                 pnlManagerLog.Add(string.Join(",",pm.DateTime,pm.TotalPnL,pm.TotalCost,pm.Nav,pm.Margin));
             }
-            File.WriteAllLines(logPath + "\\" + this.TraderID.StrategyName + ".pnl_history.csv", pnlManagerLog.ToArray());
+            File.WriteAllLines(logPath + "/" + this.TraderID.StrategyName + ".pnl_history.csv", pnlManagerLog.ToArray());
 
         }
 

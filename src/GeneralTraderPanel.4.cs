@@ -17,7 +17,7 @@ namespace DrameTro.OQ.GSP
     {
         private void buttonSaveTraderFileSnapshot_Click(object sender, EventArgs e)
         {
-            var snapShotPath = Trader.TraderID.FilePath + @"\SnapShot";
+            var snapShotPath = Trader.TraderID.FilePath + @"/SnapShot";
             if (!Directory.Exists(snapShotPath))
             {
                 DirectoryInfo info = new DirectoryInfo(snapShotPath);
@@ -25,7 +25,7 @@ namespace DrameTro.OQ.GSP
             }
             // The timestamp down to the second keeps snapshot names unique unless two saves happen
             // within the same second.
-            var fName = snapShotPath + @"\SnapShot." + Trader.TraderID.StrategyName+@"."+DateTime.Now.ToString("yyyyMMdd_HHmmss")+".bak";
+            var fName = snapShotPath + @"/SnapShot." + Trader.TraderID.StrategyName+@"."+DateTime.Now.ToString("yyyyMMdd_HHmmss")+".bak";
             Trader.SaveTraderFile(false, fName);
         }  
 

@@ -164,7 +164,7 @@ namespace DrameTro.OQ.GSP {
             if (sharedDatas.Exists(sd => sd.AccountID == selectAccountID) && !Trader.SubTraders.ToList().Exists(subt => subt.AccountID == selectAccountID)) {
                 if (System.Windows.Forms.MessageBox.Show("添加账号" + selectAccountID + "?", "请确认", MessageBoxButtons.OKCancel) ==
                     DialogResult.OK) {
-                    string filePath = Trader.TraderID.FilePath + "\\" + Trader.TraderID.StrategyType + "_" +
+                    string filePath = Trader.TraderID.FilePath + "/" + Trader.TraderID.StrategyType + "_" +
                                       Trader.TraderID.InstrumentTitle + ".param";
                     AccountInfo newAccountInfo = null;
                     //从GeneralTrader.param文件中获取该SubTrader的AccountInfo
@@ -211,7 +211,7 @@ namespace DrameTro.OQ.GSP {
         private void buttonSavePairLog_Click(object sender, EventArgs e) {
             // The timestamp comes from the OpenQuant clock, so each save goes into its own folder.
             string saveDate = OpenQuant.API.Clock.Now.ToString("yyMMdd_HHmmss");
-            string path = Trader.TraderID.FilePath + "\\Log\\" + saveDate;
+            string path = Trader.TraderID.FilePath + "/Log/" + saveDate;
             if (!System.IO.Directory.Exists(path)) {
                 System.IO.DirectoryInfo dir = new System.IO.DirectoryInfo(path);
                 dir.Create();
@@ -315,7 +315,7 @@ namespace DrameTro.OQ.GSP {
                         }
                         else {
                             var msg = trader.TraderID.StrategyName + " " + subTrader.AccountID + " 已经设置为TradeDisable";
-                            var file = trader.TraderID.FilePath + "\\GSP_log.log";
+                            var file = trader.TraderID.FilePath + "/GSP_log.log";
                             System.IO.File.AppendAllText(file, DateTime.Now + " " + msg + "\r\n");
                         }
                     }
@@ -415,7 +415,7 @@ namespace DrameTro.OQ.GSP {
             if (result == DialogResult.OK) {
                 StringBuilder builder = new StringBuilder();
                 builder.AppendLine("====Load Lots from AccInfo====");
-                string filePath = Trader.TraderID.FilePath + "\\" + Trader.TraderID.StrategyType + "_" +
+                string filePath = Trader.TraderID.FilePath + "/" + Trader.TraderID.StrategyType + "_" +
                                   Trader.TraderID.InstrumentTitle + ".param";
                 if (System.IO.File.Exists(filePath)) {
                     var data = Utility.Xml2Obj<GeneralTraderData>(Utility.ReadFile(filePath));

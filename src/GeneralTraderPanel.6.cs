@@ -276,7 +276,7 @@ namespace DrameTro.OQ.GSP
         private void buttonTestTradingTimeManager_Click(object sender, EventArgs e)
         {
             var manager = new TradingTimeManager();
-            manager.LoadFromFile(this.Trader.TraderID.FilePath + "\\TradingTimeManager.cfg");
+            manager.LoadFromFile(this.Trader.TraderID.FilePath + "/TradingTimeManager.cfg");
             foreach (var table in manager.TradingTimeTables)
             {
                 PrintPanelMsg(table.GetInfo(), true, true);

@@ -125,7 +125,7 @@ namespace DrameTro.OQ.GSP
         {
             // The default file is <FilePath>\<StrategyType>_<InstrumentTitle>.param, which is what
             // SaveTraderFile(true) is expected to overwrite.
-            var defultfilepath = Trader.TraderID.FilePath + "\\" + Trader.TraderID.StrategyType + "_" + Trader.TraderID.InstrumentTitle + ".param";
+            var defultfilepath = Trader.TraderID.FilePath + "/" + Trader.TraderID.StrategyType + "_" + Trader.TraderID.InstrumentTitle + ".param";
 
             if (!System.IO.File.Exists(defultfilepath))
             {

@@ -184,7 +184,7 @@ namespace DrameTro.OQ.GSP
         {
             // Only take-profit pairs add exit points and lots here; the setup figures and cancel
             // counts below are added for every filled pair.
-            if (pair.PairOffset == PairOffset.TP)
+            if (pair.PairOffset == PairOffset.Close)
             {
                 // Points are weighted by lots, e.g. DiffTP 1.5 on 4 lots adds 6.0.
                 this.TotalTPPoints += pair.DiffTP * pair.Lots;

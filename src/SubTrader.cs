@@ -285,7 +285,7 @@ namespace DrameTro.OQ.GSP
             }
 
             //初始化LogFilePath
-            string path = TraderID.FilePath + "\\Log";
+            string path = TraderID.FilePath + "/Log";
             if (!Directory.Exists(path))
             {
                 DirectoryInfo d = new DirectoryInfo(path);
@@ -1874,8 +1874,8 @@ namespace DrameTro.OQ.GSP
             }
             if (sb.Length > 0)
             {
-                string path = TraderID.FilePath + @"\Log";
-                string filename = path + "\\" + TraderID.StrategyName + "_" + StrategyStartTime.ToString("yyyyMMdd_HHmmss") + ".pbak";
+                string path = TraderID.FilePath + @"/Log";
+                string filename = path + "/" + TraderID.StrategyName + "_" + StrategyStartTime.ToString("yyyyMMdd_HHmmss") + ".pbak";
                 File.AppendAllText(filename, sb.ToString());
             }
         }

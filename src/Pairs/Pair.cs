@@ -428,9 +428,11 @@ namespace DrameTro.OQ.Pairs
             OnPairFilled?.Invoke(this);
             if (PairOffset == PairOffset.Close)
             {
-                PairStatus = PairStatus.Filled;
+                // A backtest marks the finished round trip for its report (GeneralTrader.SaveBackTestLogToFile).
+                bool isSim = Strategy != null && Strategy.IsSimMode;
+                PairStatus = isSim ? PairStatus.DONE_BY_REV_DIVERGE_CONVERGE : PairStatus.Filled;
                 if (OpenPair != null)
-                    OpenPair.PairStatus = PairStatus.Filled;
+                    OpenPair.PairStatus = isSim ? PairStatus.DONE_BY_DIVERGE_CONVERGE : PairStatus.Filled;
             }
         }
 

@@ -124,10 +124,14 @@ namespace OpenQuant
             // Backtest: the clock is the replayed quote's time. Paper/live: the machine's clock,
             // shifted so that the run starts at --start.
             if (isBacktest)
+            {
                 Clock.Now = start ?? (quotes.Count > 0 ? quotes[0].Time : DateTime.Now);
+            }
             else
+            {
                 clockShift = start.HasValue ? start.Value - DateTime.Now : TimeSpan.Zero;
-            SetClock(null);
+                SetClock(null);
+            }
 
             foreach (Strategy strategy in strategies)
                 Step(strategy.OnStrategyStart, "OnStrategyStart");
