@@ -586,7 +586,7 @@ namespace DrameTro.OQ.GSP
                         {
                             continue;
                         }
-                        else if (pair.PairStatus != PairStatus.New)
+                        else if (pair.PairStatus != PairStatus.NonWorking)
                         {
                             isPendPairExist = true;
                         }
@@ -617,9 +617,9 @@ namespace DrameTro.OQ.GSP
                                     //撤之前的NewOpenPair
                                     pair.CancelNew("ResendNewOpenPair");
                                     // The replacement is sent only after CancelNew has moved the
-                                    // pair to one of these cancel states. Otherwise the old order
+                                    // pair to its cancel state. Otherwise the old order
                                     // may still fill.
-                                    if (pair.PairStatus == PairStatus.CancelWaitTP || pair.PairStatus == PairStatus.CancelWaitSet)
+                                    if (pair.PairStatus == PairStatus.Cancelling)
                                     {
                                         //重新发送
                                         Pair openPair = OpenPair(side, grid, newLots, firstLegContract, AccInfo.SharedData);
@@ -638,7 +638,7 @@ namespace DrameTro.OQ.GSP
                     {
                         // Pairs are pruned only after the loop has finished, because changing
                         // NewOpenPairs while looping over it would throw.
-                        Pairs.NewOpenPairs = Pairs.NewOpenPairs.Where(p => p.PairStatus == PairStatus.New).ToList();
+                        Pairs.NewOpenPairs = Pairs.NewOpenPairs.Where(p => p.PairStatus == PairStatus.NonWorking).ToList();
                     }
                 }
                 return false;
@@ -660,7 +660,7 @@ namespace DrameTro.OQ.GSP
                 foreach (Pair p in Pairs.NewClosePairs)
                 {
                     Pair pair = p;
-                    if (pair.PairStatus != PairStatus.New)
+                    if (pair.PairStatus != PairStatus.NonWorking)
                     {
                         isPendPairExist = true;
                         continue;
@@ -711,7 +711,7 @@ namespace DrameTro.OQ.GSP
                         pair.OpenPair.PairStatus = PairStatus.WaitTP;
                     }
                     Pair closePair = null;
-                    if (pair.PairStatus == PairStatus.CancelWaitTP || pair.PairStatus == PairStatus.CancelWaitSet)
+                    if (pair.PairStatus == PairStatus.Cancelling)
                     {
                         //重新发送
                         closePair = ClosePair(openPair, firstLegContract, AccInfo.SharedData);
@@ -729,7 +729,7 @@ namespace DrameTro.OQ.GSP
                 }
                 if (isPendPairExist)
                 {
-                    Pairs.NewClosePairs = Pairs.NewClosePairs.Where(p => p.PairStatus == PairStatus.New).ToList();
+                    Pairs.NewClosePairs = Pairs.NewClosePairs.Where(p => p.PairStatus == PairStatus.NonWorking).ToList();
                 }
                 return false;
             }
@@ -1876,6 +1876,7 @@ namespace DrameTro.OQ.GSP
             {
                 string path = TraderID.FilePath + @"/Log";
                 string filename = path + "/" + TraderID.StrategyName + "_" + StrategyStartTime.ToString("yyyyMMdd_HHmmss") + ".pbak";
+                Directory.CreateDirectory(path);
                 File.AppendAllText(filename, sb.ToString());
             }
         }

@@ -108,5 +108,27 @@ namespace DrameTro.OQ.GSP.Tests
             }
             finally { t.Stop(); }
         }
+
+        [Fact]
+        public void AFirstLegLeftBehindTheQuoteOnAFullGridIsCancelledAndSentAgainAtTheQuote()
+        {
+            var t = new Trader("P5");
+            try
+            {
+                t.GT.TraderParam.ResendNewOpenPairBidAskThreshold = 1;
+                t.Quotes(3555, 3501);
+                var stale = OnlyPair(t);
+                t.Quote(t.A, 3557);
+                t.Quote(t.B, 3503);
+
+                Assert.Equal(PairStatus.Cancelled, stale.PairStatus);
+                var fresh = t.Account.Pairs.List.Last();
+                Assert.NotSame(stale, fresh);
+                Assert.Equal(stale.GridIndex, fresh.GridIndex);
+                Assert.Equal(3503, fresh.FirstLeg.Order.Price);
+                Assert.Equal(1, t.Account.Grids.Position.OpenShortPendingLots);
+            }
+            finally { t.Stop(); }
+        }
     }
 }

@@ -81,8 +81,20 @@ namespace DrameTro.OQ.Pairs
         /// <summary>ID of the pair this one closes (or was hedged against).</summary>
         public int OpenPairID { get; set; }
 
+        /// <summary>The pair this one closes; setting it makes this pair that pair's current closer.</summary>
         [XmlIgnore]
-        public Pair OpenPair { get; set; }
+        public Pair OpenPair
+        {
+            get { return openPair; }
+            set
+            {
+                openPair = value;
+                if (value != null)
+                    value.closingPair = this;
+            }
+        }
+        private Pair openPair;
+        private Pair closingPair;
 
         /// <summary>Spread at which the pair was triggered (grid entry, or the open pair's take-profit level).</summary>
         public double SpreadOnTrigger { get; set; }
@@ -438,14 +450,14 @@ namespace DrameTro.OQ.Pairs
 
         /// <summary>
         /// The pair ended without a position: Cancelled. A cancelled closing pair gives its open
-        /// pair back (Closed -> WaitTP) so it can be closed again. Then OnPairCancelled is
-        /// raised.
+        /// pair back (Closed -> WaitTP) so it can be closed again, unless a newer closing pair has
+        /// taken it over. Then OnPairCancelled is raised.
         /// </summary>
         protected void EmitPairCancelled()
         {
             UnsubscribeQuotes();
             PairStatus = PairStatus.Cancelled;
-            if (PairOffset == PairOffset.Close && OpenPair != null && OpenPair.PairStatus == PairStatus.Closed)
+            if (PairOffset == PairOffset.Close && OpenPair != null && OpenPair.PairStatus == PairStatus.Closed && OpenPair.closingPair == this)
                 OpenPair.PairStatus = PairStatus.WaitTP;
             OnPairCancelled?.Invoke(this);
         }
