@@ -686,6 +686,10 @@ namespace DrameTro.OQ.GSP
                     }
                     if (this.Panel != null)
                     {
+                        // Live and paper: the panel belongs to its own UI thread, so it is closed
+                        // and disposed there, not raced from this thread.
+                        if (this.Panel.InvokeRequired)
+                            this.Panel.Invoke(new Action(this.Panel.ClosePanel));
                         if (this.Panel.IsDisposed != true)
                             this.Panel.ClosePanel();
                         this.Panel.Dispose();
@@ -1976,7 +1980,7 @@ namespace DrameTro.OQ.GSP
                 Directory.CreateDirectory(path);
 
                 string arguments;
-                string sourcePath = "\"" + path + "\"";
+                string sourcePath = "\"" + Path.GetFullPath(path) + "\"";
                 //参数格式：rar a -ep1 -r e:\dir e:\dir 即把文件目录压缩到指定目录的压缩文件中，如d:\ddd下的所有文件压缩到d:\abcd\ddd.rar中
                 //a是指添加到压缩文件里
                 //-ep1是相对路径

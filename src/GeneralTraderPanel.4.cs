@@ -174,7 +174,7 @@ namespace DrameTro.OQ.GSP
             var msg = Utility.Xml2Obj<MyPairList>(pairsValue); 
             // Only open, filled pairs are imported, sorted by ID so that import order follows pair
             // creation order.
-            var lstPair = msg.List.Where(p => p.PairOffset == PairOffset.Open && p.PairStatus==PairStatus.Filled).OrderBy(p=>p.ID).ToList(); 
+            var lstPair = msg.List.Where(p => p.PairOffset == PairOffset.Open && p.PairStatus==PairStatus.WaitTP).OrderBy(p=>p.ID).ToList(); 
             return lstPair;
         }
 

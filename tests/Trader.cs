@@ -25,11 +25,15 @@ namespace DrameTro.OQ.GSP.Tests
         public readonly GeneralTrader GT;
         public readonly string Dir = Path.Combine(Path.GetTempPath(), "gsp-" + Guid.NewGuid().ToString("N").Substring(0, 8));
 
-        /// <summary>Starts the trader; the grid is the example's: bench 50, shorts from 54 up, longs from 46 down.</summary>
-        public Trader(string title = "T")
+        /// <summary>
+        /// Starts the trader; the grid is the example's: bench 50, shorts from 54 up, longs from 46 down.
+        /// editParam, if given, rewrites the example .param's text first.
+        /// </summary>
+        public Trader(string title = "T", Func<string, string> editParam = null)
         {
             Directory.CreateDirectory(Dir);
-            File.Copy(Path.Combine(Host.Example, "GSP_rb.param"), Path.Combine(Dir, title + "_rb.param"));
+            string param = File.ReadAllText(Path.Combine(Host.Example, "GSP_rb.param"));
+            File.WriteAllText(Path.Combine(Dir, title + "_rb.param"), editParam == null ? param : editParam(param));
             File.Copy(Path.Combine(Host.Bin, "TradingTimeManager.cfg"), Path.Combine(Dir, "TradingTimeManager.cfg"));
             var account = new SharedData { ProviderName = "CTPFutureProvider", AccountID = "888", IsTradeConnected = true, IsInitialized = true };
             account.TradingAccount.Balance = account.TradingAccount.Available = 1e8;
