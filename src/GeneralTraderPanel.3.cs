@@ -303,7 +303,7 @@ namespace DrameTro.OQ.GSP
             {
                 // Only New and PendingNew pairs are changed, and only their status is set. No grid
                 // or P&L data is touched.
-                IEnumerable<Pair> pairs = Trader.GetAllPairsInSubTraders().Where(p => p.PairStatus == PairStatus.New || p.PairStatus == PairStatus.PendingNew);
+                IEnumerable<Pair> pairs = Trader.GetAllPairsInSubTraders().Where(p => p.PairStatus == PairStatus.New || p.PairStatus == PairStatus.PendingNew || p.PairStatus == PairStatus.NonWorking);
                 foreach (Pair pair in pairs)
                 {
                     pair.PairStatus = PairStatus.Rejected;
@@ -316,7 +316,7 @@ namespace DrameTro.OQ.GSP
         {
             try
             {
-                List<Pair> rejectedPairs = Trader.GetAllPairsInSubTraders().Where(p => p.PairStatus == PairStatus.Rejected).ToList();
+                List<Pair> rejectedPairs = Trader.GetAllPairsInSubTraders().Where(p => p.PairStatus == PairStatus.Rejected || p.PairStatus == PairStatus.Error).ToList();
                 dataGridViewRejectedPairs.DataSource = rejectedPairs;
                 // Rejected pairs are split by their total filled quantity. Zero means nothing
                 // filled (yellow). More than zero means some leg filled (pink). Pairs with null
@@ -399,7 +399,7 @@ namespace DrameTro.OQ.GSP
         {
             try
             {
-                List<Pair> rejectedPairs = Trader.GetAllPairsInSubTraders().Where(p => p.PairStatus == PairStatus.Rejected).ToList();
+                List<Pair> rejectedPairs = Trader.GetAllPairsInSubTraders().Where(p => p.PairStatus == PairStatus.Rejected || p.PairStatus == PairStatus.Error).ToList();
                 // The prompt appears only when rejected pairs exist, and it lists the pairs that
                 // still have legs not fully filled.
                 if (rejectedPairs.Count > 0 && MessageBox.Show("请确认是否将Rejected的Pairs置为Cancel,如有Leg实际成交,需手动对冲回滚\r\n" + GetPendingPairsInfo(rejectedPairs), "请确认", MessageBoxButtons.OKCancel) == DialogResult.OK)
@@ -432,7 +432,7 @@ namespace DrameTro.OQ.GSP
                 selectedPairs.Add(rejectedPairs[rowSelected.Index]);
             }
             // Only selected pairs in WaitSet are recovered. Other selected rows are ignored.
-            List<Pair> waitSetRejectedPairs = selectedPairs.Where(p => p.PairStatus == PairStatus.WaitSet).ToList();
+            List<Pair> waitSetRejectedPairs = selectedPairs.Where(p => p.PairStatus == PairStatus.WaitSet || p.PairStatus == PairStatus.WorkingPartialSent).ToList();
             if (waitSetRejectedPairs.Count > 0 && MessageBox.Show("请确认是否将选中的Pairs置为Setup,如有Leg实际成交不足,需手动补足\r\n" + GetPendingPairsInfo(waitSetRejectedPairs), "请确认", MessageBoxButtons.OKCancel) == DialogResult.OK)
             {
                 foreach (Pair pair in waitSetRejectedPairs)
@@ -472,12 +472,12 @@ namespace DrameTro.OQ.GSP
         private void RecoverPairToSetupOrTP(Pair pair)
         {
             SubTrader subTrader = Trader.SubTraders[pair.AccountID];
-            if (pair.PairStatus == PairStatus.WaitSet)
+            if (pair.PairStatus == PairStatus.WaitSet || pair.PairStatus == PairStatus.WorkingPartialSent)
             {
-                if (pair.PairOffset == PairOffset.OpenPair)
+                if (pair.PairOffset == PairOffset.OpenPair || pair.PairOffset == PairOffset.Open)
                 {
                     // An opening pair that completes moves on to wait for take-profit.
-                    pair.PairStatus = PairStatus.WorkingTP;
+                    pair.PairStatus = PairStatus.WaitTP;
                     // All three spreads take the trigger value, so the pair is treated as filled
                     // exactly at its trigger.
                     pair.SpreadOnAdjust = pair.SpreadOnTrigger;  //不重新报价
@@ -497,6 +497,7 @@ namespace DrameTro.OQ.GSP
                 }
                 // Grids are updated only after the statuses are set.
                 subTrader.Grids.OnPairFilled(pair);
+                subTrader.Pairs.UpdatePairsOnFilled(pair);
             }
             else
             {
@@ -508,7 +509,7 @@ namespace DrameTro.OQ.GSP
         private void RecoverPairToCancel(Pair pair)
         {
             SubTrader subTrader = Trader.SubTraders[pair.AccountID];
-            if (pair.PairStatus == PairStatus.Rejected)
+            if (pair.PairStatus == PairStatus.Rejected || pair.PairStatus == PairStatus.Error)
             {
                 if (pair.PairOffset == PairOffset.OpenPair)
                 {
@@ -524,7 +525,7 @@ namespace DrameTro.OQ.GSP
                     Pair openPair = pair.OpenPair != null ? pair.OpenPair : subTrader.Pairs.GetItemByID(pair.OpenPairID);
                     if (openPair != null)
                     {
-                        openPair.PairStatus = PairStatus.WorkingTP;
+                        openPair.PairStatus = PairStatus.WaitTP;
                     }
                 }
                 // Grid counts are released only after the status has become Cancelled.
@@ -592,6 +593,7 @@ namespace DrameTro.OQ.GSP
                                                                   || pair.PairStatus == PairStatus.New
                                                                   || pair.PairStatus == PairStatus.Pending
                                                                   || pair.PairStatus == PairStatus.PendingNew
+                                                                  || pair.PairStatus == PairStatus.NonWorking || pair.PairStatus == PairStatus.WorkingPartialSent || pair.PairStatus == PairStatus.Error
                                                                   || pair.PairStatus == PairStatus.Rejected).ToList();
             dataGridViewRejectedPairs.DataSource = pendingPairs;
         }

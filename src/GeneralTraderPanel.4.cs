@@ -464,7 +464,7 @@ namespace DrameTro.OQ.GSP
                     // Sub.Pairs until hedgeLots is used up. For example, with hedgeLots=5 and
                     // pairs of 3 and 4 lots, the first is fully canceled (running total 3) and the
                     // second is cut by 2 to 2 lots.
-                    if (p.GridIndex == longGridIndex && p.Side == OpenQuant.API.PositionSide.Long && p.PairStatus == PairStatus.Filled && cancelOpenLots < hedgeLots)
+                    if (p.GridIndex == longGridIndex && p.Side == OpenQuant.API.PositionSide.Long && p.PairStatus == PairStatus.WaitTP && cancelOpenLots < hedgeLots)
                     {
                         // A pair whose lots fit in the remainder is retired whole by marking it
                         // CancelingOpenOrder. Otherwise only the remainder is taken from its lots
@@ -487,7 +487,7 @@ namespace DrameTro.OQ.GSP
                     // This mirrors the long branch for short pairs on the short grid, with its own
                     // counter. One pair never matches both branches because its Side cannot be
                     // both Long and Short.
-                    if (p.GridIndex == shortGridIndex && p.Side == OpenQuant.API.PositionSide.Short && p.PairStatus == PairStatus.Filled && cancelCloseLots < hedgeLots)
+                    if (p.GridIndex == shortGridIndex && p.Side == OpenQuant.API.PositionSide.Short && p.PairStatus == PairStatus.WaitTP && cancelCloseLots < hedgeLots)
                     {
                         if (p.Lots + cancelCloseLots <= hedgeLots)
                         {

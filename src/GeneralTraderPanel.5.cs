@@ -45,7 +45,7 @@ namespace DrameTro.OQ.GSP {
                     var longPairs =
                         subTrader.Pairs.List.Where(
                             p => p.GridIndex == grid.Index && p.Side == OpenQuant.API.PositionSide.Long && p.Lots > 0 && 
-                            (p.PairStatus == PairStatus.SetupFilled || p.PairStatus == PairStatus.CloseSetupFilled || p.PairStatus == PairStatus.Rebase));
+                            (p.PairStatus == PairStatus.WaitTP || p.PairStatus == PairStatus.CloseSetupFilled || p.PairStatus == PairStatus.Rebase));
                     if (longPairs.Count() > 0) {
                         // The average is taken before any Lots change, and every surviving pair
                         // gets the same SpreadOnAdjust.
@@ -74,7 +74,7 @@ namespace DrameTro.OQ.GSP {
                     var shortPairs =
                         subTrader.Pairs.List.Where(
                             p => p.GridIndex == grid.Index && p.Side == OpenQuant.API.PositionSide.Short && p.Lots > 0 &&
-                            (p.PairStatus == PairStatus.SetupFilled || p.PairStatus == PairStatus.CloseSetupFilled || p.PairStatus == PairStatus.Rebase));
+                            (p.PairStatus == PairStatus.WaitTP || p.PairStatus == PairStatus.CloseSetupFilled || p.PairStatus == PairStatus.Rebase));
                     if (shortPairs.Count() > 0) {
                         double avgSpread = shortPairs.Average(p => p.SpreadOnAdjust);
                         foreach (var pair in shortPairs) {

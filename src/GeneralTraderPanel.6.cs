@@ -193,7 +193,7 @@ namespace DrameTro.OQ.GSP
 
                 int hedgedLots = 0;
                 //Hedge Pair
-                var tempPairs = t.Pairs.List.Where(p => p.PairStatus == PairStatus.Open && p.PairOffset == PairOffset.Setup);
+                var tempPairs = t.Pairs.List.Where(p => p.PairStatus == PairStatus.WaitTP && p.PairOffset == PairOffset.Open);
 
                 foreach (var p in tempPairs)
                 {

@@ -78,9 +78,10 @@ namespace DrameTro.OQ.Pairs
         }
 
         /// <summary>
-        /// Moves the done pairs from List to HistoryList: Cancelled, Error, Filling (hedged away),
-        /// Filled (closing pairs and the open pairs they closed) and TPFilled. A Closed open pair
-        /// stays until its closing pair fills, because a cancelled close gives it back.
+        /// Moves the done pairs from List to HistoryList: Cancelled, Filling (hedged away), Filled
+        /// (closing pairs and the open pairs they closed) and TPFilled. A Closed open pair stays
+        /// until its closing pair fills, because a cancelled close gives it back; a rejected
+        /// (Error) pair stays for the panel's repair tools.
         /// </summary>
         public void ClearDonePair()
         {
@@ -99,7 +100,6 @@ namespace DrameTro.OQ.Pairs
             switch (pair.PairStatus)
             {
                 case PairStatus.Cancelled:
-                case PairStatus.Error:
                 case PairStatus.Filling:
                 case PairStatus.TPFilled:
                 case PairStatus.Filled:
