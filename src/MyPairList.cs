@@ -282,16 +282,17 @@ namespace DrameTro.OQ.GSP
         }
 
         /// <summary>
-        /// Pairs in any status other than those listed, such as WaitTP, are not returned.
+        /// Pairs in any status other than those listed, such as WaitTP or a finished Filled, are not
+        /// returned.
         /// </summary>
         public List<Pair> GetPendingPairs()
         {
             var pendingPairs = this.List.Where(pair => pair.PairStatus == PairStatus.PartiallyFilled
                 || pair.PairStatus == PairStatus.OffsetSubmitted
-                || pair.PairStatus == PairStatus.Filled
                 || pair.PairStatus == PairStatus.OffsetPartiallyFilled
                 || pair.PairStatus == PairStatus.Created
                 || pair.PairStatus == PairStatus.OffsetFilling
+                || pair.PairStatus == PairStatus.Sending || pair.PairStatus == PairStatus.NonWorking || pair.PairStatus == PairStatus.WorkingPartialSent || pair.PairStatus == PairStatus.Cancelling
                 || pair.PairStatus == PairStatus.OffsetRejected);
             return pendingPairs.ToList();
         }
