@@ -105,6 +105,10 @@ namespace OpenQuant
                 Console.WriteLine("OpenQuant: warning: " + positional[0] + " was loaded apart from the host's copy of " + typeof(SharedData).Assembly.Location);
 
             broker = new SimulatedExecutionProvider();
+            // Live: the broker stands in for the platform's live provider, MetaProvider, the only
+            // one the trader's scheduler reconciles positions through.
+            if (mode == "live")
+                broker.Name = "MetaProvider";
             StrategyMode strategyMode = isBacktest ? StrategyMode.Simulation : (mode == "paper" ? StrategyMode.Paper : StrategyMode.Live);
             InstrumentList all = new InstrumentList();
             foreach (Instrument instrument in InstrumentManager.Instruments)
