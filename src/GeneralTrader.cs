@@ -1410,7 +1410,7 @@ namespace DrameTro.OQ.GSP
                 foreach (ExecutionReport exR in m.ExecutionReports)
                 {
                     // Reports with a null "message" field are skipped.
-                    if (exR.GetPrivateField<object>("message") != null)
+                    if (GetPrivateField<object>(exR, "message") != null)
                     {
                         string content = string.Join(",", new object[] { m.GetHashCode(), exR.DateTime.ToString("yyyyMMdd HH:mm:ss.fff"), m.Status, exR.OrderStatus, exR.Qty, exR.CumQty, exR.LeavesQty, exR.LastQty, exR.LastPrice, exR.AvgPrice
                             , exR.Text});

@@ -68,7 +68,7 @@ namespace DrameTro.OQ.GSP
 				SpreadOnAdjust = double.Parse(fields[10]),
 				Lots = int.Parse(fields[11]),
 				TPPoints = double.Parse(fields[12]),
-				SetupTime = DateTime.ParseExact(fields[13], "yy/MM/dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture)
+				SetupTime = DateTime.ParseExact(fields[13], "yy/MM/dd HH:mm:ss", System.Globalization.CultureInfo.CurrentCulture)
 			};
 		}
 

@@ -6,7 +6,8 @@ namespace DrameTro.OQ.GSP.Tests
 {
     public class BacktestTests
     {
-        private static string[][] Rows(string csv) =>
+        /// <summary>The rows of a CSV text, header left out, each split at the commas.</summary>
+        internal static string[][] Rows(string csv) =>
             csv.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries).Skip(1).Select(l => l.Trim().Split(',')).ToArray();
 
         [Fact]

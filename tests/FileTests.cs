@@ -176,8 +176,7 @@ namespace DrameTro.OQ.GSP.Tests
     {
         private const string SN = "GSP_rb2505";
 
-        private static string[][] Rows(string csv) =>
-            csv.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries).Skip(1).Select(l => l.Trim().Split(',')).ToArray();
+        private static string[][] Rows(string csv) => BacktestTests.Rows(csv);
 
         /// <summary>
         /// A host on the example whose quotes are also split at 09:25 into before.csv and

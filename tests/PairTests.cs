@@ -89,7 +89,7 @@ namespace DrameTro.OQ.GSP.Tests
                 var open = OnlyPair(t);
 
                 t.Quotes(3551, 3501);
-                Assert.Equal(1, t.Account.Pairs.List.Count);
+                Assert.Single(t.Account.Pairs.List);
                 t.Quotes(3550, 3501);
 
                 var close = t.Account.Pairs.List.Last();

@@ -18,7 +18,8 @@ namespace DrameTro.OQ.GSP.Tests
     {
         private const DialogResult OK = DialogResult.OK;
 
-        private static T Field<T>(object panel, string name) =>
+        /// <summary>A control of the panel, by its field name.</summary>
+        internal static T Field<T>(object panel, string name) =>
             (T)typeof(GeneralTraderPanel).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(panel);
 
         /// <summary>Clicks as the user does: the button's tabs are brought to the front first (a hidden button ignores PerformClick).</summary>

@@ -7,8 +7,7 @@ namespace DrameTro.OQ.GSP.Tests
 {
     public class PanelTests
     {
-        private static T Field<T>(object panel, string name) =>
-            (T)typeof(GeneralTraderPanel).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(panel);
+        private static T Field<T>(object panel, string name) => PanelJobTests.Field<T>(panel, name);
 
         [Fact]
         public void ThePanelOpensOnARunningTraderWithEveryTabAndItsRefreshFillsTheGridView()

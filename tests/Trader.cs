@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using DrameTro.OQ.Common;
 using DrameTro.OQ.Share;
 using OpenQuant.API;
 using OpenQuant.API.Plugins;
@@ -60,10 +61,11 @@ namespace DrameTro.OQ.GSP.Tests
             Quote(B, bidB);
         }
 
-        public void Quote(Instrument instrument, double bid)
+        /// <summary>One quote of the instrument (ask one tick over the bid), with the day's price limits in tick if given.</summary>
+        public void Quote(Instrument instrument, double bid, MyTick tick = null)
         {
             Clock.Now = Clock.Now.AddSeconds(1);
-            var quote = new Quote(Clock.Now, bid, 10, bid + 1, 10);
+            var quote = new Quote(Clock.Now, bid, 10, bid + 1, 10) { Tick = tick };
             instrument.Add(quote);
             instrument.Add(new Trade(Clock.Now, bid, 1));
             Strategies.Single(s => s.Instrument == instrument).OnQuote(quote);

@@ -41,17 +41,6 @@ namespace DrameTro.OQ.GSP.Tests
             t.Strategies.Single(s => s.Instrument == t.B).OnBar(new Bar(Clock.Now.AddMinutes(-1), Clock.Now, 1, 1, 1, 1, 1));
         }
 
-        /// <summary>As Trader.Quote, with the day's price limits in the quote's tick (MyTick).</summary>
-        private static void LimitQuote(Trader t, Instrument instrument, double bid, double upper, double lower)
-        {
-            Clock.Now = Clock.Now.AddSeconds(1);
-            var quote = new Quote(Clock.Now, bid, 10, bid + 1, 10) { Tick = new MyTick(upper, lower) };
-            instrument.Add(quote);
-            instrument.Add(new Trade(Clock.Now, bid, 1));
-            t.Strategies.Single(s => s.Instrument == instrument).OnQuote(quote);
-            t.Broker.Deliver();
-        }
-
         /// <summary>Runs the action, answering with OK each modal box (MessageBox) it shows; returns how many.</summary>
         private static int AnsweringMessageBoxes(Action action)
         {
@@ -183,7 +172,7 @@ namespace DrameTro.OQ.GSP.Tests
             try
             {
                 t.Quote(t.A, 3555);
-                LimitQuote(t, t.B, 3501, 3800, 3498);
+                t.Quote(t.B, 3501, new MyTick(3800, 3498));
 
                 Assert.Equal(-1, t.GT.CalCloseToLimitStatus());
                 var first = t.Broker.Sent.Single();

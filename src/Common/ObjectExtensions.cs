@@ -32,20 +32,6 @@ namespace DrameTro.OQ.Common
         }
 
         /// <summary>
-        /// Reads a private instance field, declared on the object's type or one of its base types.
-        /// </summary>
-        public static T GetPrivateField<T>(this object obj, string fieldName)
-        {
-            for (Type type = obj.GetType(); type != null; type = type.BaseType)
-            {
-                FieldInfo field = type.GetField(fieldName, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (field != null)
-                    return (T)field.GetValue(obj);
-            }
-            throw new MissingFieldException(obj.GetType().FullName, fieldName);
-        }
-
-        /// <summary>
         /// Sets a public property by name, converting the value to the property's type (for
         /// example an int to a double or to an enum).
         /// </summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.Web;
 using System.IO;
 using System.Reflection;
 using System.Text;
@@ -65,27 +66,11 @@ namespace DrameTro.OQ.Common
         }
 
         /// <summary>
-        /// Splits "a=1&amp;b=2" into a=1 and b=2. Values are taken as they are (no URL decoding);
-        /// a part without '=' becomes a key with an empty value. Null or empty text gives an
-        /// empty collection.
+        /// Splits "a=1&amp;b=2" into a=1 and b=2; null or empty text gives an empty collection.
         /// </summary>
         public static NameValueCollection Url2Collection(string text)
         {
-            NameValueCollection collection = new NameValueCollection();
-            if (string.IsNullOrEmpty(text))
-                return collection;
-
-            foreach (string part in text.Split('&'))
-            {
-                if (part.Length == 0)
-                    continue;
-                int index = part.IndexOf('=');
-                if (index < 0)
-                    collection.Add(part, "");
-                else
-                    collection.Add(part.Substring(0, index), part.Substring(index + 1));
-            }
-            return collection;
+            return HttpUtility.ParseQueryString(text ?? "");
         }
 
         /// <summary>

@@ -109,15 +109,16 @@ namespace DrameTro.OQ.Pairs
             }
         }
 
-        /// <summary>Empties HistoryList; with false, only the oldest pairs beyond ClearDoneOrderThreshold go.</summary>
+        /// <summary>
+        /// Empties HistoryList, so that a saved trader file leaves the finished pairs out
+        /// (GeneralTrader.SaveTraderFile); the callers pass StrategyLogEnable or true, and either way
+        /// the history goes.
+        /// </summary>
         public void ClearHistoryPair(bool isClearAll)
         {
             lock (listLocker)
             {
-                if (isClearAll)
-                    HistoryList = new List<Pair>();
-                else if (HistoryList.Count > ClearDoneOrderThreshold)
-                    HistoryList = HistoryList.Skip(HistoryList.Count - ClearDoneOrderThreshold).ToList();
+                HistoryList = new List<Pair>();
             }
         }
 

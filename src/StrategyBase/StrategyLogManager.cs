@@ -93,37 +93,28 @@ namespace DrameTro.OQ.StrategyBase
         }
 
         /// <summary>
-        /// Takes the quotes of the series as they are now. With isAll false, only the quotes
-        /// whose time is later than the last one already added for this symbol are taken.
+        /// Takes the quotes of the series as they are now (every caller passes isAll true).
         /// </summary>
         public void AddQuotes(string symbol, QuoteSeries quoteSeries, bool isAll)
         {
             List<Quote> list = GetOrAdd(quotes, symbol);
-            DateTime after = !isAll && list.Count > 0 ? list[list.Count - 1].DateTime : DateTime.MinValue;
             for (int i = 0; i < quoteSeries.Count; i++)
-            {
-                if (isAll || quoteSeries[i].DateTime > after)
-                    list.Add(quoteSeries[i]);
-            }
+                list.Add(quoteSeries[i]);
         }
 
         /// <summary>
-        /// Takes the trades of the series as they are now (isAll as in AddQuotes).
+        /// Takes the trades of the series as they are now.
         /// </summary>
         public void AddTrades(string symbol, TradeSeries tradeSeries, bool isAll)
         {
             List<Trade> list = GetOrAdd(trades, symbol);
-            DateTime after = !isAll && list.Count > 0 ? list[list.Count - 1].DateTime : DateTime.MinValue;
             for (int i = 0; i < tradeSeries.Count; i++)
-            {
-                if (isAll || tradeSeries[i].DateTime > after)
-                    list.Add(tradeSeries[i]);
-            }
+                list.Add(tradeSeries[i]);
         }
 
         /// <summary>
         /// Takes two series recorded together, point by point (e.g. the buy and sell spread), as
-        /// the ticks of one symbol; the time is the buy series' (isAll as in AddQuotes).
+        /// the ticks of one symbol; the time is the buy series'.
         /// </summary>
         public void AddTicks(string symbol, TimeSeries buySeries, TimeSeries sellSeries, bool isAll)
         {
@@ -134,17 +125,12 @@ namespace DrameTro.OQ.StrategyBase
                 entry.Symbol = symbol;
                 ticks.Add(entry);
             }
-            DateTime after = !isAll && entry.DateTimes.Count > 0 ? entry.DateTimes[entry.DateTimes.Count - 1] : DateTime.MinValue;
             int count = Math.Min(buySeries.Count, sellSeries.Count);
             for (int i = 0; i < count; i++)
             {
-                DateTime time = buySeries.GetDateTime(i);
-                if (isAll || time > after)
-                {
-                    entry.DateTimes.Add(time);
-                    entry.BuyValues.Add(GetValue(buySeries, i));
-                    entry.SellValues.Add(GetValue(sellSeries, i));
-                }
+                entry.DateTimes.Add(buySeries.GetDateTime(i));
+                entry.BuyValues.Add(GetValue(buySeries, i));
+                entry.SellValues.Add(GetValue(sellSeries, i));
             }
         }
 

@@ -84,8 +84,8 @@ namespace OpenQuant
             DateTime? start = options.ContainsKey("start") ? DateTime.Parse(options["start"], Inv) : (DateTime?)null;
             double linger = options.ContainsKey("linger") ? double.Parse(options["linger"], Inv) : 0;
 
-            LoadInstruments(options["instruments"]);
-            List<QuoteRow> quotes = LoadQuotes(options["quotes"]);
+            InstrumentList all = LoadInstruments(options["instruments"]);
+            List<QuoteRow> quotes = LoadQuotes(options["quotes"], all);
 
             // One connected, initialized account per id, with ample funds and no positions.
             string accounts = options.ContainsKey("accounts") ? options["accounts"] : "888";
@@ -110,9 +110,6 @@ namespace OpenQuant
             if (mode == "live")
                 broker.Name = "MetaProvider";
             StrategyMode strategyMode = isBacktest ? StrategyMode.Simulation : (mode == "paper" ? StrategyMode.Paper : StrategyMode.Live);
-            InstrumentList all = new InstrumentList();
-            foreach (Instrument instrument in InstrumentManager.Instruments)
-                all.Add(instrument);
             foreach (Instrument instrument in all)
             {
                 Strategy strategy = (Strategy)Activator.CreateInstance(type);
@@ -273,28 +270,33 @@ namespace OpenQuant
         }
 
         /// <summary>CSV with header: symbol, exchange, tick size, factor, margin, price format, type, description.</summary>
-        private static void LoadInstruments(string fileName)
+        /// <summary>The instruments of the run, also put into InstrumentManager.Instruments.</summary>
+        private static InstrumentList LoadInstruments(string fileName)
         {
+            InstrumentList all = new InstrumentList();
             foreach (string line in File.ReadAllLines(fileName).Skip(1).Where(l => l.Trim().Length > 0))
             {
                 string[] f = line.Split(new[] { ',' }, 8).Select(s => s.Trim()).ToArray();
-                InstrumentManager.Instruments.Add(new Instrument(f[0], f[1], double.Parse(f[2], Inv), double.Parse(f[3], Inv), double.Parse(f[4], Inv), f[5],
-                    (InstrumentType)Enum.Parse(typeof(InstrumentType), f[6], true), f.Length > 7 ? f[7] : ""));
+                Instrument instrument = new Instrument(f[0], f[1], double.Parse(f[2], Inv), double.Parse(f[3], Inv), double.Parse(f[4], Inv), f[5],
+                    (InstrumentType)Enum.Parse(typeof(InstrumentType), f[6], true), f.Length > 7 ? f[7] : "");
+                all.Add(instrument);
+                InstrumentManager.Instruments.Add(instrument);
             }
+            return all;
         }
 
         /// <summary>
         /// CSV with header: time, symbol, bid, bid size, ask, ask size, last price, last volume,
         /// upper limit, lower limit (the last four may be empty or missing).
         /// </summary>
-        private static List<QuoteRow> LoadQuotes(string fileName)
+        private static List<QuoteRow> LoadQuotes(string fileName, InstrumentList all)
         {
             List<QuoteRow> rows = new List<QuoteRow>();
             foreach (string line in File.ReadAllLines(fileName).Skip(1).Where(l => l.Trim().Length > 0))
             {
                 string[] f = line.Split(',').Select(s => s.Trim()).ToArray();
                 Func<int, double> num = i => i < f.Length && f[i].Length > 0 ? double.Parse(f[i], Inv) : 0;
-                Instrument instrument = InstrumentManager.Instruments[f[1]];
+                Instrument instrument = all[f[1]];
                 if (instrument == null)
                     throw new ArgumentException("quote of an unknown instrument: " + line);
                 rows.Add(new QuoteRow

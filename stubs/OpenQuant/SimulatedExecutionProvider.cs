@@ -105,7 +105,7 @@ namespace OpenQuant
         {
             bool isFilled = type == ExecutionReportType.Filled;
             ExecutionReport report = new ExecutionReport(Clock.Now, type, status, order.Qty, isFilled ? order.Qty : 0,
-                isFilled || type == ExecutionReportType.Cancelled ? 0 : order.Qty, isFilled ? order.Qty : 0, price, price, text);
+                isFilled ? 0 : order.Qty - order.CumQty, isFilled ? order.Qty : 0, price, price, text);
             reports.Enqueue(new KeyValuePair<Order, ExecutionReport>(order, report));
         }
 
