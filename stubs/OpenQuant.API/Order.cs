@@ -31,7 +31,8 @@ namespace OpenQuant.API
         /// <summary>Raised for every execution report applied to the order.</summary>
         public event ExecutionReportEventHandler ExecutionReport;
 
-        public string OrderID { get; private set; }
+        /// <summary>A unique id; the execution provider may extend it (e.g. with the exchange's order id).</summary>
+        public string OrderID { get; set; }
         public DateTime DateTime { get; private set; }
         public Instrument Instrument { get; private set; }
         public OrderType Type { get; private set; }

@@ -29,6 +29,8 @@ namespace OpenQuant
         {
             lock (locker)
             {
+                // Accepted at once: the order carries the exchange's id, as a CTP provider's do.
+                order.OrderID += "&ordersysid=" + order.OrderID;
                 Enqueue(order, ExecutionReportType.New, OrderStatus.New, 0, "New");
                 AddPending(order, 1);
                 Quote quote = order.Instrument.Quote;
