@@ -638,7 +638,7 @@ namespace DrameTro.OQ.GSP
                     {
                         // Pairs are pruned only after the loop has finished, because changing
                         // NewOpenPairs while looping over it would throw.
-                        Pairs.NewOpenPairs = Pairs.NewOpenPairs.Where(p => p.PairStatus == PairStatus.NonWorking).ToList();
+                        Pairs.NewOpenPairs = Pairs.NewOpenPairs.Where(p => p.PairStatus == PairStatus.NonWorking || p.PairStatus == PairStatus.Sending).ToList();
                     }
                 }
                 return false;
@@ -729,7 +729,7 @@ namespace DrameTro.OQ.GSP
                 }
                 if (isPendPairExist)
                 {
-                    Pairs.NewClosePairs = Pairs.NewClosePairs.Where(p => p.PairStatus == PairStatus.NonWorking).ToList();
+                    Pairs.NewClosePairs = Pairs.NewClosePairs.Where(p => p.PairStatus == PairStatus.NonWorking || p.PairStatus == PairStatus.Sending).ToList();
                 }
                 return false;
             }

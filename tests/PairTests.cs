@@ -130,5 +130,33 @@ namespace DrameTro.OQ.GSP.Tests
             }
             finally { t.Stop(); }
         }
+
+        [Fact]
+        public void AClosingFirstLegLeftBehindTheQuoteIsSentAgainWithoutFreeingItsOpenPair()
+        {
+            var t = new Trader("P6");
+            try
+            {
+                t.GT.TraderParam.ResendNewClosePairBidAskThreshold = 1;
+                t.Quotes(3555, 3501);
+                t.Broker.Fill(t.Broker.Sent[0], 3501);
+                t.Broker.Fill(t.Broker.Sent[1], 3554);
+                var open = OnlyPair(t);
+                t.Quotes(3550, 3501);
+                var stale = t.Account.Pairs.List.Last();
+                Assert.Equal(3502, stale.FirstLeg.Order.Price);
+
+                t.Quote(t.A, 3548);
+                t.Quote(t.B, 3499);
+
+                Assert.Equal(PairStatus.Cancelled, stale.PairStatus);
+                var fresh = t.Account.Pairs.List.Last();
+                Assert.NotSame(stale, fresh);
+                Assert.Equal(open.ID, fresh.OpenPairID);
+                Assert.Equal(3500, fresh.FirstLeg.Order.Price);
+                Assert.Equal(PairStatus.Closed, open.PairStatus);
+            }
+            finally { t.Stop(); }
+        }
     }
 }
