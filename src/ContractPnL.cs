@@ -181,7 +181,7 @@ namespace DrameTro.OQ.GSP
                 ret = ratio * orderQty;
             return ret;
         }
-        private void CalcPositionAndPnL(Instrument instrument, OrderSide side, int orderQty, double orderLastPrice)
+        private void CalcPositionAndPnL(Instrument instrument, OrderOffsetType offset, OrderSide side, int orderQty, double orderLastPrice)
         {
 
             if (instrument.Type == InstrumentType.Stock)
@@ -208,10 +208,10 @@ namespace DrameTro.OQ.GSP
                 // long position
                 if (side == OrderSide.Buy)
                 {
-                    // A buy only opens long when it is larger than the whole short position. If it
-                    // is not larger, the full quantity closes short, so a buy of 3 against a short
-                    // of 5 leaves a short of 2.
-                    if (ShortQty - orderQty < 0)
+                    // An open buy always opens long. Any other buy opens long only when it is larger
+                    // than the whole short position; if it is not larger, the full quantity closes
+                    // short, so a closing buy of 3 against a short of 5 leaves a short of 2.
+                    if (offset == OrderOffsetType.Open || ShortQty - orderQty < 0)
                     {
                         // increase long position
                         LongAvgPrice = (LongAvgPrice * LongQty + orderLastPrice * orderQty) / (LongQty + orderQty);
@@ -227,10 +227,10 @@ namespace DrameTro.OQ.GSP
                 }
                 else // short position
                 {
-                    // This mirrors the buy branch. A sell that fits within LongQty only closes
-                    // long; a larger sell opens short with the full quantity and leaves LongQty
-                    // untouched.
-                    if (LongQty - orderQty < 0)
+                    // This mirrors the buy branch. An open sell always opens short; any other sell
+                    // that fits within LongQty only closes long, and a larger one opens short with
+                    // the full quantity and leaves LongQty untouched.
+                    if (offset == OrderOffsetType.Open || LongQty - orderQty < 0)
                     {
                         // increase short position
                         ShortAvgPrice = (ShortAvgPrice * ShortQty + orderLastPrice * orderQty) / (ShortQty + orderQty);
@@ -260,7 +260,7 @@ namespace DrameTro.OQ.GSP
         {
             // Commission is added before the position update and is never reversed.
             Cost += CalcCommission(instrument, offset, orderQty);
-            CalcPositionAndPnL(instrument, side, orderQty, orderLastPrice);
+            CalcPositionAndPnL(instrument, offset, side, orderQty, orderLastPrice);
         }
         public void UpdatePNLOnQuote(double ask, double bid, double trade, double factor)
         {

@@ -1609,9 +1609,8 @@ namespace DrameTro.OQ.GSP
                     }
 
 
-                    // The daily close step. It writes the strategy log in the background, clears
-                    // the shown errors and the stored ticks, and then lets each account close its
-                    // day.
+                    // The daily close step. It writes the strategy log, clears the shown errors and
+                    // the stored ticks, and then lets each account close its day.
                     if (isAtSameMinuteOfDay(DateTime.Now, "15:20:00") && DateTime.Now.DayOfWeek != DayOfWeek.Saturday && DateTime.Now.DayOfWeek != DayOfWeek.Sunday)
                     {
 
@@ -1620,7 +1619,7 @@ namespace DrameTro.OQ.GSP
                             new Action(() =>
                             {
                                 this.SaveStrategyLogToFile();
-                            }).BeginInvoke(null, null);
+                            }).Invoke();
                         }
 
                         this.ErrorMsgs.Clear();
@@ -1628,9 +1627,7 @@ namespace DrameTro.OQ.GSP
                         //每天Clear Tick
                         foreach (Contract c in this.Contracts)
                         {
-                            // Ticks are dropped only after the strategy log has been started, but
-                            // the log runs asynchronously, so it reads whatever quotes remain when
-                            // it gets to them.
+                            // Ticks are dropped only after the strategy log has been written.
                             c.Instrument.ClearQuotesAndTrades();
                         }
 

@@ -30,6 +30,7 @@ namespace DrameTro.OQ.GSP
         public List<Pair> NewClosePairs = new List<Pair>();
         [XmlIgnore]
         public List<Pair> NewOpenPairs = new List<Pair>();
+        private readonly object setupPairsLocker = new object();
         #endregion
 
         /// <summary>
@@ -128,7 +129,7 @@ namespace DrameTro.OQ.GSP
 
 
             Pair bestPair = null;
-            lock (setupPairs)
+            lock (setupPairsLocker)
             {
                 #region 清除setupPairs中CancelSubmitted/Rejected/Filling状态的pair,找到第一个WaitTP的pair
                 for (int i = 0; i < setupPairs.Count; i++)
@@ -165,14 +166,14 @@ namespace DrameTro.OQ.GSP
             Pair bestBTPair;
             if (oppositeSide == PositionSide.Long)
             {
-                lock (SetupPairsLong)
+                lock (setupPairsLocker)
                 {
                     bestBTPair = SetupPairsLong.Where(p => p.PairStatus == PairStatus.WaitTP && p.AccountID == accountID).OrderBy(p => p.SpreadOnAdjust).FirstOrDefault();
                 }
             }
             else
             {
-                lock (SetupPairsShort)
+                lock (setupPairsLocker)
                 {
                     bestBTPair = SetupPairsShort.Where(p => p.PairStatus == PairStatus.WaitTP && p.AccountID == accountID).OrderByDescending(p => p.SpreadOnAdjust).FirstOrDefault();
                 }
@@ -199,19 +200,18 @@ namespace DrameTro.OQ.GSP
         {
             if (pair.Side == PositionSide.Long)
             {
-                lock (SetupPairsLong)
+                lock (setupPairsLocker)
                 {
                     SetupPairsLong.Add(pair);
-                    // The list is rebuilt and reassigned inside a lock on the old instance, so a
-                    // caller that locks the field between the read and the reassignment may hold a
-                    // different object than the one being replaced.
+                    // The list is rebuilt and reassigned under the waiting lists' own lock, so a
+                    // removal that waits for it reads the new list.
                     this.SetupPairsLong = SetupPairsLong.Where(p => !IsPairNeedToRemoveFromSetup(p))
                         .OrderBy(p => p.SpreadOnAdjust + p.TPPoints * p.SpreadTickSize).ToList();
                 }
             }
             else
             {
-                lock (SetupPairsShort)
+                lock (setupPairsLocker)
                 {
                     SetupPairsShort.Add(pair);
                     this.SetupPairsShort = SetupPairsShort.Where(p => !IsPairNeedToRemoveFromSetup(p))
@@ -222,9 +222,9 @@ namespace DrameTro.OQ.GSP
 
         private void RemovePairFromSetupPairs(Pair pair)
         {
-            var setupPairs = pair.Side == PositionSide.Long ? SetupPairsLong : SetupPairsShort;
-            lock (setupPairs)
+            lock (setupPairsLocker)
             {
+                var setupPairs = pair.Side == PositionSide.Long ? SetupPairsLong : SetupPairsShort;
                 setupPairs.Remove(pair);
             }
         }
@@ -254,14 +254,14 @@ namespace DrameTro.OQ.GSP
         public void SortSetupPairs()
         {
             #region Sort SetupPairsLong
-            lock (SetupPairsLong)
+            lock (setupPairsLocker)
             {
                 SetupPairsLong = SetupPairsLong.Where(p => !IsPairNeedToRemoveFromSetup(p))
                     .OrderBy(p => p.SpreadOnAdjust + p.TPPoints * p.SpreadTickSize).ToList();
             }
             #endregion
             #region Sort SetupPairsShort
-            lock (SetupPairsShort)
+            lock (setupPairsLocker)
             {
                 SetupPairsShort = SetupPairsShort.Where(p => !IsPairNeedToRemoveFromSetup(p))
                     .OrderByDescending(p => p.SpreadOnAdjust - p.TPPoints * p.SpreadTickSize).ToList();

@@ -476,12 +476,12 @@ namespace DrameTro.OQ.GSP
 						// one. Example: buy at 100, ask 103, tick 1, SkipPointActive 2 gives 4 - 2
 						// = 2 extra ticks on top of the active skip. When the computed value does
 						// not exceed SkipPointActive, one extra tick is still added.
-						int extraLowerPrice = (int)Math.Round((order.Price - order.Instrument.Quote.Ask) / order.Instrument.TickSize) + 1;
+						int extraLowerPrice = (int)Math.Round((order.Instrument.Quote.Ask - order.Price) / order.Instrument.TickSize) + 1;
 						extraSkipPoint = extraLowerPrice > (int)leg.Contract.SkipPointActive ? extraLowerPrice - (int)leg.Contract.SkipPointActive : 1;
 					}
 					else
 					{
-						int extraUpperPrice = (int)Math.Round((order.Instrument.Quote.Bid - order.Price) / order.Instrument.TickSize) + 1;
+						int extraUpperPrice = (int)Math.Round((order.Price - order.Instrument.Quote.Bid) / order.Instrument.TickSize) + 1;
 						extraSkipPoint = extraUpperPrice > (int)leg.Contract.SkipPointActive ? extraUpperPrice - (int)leg.Contract.SkipPointActive : 1;
 					}
 					sendType = OrderSendType.Active;
@@ -614,7 +614,6 @@ namespace DrameTro.OQ.GSP
 						if (TryCancelNewPair(onQuoteInstrument))
 						{
                             totalCancelNum++;
-                            return;
 						}
 					}
 					else if (PairStatus == PairStatus.WorkingPartialSent)
@@ -622,7 +621,6 @@ namespace DrameTro.OQ.GSP
 						if (TryCancelWaitSetPair(onQuoteInstrument))
 						{
                             totalCancelNum++;
-                            return;
 						}
 					}
                     if (totalCancelNum >= GTrader.TraderParam.MAX_CANCEL_NUMBER_PER_PAIR)

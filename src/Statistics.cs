@@ -134,36 +134,36 @@ namespace DrameTro.OQ.GSP
             // mean of both kinds of exit points.
             int dailyTotalLots = this.DailyTPLots + this.DailyHedgePairLots;
             sb.AppendLine("ExitLots \tAvgExiPoints");
-            sb.AppendFormat("Daily:{0}\t{1}\r\n", dailyTotalLots, ((DailyTPPoints + this.DailyHedgePairPoints) / dailyTotalLots).ToString("F2"));            
+            sb.AppendFormat("Daily:{0}\t{1}\r\n", dailyTotalLots, (dailyTotalLots != 0 ? (DailyTPPoints + this.DailyHedgePairPoints) / dailyTotalLots : 0).ToString("F2"));            
 
             int totalTotalLots = this.TotalTPLots + this.TotalHedgePairLots;
-            sb.AppendFormat("Total:{0}\t{1}\r\n", totalTotalLots, ((TotalTPPoints + this.TotalHedgePairPoints) / totalTotalLots).ToString("F2"));
+            sb.AppendFormat("Total:{0}\t{1}\r\n", totalTotalLots, (totalTotalLots != 0 ? (TotalTPPoints + this.TotalHedgePairPoints) / totalTotalLots : 0).ToString("F2"));
 
             sb.AppendLine("");
             sb.AppendFormat("Daily:TPLots={0} TPPoints={1} AvgTP={2} SetupLots={3} AvgDiffSetup1={4} AvgDiffSetup2={5} HedgeLots={6} AvgHedge={7}\r\n",
                 this.DailyTPLots,
                 this.DailyTPPoints.ToString("F2"),
-                (this.DailyTPPoints / this.DailyTPLots).ToString("F2"),
+                this.DailyAvgDiffTP.ToString("F2"),
 
                 this.DailySetupLots,
-                (this.DailyDiffSetup / this.DailySetupLots).ToString("F2"),
-                (this.DailyDiffSetup2 / this.DailySetupLots).ToString("F2"),
+                this.DailyAvgDiffSetup.ToString("F2"),
+                (this.DailySetupLots != 0 ? this.DailyDiffSetup2 / this.DailySetupLots : 0).ToString("F2"),
 
                 this.DailyHedgePairLots,
-                (this.DailyHedgePairPoints / this.DailyHedgePairLots).ToString("F2"));
+                (this.DailyHedgePairLots != 0 ? this.DailyHedgePairPoints / this.DailyHedgePairLots : 0).ToString("F2"));
 
 
             sb.AppendFormat("Total:TP={0} TPPoints={1} AvgTP={2} Setup={3} AvgDiffSetup1={4} AvgDiffSetup2={5} HedgePairs={6} AvgHedge={7}\r\n",
                 this.TotalTPLots,
                 this.TotalTPPoints.ToString("F2"),
-                (this.TotalTPPoints / this.TotalTPLots).ToString("F2"),
+                this.TotalAvgDiffTP.ToString("F2"),
 
                 this.TotalSetupLots,
-                (this.TotalDiffSetup / this.TotalSetupLots).ToString("F2"),
-                (this.TotalDiffSetup2 / this.TotalSetupLots).ToString("F2"),
+                this.TotalAvgDiffSetup.ToString("F2"),
+                (this.TotalSetupLots != 0 ? this.TotalDiffSetup2 / this.TotalSetupLots : 0).ToString("F2"),
 
                 this.TotalHedgePairLots,
-                (this.TotalHedgePairPoints / this.TotalHedgePairLots).ToString("F2"));
+                (this.TotalHedgePairLots != 0 ? this.TotalHedgePairPoints / this.TotalHedgePairLots : 0).ToString("F2"));
 
             sb.AppendLine("");
             sb.AppendFormat("Daily: CurrentDiffSetup={0}\tNextDiffSetup={1}\tLastDiffSetup={2}\r\n", this.DailyCurrentDiffSetup, this.DailyNextDiffSetup, this.DailyLastDiffSetup);

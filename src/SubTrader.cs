@@ -358,14 +358,14 @@ namespace DrameTro.OQ.GSP
                 }
                 else if (netLots < 0 && GTrader.BuySpread.Count > 20)
                 {
-                    // This warning test for net-short positions reads SellSpread, while the count
-                    // guard and the median check below use BuySpread.
-                    if (GTrader.SellSpread.Last > GTrader.TraderParam.StopLossSpread - TraderParam.SpreadTickSize * TraderParam.StopLossWarningSpreadTicks)
+                    // For net-short positions the warning, the count guard and the median check
+                    // all read BuySpread.
+                    if (GTrader.BuySpread.Last > GTrader.TraderParam.StopLossSpread - TraderParam.SpreadTickSize * TraderParam.StopLossWarningSpreadTicks)
                     {
                         //发出警告,接近启动保护止损临界点
                         string key = string.Format("{0},{1},{2}", Clock.Now.ToString("yyyyMMdd"), GTrader.TraderParam.StopLossSpread, TraderParam.StopLossWarningSpreadTicks);
                         string msg = string.Format("接近保护止损,当前净头寸为{0},当前Spread:{1}距离StopLossSpread:{2}小于{3}个ticks!!!",
-                            netLots, GTrader.SellSpread.Last, GTrader.TraderParam.StopLossSpread, TraderParam.StopLossWarningSpreadTicks);
+                            netLots, GTrader.BuySpread.Last, GTrader.TraderParam.StopLossSpread, TraderParam.StopLossWarningSpreadTicks);
                         EmitErrorMsgOnce(key, msg, ErrorLevelType.Red, AccountID);
 
                         //检查启动保护止损
@@ -1026,9 +1026,8 @@ namespace DrameTro.OQ.GSP
                         Contract c = Contracts[leg.Symbol];
                         if (c != null)
                         {
-                            // Every leg is booked with OrderOffsetType.Open, whatever the pair
-                            // offset.
-                            PnLManager.UpdatePnLOnOrderFilled(c.Instrument, OrderOffsetType.Open, side, qty, leg.AvgPrice);
+                            // An opening pair's legs are booked as open, a closing pair's as close.
+                            PnLManager.UpdatePnLOnOrderFilled(c.Instrument, pair.PairOffset == PairOffset.Open ? OrderOffsetType.Open : OrderOffsetType.Close, side, qty, leg.AvgPrice);
                         }
                         else
                         {
@@ -1045,7 +1044,7 @@ namespace DrameTro.OQ.GSP
                         int theoLongDirection = pair.Side == PositionSide.Long ? 1 : -1;
                         OrderSide side = theoLongDirection * c.Direction == 1 ? OrderSide.Buy : OrderSide.Sell;
                         int qty = pair.Lots * c.LotsFactor;
-                        PnLManager.UpdatePnLOnOrderFilled(c.Instrument, OrderOffsetType.Open, side, qty, c.Instrument.Trade.Price);
+                        PnLManager.UpdatePnLOnOrderFilled(c.Instrument, pair.PairOffset == PairOffset.Open ? OrderOffsetType.Open : OrderOffsetType.Close, side, qty, c.Instrument.Trade.Price);
                     }
                 }
                 msg = "完成ImportFilledPair";
@@ -2056,15 +2055,14 @@ namespace DrameTro.OQ.GSP
                 List<Pair> pairList = new List<Pair>();
                 pairList.AddRange(Pairs.List);
                 pairList.AddRange(Pairs.HistoryList);
-                // Monday looks back 3 days to take in the weekend. Only pairs newer than 1 day are
-                // written, whatever the lookback.
+                // Monday looks back 3 days to take in the weekend.
                 double lookBackDays = Clock.Now.DayOfWeek == DayOfWeek.Monday ? -3 : -1;
                 pairList = pairList.Where(p => p.NewTime > Clock.Now.AddDays(lookBackDays)).ToList();
                 if (pairList.Count > 0 && Strategy.IsLiveMode == true)
                 {
                     foreach (Pair p in pairList)
                     {
-                        if (p.NewTime > Clock.Now.AddDays(-1) &&
+                        if (p.NewTime > Clock.Now.AddDays(lookBackDays) &&
                             (p.PairStatus == PairStatus.WaitTP || p.PairStatus == PairStatus.Filled || p.PairStatus == PairStatus.WaitSet))
                         {
                             Dictionary<string, object> para = new Dictionary<string, object>();
@@ -2154,7 +2152,7 @@ namespace DrameTro.OQ.GSP
             if (time == DateTime.MinValue)
                 return "NA";
             else
-                return (DateTime.Now - time).TotalMinutes.ToString("F1");
+                return (Clock.Now - time).TotalMinutes.ToString("F1");
         }
 
         /// <summary>

@@ -144,7 +144,7 @@ namespace DrameTro.OQ.GSP
         public int ORDERNUMBER_CONTROL_LIMIT { get; set; }
 
         [Category("3.OrderDic")]
-        [ParamValidation(1, 10)]
+        [ParamValidation(0, 10)]
         [Description("Passive Order挂单价，检查几档是否满足挂单数量要求")]
         public int ORDERNUMBER_OFFSET { get; set; }
 

@@ -115,10 +115,10 @@ namespace DrameTro.OQ.GSP
 						settings.Add(set);
 				}
 				// Picks the table with the least total session time; a wrapping session counts as
-				// begin plus one day minus end.
+				// end plus one day minus begin.
 				var selectedSetting = settings.OrderBy(s => s.TradingSessions.Sum(
 					ts => ts.BeginTickOfDay < ts.EndTickOfDay ? ts.EndTickOfDay - ts.BeginTickOfDay :
-					ts.BeginTickOfDay + TimeSpan.FromDays(1).Ticks - ts.EndTickOfDay)).FirstOrDefault();
+					ts.EndTickOfDay + TimeSpan.FromDays(1).Ticks - ts.BeginTickOfDay)).FirstOrDefault();
 				// Throws if no instrument matched any table, since selectedSetting is then null.
 				return string.IsNullOrEmpty(selectedSetting.InstrumentTitle) ?
 					instruments.Where(i => i.Exchange == selectedSetting.Exchange).FirstOrDefault() :
@@ -296,11 +296,9 @@ namespace DrameTro.OQ.GSP
 			TradingSessions.AddRange(this.StringToSessions(normalTradingSession, TradingTimeStatus.Normal, openOffsetSeconds));
 			TradingSessions.AddRange(this.StringToSessions(dayEndSession, TradingTimeStatus.DayEnd, 0));
 			TradingSessions.AddRange(this.StringToSessions(nightEndSession, TradingTimeStatus.NightEnd, 0));
-			// HasNightTrading already defaults to true, so this never turns it off.
-			if (nightEndSession != "")
-			{
-				HasNightTrading = true;
-			}
+			DayEndTimeSpan = TimeSpan.Parse(DayEndTimeOfDay);
+			// Only a table with a night-end session has night trading.
+			HasNightTrading = nightEndSession != "";
 		}
 
 		private List<TimeSession> StringToSessions(string str, TradingTimeStatus status, int beginOffsetSeconds)

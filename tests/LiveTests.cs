@@ -33,10 +33,10 @@ namespace DrameTro.OQ.GSP.Tests
             // quotes (spread 54-57), 0.1 s apart.
             string[] lines = File.ReadAllLines(Path.Combine(Host.Dir, "quotes.csv"));
             List<string> rows = lines.Skip(1).Take(20).Concat(lines.Skip(101).Take(80)).ToList();
-            var start = new DateTime(2024, 11, 20, 9, 0, 5);
+            var start = new DateTime(2024, 11, 18, 9, 0, 5);
             File.WriteAllLines(Path.Combine(Host.Dir, "live.csv"), new[] { lines[0] }.Concat(rows.Select((r, i) =>
                 start.AddMilliseconds(100 * i + (i < 20 ? 0 : 2000)).ToString("yyyy-MM-dd HH:mm:ss.fff") + r.Substring(r.IndexOf(',')))));
-            thread = Host.Start("--mode", "live", "--start", "2024-11-20 09:00:05", "--linger", "60",
+            thread = Host.Start("--mode", "live", "--start", "2024-11-18 09:00:05", "--linger", "60",
                 "--quotes", Path.Combine(Host.Dir, "live.csv"), "StrategyTitle=" + Title);
 
             GT = LiveTests.WaitFor(() =>
@@ -122,15 +122,19 @@ namespace DrameTro.OQ.GSP.Tests
         [Fact]
         public void ThePanelsDatabaseButtonsWriteTheSettingAndTheDaysPairs()
         {
-            // What buttonWriteSettingToFile_Click and buttonSavePairsToDB_Click do.
+            // What buttonWriteSettingToFile_Click and buttonSavePairsToDB_Click do. The run is on a
+            // Monday: a pair of Friday's night session is written too.
+            List<Pair> filled = run.Account.Pairs.List.Where(p => p.PairStatus == PairStatus.WaitTP).ToList();
+            Assert.NotEmpty(filled);
+            DateTime newTime = filled[0].NewTime;
+            filled[0].NewTime = newTime.Date.AddDays(-3).AddHours(21);
             foreach (SubTrader subTrader in run.GT.SubTraders)
             {
                 subTrader.WriteSettingToDB();
                 subTrader.WriteDailyPairListToDB();
             }
+            filled[0].NewTime = newTime;
 
-            List<Pair> filled = run.Account.Pairs.List.Where(p => p.PairStatus == PairStatus.WaitTP).ToList();
-            Assert.NotEmpty(filled);
             List<object[]> pairs = Db.Query("SELECT ID, Side, PairStatus, SpreadOnFill FROM trading.stgy_arbi_pairs WHERE StrategyName = @p0 AND AccountID = '888' ORDER BY ID", run.Name);
             Assert.Equal(filled.Select(p => p.ID), pairs.Select(p => Convert.ToInt32(p[0])));
             Assert.All(pairs, p => Assert.Equal("Short", p[1]));

@@ -78,6 +78,29 @@ namespace DrameTro.OQ.GSP.Tests
         }
 
         [Fact]
+        public void ACancelledFokHedgeLegIsResentPastTheBidByTheTicksTheBookMovedAway()
+        {
+            var t = new Trader("P7", param => param.Replace("<IS_SEND_ACTIVE_BY_FOK>false", "<IS_SEND_ACTIVE_BY_FOK>true"));
+            try
+            {
+                t.Quotes(3555, 3501);
+                t.Broker.Fill(t.Broker.Sent[0], 3501);
+                var hedge = t.Broker.Sent.Last();
+                Assert.Equal(new object[] { TimeInForce.FOK, 3554.0 }, new object[] { hedge.TimeInForce, hedge.Price });
+
+                t.Quote(t.A, 3550);
+                t.Broker.Cancel(hedge);
+                t.Broker.Deliver();
+
+                // 3554 is 4 ticks over the bid 3550: 4 + 1 - SkipPointActive 1 = 4 extra ticks on the active skip.
+                var resent = t.Broker.Sent.Last();
+                Assert.NotSame(hedge, resent);
+                Assert.Equal(3550 - 1 - 4, resent.Price);
+            }
+            finally { t.Stop(); }
+        }
+
+        [Fact]
         public void TheClosingPairTriggersTakeProfitPointsFromItsOpenPairAndFinishesBoth()
         {
             var t = new Trader("P4");

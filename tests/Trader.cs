@@ -61,11 +61,11 @@ namespace DrameTro.OQ.GSP.Tests
             Quote(B, bidB);
         }
 
-        /// <summary>One quote of the instrument (ask one tick over the bid), with the day's price limits in tick if given.</summary>
-        public void Quote(Instrument instrument, double bid, MyTick tick = null)
+        /// <summary>One quote of the instrument (ask one tick over the bid unless given), with the day's price limits in tick if given.</summary>
+        public void Quote(Instrument instrument, double bid, MyTick tick = null, double? ask = null)
         {
             Clock.Now = Clock.Now.AddSeconds(1);
-            var quote = new Quote(Clock.Now, bid, 10, bid + 1, 10) { Tick = tick };
+            var quote = new Quote(Clock.Now, bid, 10, ask ?? bid + 1, 10) { Tick = tick };
             instrument.Add(quote);
             instrument.Add(new Trade(Clock.Now, bid, 1));
             Strategies.Single(s => s.Instrument == instrument).OnQuote(quote);

@@ -273,14 +273,20 @@ namespace DrameTro.OQ.GSP.Tests
                 acc.MaxLotsTotal = 1;
                 t.GT.TraderParam.StopLossEnable = true;
                 t.GT.TraderParam.StopLossSpread = 60;
+                t.GT.TraderParam.StopLossWarningSpreadTicks = 5;
                 for (int i = 0; i < 20; i++)
                     t.Quotes(3551, 3501);
                 t.Quotes(3563, 3501);
                 SendBar(t);
                 Assert.False(acc.IsStopLossDone);
 
+                // Net short, the stop reads the buy spread (ask 3564 - ask 3502) even while the sell
+                // spread (bid 3551 - bid 3501) is far from it.
                 for (int i = 0; i < 20; i++)
-                    t.Quotes(3563, 3501);
+                {
+                    t.Quote(t.A, 3551, ask: 3564);
+                    t.Quote(t.B, 3501);
+                }
                 SendBar(t);
                 Assert.True(acc.IsStopLossDone && acc.IsOnlyClose);
                 Assert.Equal(53 - 62 - 20, pair.TPPoints);
@@ -406,6 +412,17 @@ namespace DrameTro.OQ.GSP.Tests
             Assert.Equal(7, defaults.TradingTimeTables.Count);
             Assert.True(defaults.InitializeTimeSetting("rb", "SHFE"));
             Assert.Equal(TradingTimeStatus.Normal, defaults.GetTradingTimeStatus(DateTime.Parse("2024-11-20 09:30:00")));
+            // The default tables have no night session: each calendar day opens a trading day.
+            Assert.Equal(new[] { true, false, true },
+                new[] { "2024-11-20 09:00:05", "2024-11-20 14:00:00", "2024-11-21 09:00:05" }.Select(s => defaults.IsDayOpenTick(DateTime.Parse(s))));
+
+            // Of two titles, the one with the shorter sessions sets the times: 23:00-01:00 is 2 hours.
+            var titles = new TradingTimeManager();
+            titles.TradingTimeTables.Add(new TradingTimeTable("SHFE", "rb", "09:00:00-11:30:00,13:30:00-15:00:00", "", ""));
+            titles.TradingTimeTables.Add(new TradingTimeTable("SHFE", "au", "23:00:00-01:00:00", "", ""));
+            titles.TradingTimeTables.ForEach(table => table.InitializeAfterDeserialize());
+            var au = new Instrument("au2506", "SHFE", 0.02, 1000, 0.1, "F0", InstrumentType.Future, "");
+            Assert.Same(au, titles.SelectTradingTimeInstrument(new List<Instrument> { new Instrument("rb2505", "SHFE", 1, 10, 0.1, "F0", InstrumentType.Future, ""), au }));
 
             var missing = new TradingTimeManager();
             missing.LoadFromFile(broken + ".missing");
@@ -464,6 +481,11 @@ namespace DrameTro.OQ.GSP.Tests
                 byLot.UpdatePnLOnOrderFilled(t.A, OrderOffsetType.CloseToday, OrderSide.Sell, 1, 3510);
                 byLot.UpdatePnLOnOrderFilled(t.A, OrderOffsetType.Close, OrderSide.Sell, 1, 3510);
                 Assert.Equal(2 * 2 + 5 + 3, byLot.Cost);
+                // An open fill opens, whatever the other side holds: a lock of long 1 and short 2.
+                byLot.UpdatePnLOnOrderFilled(t.A, OrderOffsetType.Open, OrderSide.Sell, 1, 3520);
+                byLot.UpdatePnLOnOrderFilled(t.A, OrderOffsetType.Open, OrderSide.Buy, 1, 3515);
+                byLot.UpdatePnLOnOrderFilled(t.A, OrderOffsetType.Open, OrderSide.Sell, 1, 3525);
+                Assert.Equal(new object[] { 1, 2, 200.0 }, new object[] { byLot.LongQty, byLot.ShortQty, byLot.TPPnL });
                 Assert.Equal(0, new ContractPnL("y", "").CommissionOpenRatio);
             }
             finally { t.Stop(); }
@@ -571,7 +593,7 @@ namespace DrameTro.OQ.GSP.Tests
         [Fact]
         public void ParameterValidationNamesEachValueOutsideItsRange()
         {
-            var param = new TraderParam { ORDERNUMBER_OFFSET = 1 };
+            var param = new TraderParam();
             string msg;
             Assert.True(param.ValidateValues(out msg), msg);
 
