@@ -630,8 +630,9 @@ namespace DrameTro.OQ.GSP
         private void buttonResetCertainLotsLimitByAccountInfo_Click(object sender, EventArgs e)
         {
             int upGridIndex = 0, lowGridIndex =0;
-            // Unlike SetGridProperty, no range check is made on the indexes before distribution.
-            if (int.TryParse(this.textBoxResetGridUpGridIndex.Text, out upGridIndex) && int.TryParse(this.textBoxResetGridLowGridIndex.Text, out lowGridIndex))
+            // As in SetGridProperty, both indexes must lie within the first sub-trader's grids.
+            if (int.TryParse(this.textBoxResetGridUpGridIndex.Text, out upGridIndex) && int.TryParse(this.textBoxResetGridLowGridIndex.Text, out lowGridIndex)
+                && upGridIndex >= 0 && lowGridIndex < Trader.SubTraders[0].Grids.List.Count)
             {
                 var dr = MessageBox.Show(string.Format("将根据AccInfo.GridLotsLimit重设指定区间的GridLotsLimit（单次）,GridLotsLimit将平均分配在指定区域\r\n upGrid:{0},lowGrid:{1}",upGridIndex,lowGridIndex), "请确认", MessageBoxButtons.OKCancel);
                 if (dr == DialogResult.OK)
@@ -653,7 +654,8 @@ namespace DrameTro.OQ.GSP
             }
             // repeatPeriod > 0 is required because the loop advances by repeatPeriod, so zero
             // would never end.
-            if (int.TryParse(this.textBoxResetGridUpGridIndex.Text, out upGridIndex) && int.TryParse(this.textBoxResetGridLowGridIndex.Text, out lowGridIndex) && int.TryParse(this.textBoxRepeatGridNumber.Text, out repeatPeriod) && repeatPeriod > 0)
+            if (int.TryParse(this.textBoxResetGridUpGridIndex.Text, out upGridIndex) && int.TryParse(this.textBoxResetGridLowGridIndex.Text, out lowGridIndex) && int.TryParse(this.textBoxRepeatGridNumber.Text, out repeatPeriod) && repeatPeriod > 0
+                && upGridIndex >= 0 && lowGridIndex < Trader.SubTraders[0].Grids.List.Count)
             {
                 var dr = MessageBox.Show(string.Format("将根据AccInfo.GridLotsLimit重设指定区间的GridLotsLimit（重复）,GridLotsLimit将平均分配在指定区域\r\n upGrid:{0},lowGrid:{1},repeatPreiod:{2}", upGridIndex, lowGridIndex,repeatPeriod), "请确认", MessageBoxButtons.OKCancel);
                 if (dr == DialogResult.OK)

@@ -288,6 +288,11 @@ namespace DrameTro.OQ.GSP.Tests
                 Assert.Contains("参数输入有误", Answer(() => Click(panel, "buttonResetTPPoints"), OK).Single());
                 Assert.All(t.Account.Grids.List, g => Assert.Equal(4, g.TPPoints));
 
+                // A range past the last grid is refused before any limit is zeroed.
+                Set(panel, "textBoxResetGridLowGridIndex", t.Account.Grids.Count.ToString());
+                Assert.Empty(Answer(() => Click(panel, "buttonResetCertainLotsLimitByAccountInfo"), OK));
+                Assert.Equal(new[] { 3, 1, 3, 1, 3, 1 }, t.Account.Grids.List.Take(6).Select(g => g.GridLotsLimit));
+
                 t.Account.AccInfo.GridLotsLimit = 2;
                 Answer(() => Click(panel, "buttonResetAllLotsLimitByAccountInfo"), OK);
                 Assert.All(t.Account.Grids.List, g => Assert.Equal(2, g.GridLotsLimit));
