@@ -175,8 +175,11 @@ namespace DrameTro.OQ.GSP
                 for (int index = 0; index < lotsLimit; index++)
                 {
                     var rangeGrids = gridList.Where(g => g.Index >= upGridIndex && g.Index <= lowGridIndex).ToList();
-                    var unAllocatedGrids = rangeGrids.Where(g => g.GridLotsLimit == 0).ToList();
-                    var allocatedGrids = rangeGrids.Where(g => g.GridLotsLimit > 0).ToList();
+                    // Grids at the band's lowest limit count as empty, so once every grid holds a
+                    // lot the next round of lots starts again from upGridIndex.
+                    var minLots = rangeGrids.Min(g => g.GridLotsLimit);
+                    var unAllocatedGrids = rangeGrids.Where(g => g.GridLotsLimit == minLots).ToList();
+                    var allocatedGrids = rangeGrids.Where(g => g.GridLotsLimit > minLots).ToList();
 
                     var allAccountGridLotsMap = GetAllAccountGridLotsMap(upGridIndex, lowGridIndex);
                     var maxCumLots = allAccountGridLotsMap.Max(g => g.GridLotsLimit);
@@ -204,8 +207,7 @@ namespace DrameTro.OQ.GSP
                     else
                     {
                         // Each later lot goes to the empty grid farthest from any allocated grid,
-                        // which fills gaps evenly. When no empty grid remains, gridToAddLots is
-                        // null and the next line throws.
+                        // which fills gaps evenly.
                         gridToAddLots = actualUnAllocatedGrids.OrderByDescending(_ => allocatedGrids.Min(a => Math.Abs(a.Index - _.Index))).FirstOrDefault();
                     }
                     gridToAddLots.GridLotsLimit += 1;

@@ -307,6 +307,12 @@ namespace DrameTro.OQ.GSP.Tests
                 var limits = t.Account.Grids.List.Select(g => g.GridLotsLimit).ToList();
                 Assert.Equal(new[] { 3, 3 }, new[] { limits.Skip(10).Take(4).Sum(), limits.Skip(14).Take(4).Sum() });
                 Assert.Equal(new[] { 2, 2 }, new[] { limits[9], limits[18] });
+
+                // Method "4" deals more lots than the band has grids round after round.
+                var band = t.Account.Grids.List.Skip(10).Take(3).ToList();
+                band.ForEach(g => g.GridLotsLimit = 0);
+                typeof(GeneralTraderPanel).GetMethod("SetLotsToGrid2", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(panel, new object[] { t.Account.Grids.List, 10, 12, 5, "4" });
+                Assert.Equal(new[] { 2, 1, 2 }, band.Select(g => g.GridLotsLimit));
             });
         }
 
