@@ -37,7 +37,7 @@ namespace DrameTro.OQ.GSP
                     dataGridViewGrid.DataSource = subTrader.Grids.List;
                     // Provisional scroll position near the middle of the grid list. It is replaced
                     // at the end of the method once working pairs are known.
-                    dataGridViewGrid.FirstDisplayedScrollingRowIndex = dataGridViewGrid.RowCount / 2 - 8;
+                    dataGridViewGrid.FirstDisplayedScrollingRowIndex = Math.Max(0, dataGridViewGrid.RowCount / 2 - 8);
 
                     //dataGridViewPositionManager
                     List<PositionManager> pms = new List<PositionManager>();
@@ -162,7 +162,7 @@ namespace DrameTro.OQ.GSP
                 // Pairs that are Cancelled or TPFilled are finished. All other pairs count as
                 // working for the summary and for scrolling.
                 List<Pair> workingPairs = pairs.Where(p => p.PairStatus != PairStatus.Cancelled && p.PairStatus != PairStatus.TPFilled).ToList();
-                int displayRow = dataGridViewGrid.RowCount / 2 - 8;
+                int displayRow = Math.Max(0, dataGridViewGrid.RowCount / 2 - 8);
                 if (workingPairs.Count > 0)
                 {
                     // Scroll to one row above the lowest working grid index, but never above row
