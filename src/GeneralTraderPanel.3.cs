@@ -299,7 +299,7 @@ namespace DrameTro.OQ.GSP
         //整理Pairs
         private void buttonConvertNewToRejected_Click(object sender, EventArgs e)
         {
-            if (DialogResult.OK == MessageBox.Show("将所有New/PendNew的Pair设置为Rejected?", ""))
+            if (DialogResult.OK == MessageBox.Show("将所有New/PendNew的Pair设置为Rejected?", "", MessageBoxButtons.OKCancel))
             {
                 // Only New and PendingNew pairs are changed, and only their status is set. No grid
                 // or P&L data is touched.

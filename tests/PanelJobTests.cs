@@ -48,7 +48,7 @@ namespace DrameTro.OQ.GSP.Tests
         private static readonly Queue<DialogResult> Answers = new Queue<DialogResult>();
         private static readonly List<string> Boxes = new List<string>();
 
-        /// <summary>Runs the action; each MessageBox it shows gets the next answer (Cancel once they run out). Returns the boxes' texts.</summary>
+        /// <summary>Runs the action; each MessageBox it shows gets the next answer (Cancel once they run out; a box with only OK closes with OK, as on Windows). Returns the boxes' texts.</summary>
         private static List<string> Answer(Action action, params DialogResult[] answers)
         {
             Assert.Empty(Boxes);
@@ -76,7 +76,8 @@ namespace DrameTro.OQ.GSP.Tests
                     foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm" && f.Visible && f.DialogResult == DialogResult.None).ToList())
                     {
                         Boxes.Add((string)box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box));
-                        box.DialogResult = Answers.Count > 0 ? Answers.Dequeue() : DialogResult.Cancel;
+                        var answer = Answers.Count > 0 ? Answers.Dequeue() : DialogResult.Cancel;
+                        box.DialogResult = (MessageBoxButtons)box.GetType().GetField("msgbox_buttons", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box) == MessageBoxButtons.OK ? OK : answer;
                     }
                 };
                 timer.Start();
@@ -379,6 +380,8 @@ namespace DrameTro.OQ.GSP.Tests
             {
                 t.Quotes(3555, 3501);
                 var resting = t.Account.Pairs.List.Single();
+                Assert.Single(Answer(() => Click(panel, "buttonConvertNewToRejected"), DialogResult.Cancel));
+                Assert.NotEqual(PairStatus.Rejected, resting.PairStatus);
                 Assert.Single(Answer(() => Click(panel, "buttonConvertNewToRejected"), OK));
                 Assert.Equal(PairStatus.Rejected, resting.PairStatus);
 
