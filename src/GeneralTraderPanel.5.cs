@@ -263,7 +263,13 @@ namespace DrameTro.OQ.GSP {
                     int pairID = int.Parse(items[2]);
                     //Hedge Pair
                     SubTrader subTrader = Trader.SubTraders[accountID];
-                    var pair = subTrader.Pairs.GetItemByID(pairID);
+                    // A row whose account or pair is unknown is reported and skipped; the other
+                    // rows are still hedged.
+                    var pair = subTrader == null ? null : subTrader.Pairs.GetItemByID(pairID);
+                    if (pair == null) {
+                        PrintPanelMsg("HedgePair不存在,AccountID=:" + accountID + " PairID" + pairID, true, true);
+                        continue;
+                    }
                     pair.PairStatus = PairStatus.HedgeReady;
                     // The full pair.Lots is removed from the grid, because the whole pair is
                     // hedged.

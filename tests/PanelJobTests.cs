@@ -47,6 +47,8 @@ namespace DrameTro.OQ.GSP.Tests
 
         private static readonly Queue<DialogResult> Answers = new Queue<DialogResult>();
         private static readonly List<string> Boxes = new List<string>();
+        /// <summary>The file that the next file dialog opens.</summary>
+        private static string FileToOpen;
 
         /// <summary>Runs the action; each MessageBox it shows gets the next answer (Cancel once they run out; a box with only OK closes with OK, as on Windows). Returns the boxes' texts.</summary>
         private static List<string> Answer(Action action, params DialogResult[] answers)
@@ -63,7 +65,7 @@ namespace DrameTro.OQ.GSP.Tests
         /// <summary>
         /// Opens the panel on a running trader and runs the test. Mono's MessageBox is a modal form
         /// in Application.OpenForms: a WinForms timer, ticking in its modal loop, answers it, so no
-        /// box can hang the run; one shown outside Answer fails the test.
+        /// box can hang the run; one shown outside Answer fails the test. A file dialog opens FileToOpen.
         /// </summary>
         private static void Run(string title, Action<Trader, GeneralTraderPanel> test)
         {
@@ -78,6 +80,12 @@ namespace DrameTro.OQ.GSP.Tests
                         Boxes.Add((string)box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box));
                         var answer = Answers.Count > 0 ? Answers.Dequeue() : DialogResult.Cancel;
                         box.DialogResult = (MessageBoxButtons)box.GetType().GetField("msgbox_buttons", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box) == MessageBoxButtons.OK ? OK : answer;
+                    }
+                    foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "DialogForm" && f.Visible && f.DialogResult == DialogResult.None).ToList())
+                    {
+                        var owner = dialog.GetType().GetField("owner", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
+                        ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner)).Text = FileToOpen;
+                        ((Button)typeof(FileDialog).GetField("openSaveButton", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner)).PerformClick();
                     }
                 };
                 timer.Start();
@@ -430,6 +438,13 @@ namespace DrameTro.OQ.GSP.Tests
                 Assert.Empty(Answer(() => Click(panel, "buttonManualHedgeByLots"), OK));
                 Assert.Equal(new[] { 0, 0 }, new[] { t.Account.Grids.Position.LongLots, t.Account.Grids.Position.ShortLots });
                 Assert.True(IsHealthy(t));
+
+                // A hedge file row of an unknown account is skipped; the rows after it are hedged.
+                var pair = t.Account.Pairs.List.Last();
+                FileToOpen = Path.Combine(t.Dir, "hedge.csv");
+                File.WriteAllText(FileToOpen, "_,AccountID,PairID\n_,999,1\n_,888," + pair.ID + "\n");
+                Click(panel, "buttonHedgeFromFile");
+                Assert.Equal(PairStatus.HedgeReady, pair.PairStatus);
             });
         }
 
