@@ -355,7 +355,7 @@ namespace DrameTro.OQ.GSP
                 {
                     foreach (Leg leg in pair.Legs)
                     {
-                        if (leg.Order != null && leg.Order.IsFilled)
+                        if (leg.Order != null && leg.CumQty > 0)
                         {
                             string key = pair.AccountID + "_" + leg.Contract.Symbol;
                             // Net filled quantity per account and symbol: Buy counts as plus and

@@ -378,6 +378,18 @@ namespace DrameTro.OQ.GSP.Tests
                 Assert.Equal(new[] { close }, t.Account.Pairs.HistoryList);
                 Click(panel, "buttonClearHistoryPair");
                 Assert.Empty(t.Account.Pairs.HistoryList);
+
+                // A partly filled leg of a rejected pair counts in the suggested closes too.
+                t.GT.Strategy.IsOrderRejected = false;
+                t.Account.AccInfo.MaxLotsPerPair = 2;
+                t.Account.Grids.List.ForEach(g => g.GridLotsLimit = 2);
+                t.Quotes(3557, 3501);
+                t.Broker.Fill(t.Broker.Sent.Last(), 3501);
+                var hedge = t.Broker.Sent.Last();
+                hedge.OnExecutionReport(new ExecutionReport(Clock.Now, ExecutionReportType.PartiallyFilled, OrderStatus.PartiallyFilled, 2, 1, 1, 1, 3556, 3556, "partly"));
+                hedge.OnExecutionReport(new ExecutionReport(Clock.Now, ExecutionReportType.Rejected, OrderStatus.Rejected, 2, 1, 1, 0, 0, 3556, "rejected"));
+                Click(panel, "buttonRefreshRejectedPairs");
+                Assert.Contains("Account_Symbol=888_rb2501,平仓方向=Buy,数量=1", Msg(panel));
             });
         }
 
