@@ -43,9 +43,8 @@ namespace DrameTro.OQ.GSP
         //http://stackoverflow.com/questions/10775367/cross-thread-operation-not-valid-control-textbox1-accessed-from-a-thread-othe
         public GeneralTraderPanel(GeneralTrader trader)
         {
-            // The timer's Elapsed handler runs on a thread-pool thread and writes to controls
-            // directly, so the cross-thread check is switched off for the whole process, not just
-            // this form.
+            // The send/cancel test's quote handler still writes to controls from the quote thread,
+            // so the cross-thread check is switched off for the whole process, not just this form.
             Control.CheckForIllegalCrossThreadCalls = false;
             //trader init within startegy -> new GeneralTraderPanel(this)
             Trader = trader;
@@ -54,6 +53,8 @@ namespace DrameTro.OQ.GSP
             // controls must exist before the first Elapsed, which is at least 5 s later.
             timerAutoUpdateMsg = new System.Timers.Timer(5000); 
             timerAutoUpdateMsg.Elapsed += timerAutoUpdateMsg_Elapsed;
+            // Once the form has a handle, Elapsed is raised on its UI thread.
+            timerAutoUpdateMsg.SynchronizingObject = this;
             timerAutoUpdateMsg.AutoReset = true; //sets whether the timer should raise the Elapsed event each time the interval elapses or only after the first time
             timerAutoUpdateMsg.Enabled = true;
             

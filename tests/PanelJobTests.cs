@@ -138,6 +138,15 @@ namespace DrameTro.OQ.GSP.Tests
                 var timer = Field<System.Timers.Timer>(panel, "timerAutoUpdateMsg");
                 Field<NumericUpDown>(panel, "numericUpDownRefreshInterval").Value = 2;
                 Assert.Equal(2000, timer.Interval);
+
+                // Its ticks run on the panel's thread, and so do the handlers of the switches it sets.
+                int thread = 0;
+                Field<CheckBox>(panel, "checkBoxIsOrderRejected").CheckedChanged += (s, e) => thread = Thread.CurrentThread.ManagedThreadId;
+                t.GT.Strategy.IsOrderRejected = true;
+                timer.Interval = 50;
+                for (var until = DateTime.Now.AddSeconds(5); thread == 0 && DateTime.Now < until; Thread.Sleep(20))
+                    Application.DoEvents();
+                Assert.Equal(Thread.CurrentThread.ManagedThreadId, thread);
                 Field<CheckBox>(panel, "checkBoxAutoUpdateMsg").Checked = false;
                 Assert.False(timer.Enabled);
             });
