@@ -17,6 +17,12 @@ namespace DrameTro.OQ.GSP
     /// </summary>
     public void ShowHtml(String title, String strHtml)
     {
+      // A call from another thread is handed to the form's UI thread.
+      if (this.InvokeRequired)
+      {
+        this.Invoke(new Action(() => ShowHtml(title, strHtml)));
+        return;
+      }
       this.Text = title;
       this.webBrowserHtml.DocumentText = strHtml;
     }

@@ -1,5 +1,7 @@
+using System;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -45,6 +47,22 @@ namespace DrameTro.OQ.GSP.Tests
             {
                 panel.ClosePanel();
                 t.Stop();
+            }
+        }
+
+        [Fact]
+        public void FormHtmlShowsAPageSentFromAWorkerThreadOnItsOwnThread()
+        {
+            using (var form = new FormHtml())
+            {
+                form.Show();
+                int thread = 0;
+                form.TextChanged += (s, e) => thread = Thread.CurrentThread.ManagedThreadId;
+                var worker = new Thread(() => form.ShowHtml("Report", "<b>1</b>"));
+                worker.Start();
+                for (var until = DateTime.Now.AddSeconds(5); worker.IsAlive && DateTime.Now < until; Thread.Sleep(10))
+                    Application.DoEvents();
+                Assert.Equal(new object[] { "Report", Thread.CurrentThread.ManagedThreadId }, new object[] { form.Text, thread });
             }
         }
     }
