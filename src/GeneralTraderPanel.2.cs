@@ -162,7 +162,7 @@ namespace DrameTro.OQ.GSP
                 }
                 // The choice is the offset with the lowest cross-account peak, then the one most
                 // centred in the range, then the one with the smallest offset magnitude.
-                int lowestMaxLotsOffset = maxLotsAndOffsetMapList.OrderBy(t => t.Item2).ThenBy(t => t.Item3).ThenBy(t => Math.Abs(t.Item1 + (upOffset + lowOffset) / 2.0)).FirstOrDefault().Item1;
+                int lowestMaxLotsOffset = maxLotsAndOffsetMapList.OrderBy(t => t.Item2).ThenBy(t => t.Item3).ThenBy(t => Math.Abs(t.Item1)).FirstOrDefault().Item1;
                 foreach (Grid grid in filterIdealGridLotsMap)
                 {
                     int gridIndexAfterOffset = grid.Index + lowestMaxLotsOffset;
