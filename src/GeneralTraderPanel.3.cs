@@ -54,8 +54,8 @@ namespace DrameTro.OQ.GSP
 
                     //labelGridInfo
                     labelGridInfo.Text = "Account:" + selectedItem + " Alias:" + subTrader.AccInfo.Alias + "\r\n" +
-                                            "Grids.Count=" + Trader.SubTraders[0].Grids.List.Count + 
-                                            " Grid_Bench=" + Trader.SubTraders[0].Grids.GridBench.ToString("F2") +
+                                            "Grids.Count=" + subTrader.Grids.List.Count + 
+                                            " Grid_Bench=" + subTrader.Grids.GridBench.ToString("F2") +
                                             " Pairs=" + pairs.Count;
 
                 }
