@@ -80,7 +80,7 @@ namespace DrameTro.OQ.GSP
             try
             {
                 string fName = textBoxImportFileName.Text;
-                if(File.Exists(fName) && MessageBox.Show("导入文件:"+fName,"确认",MessageBoxButtons.OK)==DialogResult.OK)
+                if(File.Exists(fName) && MessageBox.Show("导入文件:"+fName,"确认",MessageBoxButtons.OKCancel)==DialogResult.OK)
                 {
                     if (radioButtonImportExport.Checked)
                     {
@@ -257,9 +257,9 @@ namespace DrameTro.OQ.GSP
 
         private string CopyConfigFromExportFile(string fName)
         {
-            // The confirm box offers only OK, so closing it is the only way to skip. Grid values
-            // are overwritten even when the current grids hold inventory.
-            if (File.Exists(fName) && MessageBox.Show("从文件复制参数,注意如果当前Grid已有库存,请核对新旧Grid是否一致:" + fName, "确认", MessageBoxButtons.OK) == DialogResult.OK)
+            // Only OK in the confirm box copies; Cancel or closing it skips. Grid values are
+            // overwritten even when the current grids hold inventory.
+            if (File.Exists(fName) && MessageBox.Show("从文件复制参数,注意如果当前Grid已有库存,请核对新旧Grid是否一致:" + fName, "确认", MessageBoxButtons.OKCancel) == DialogResult.OK)
             {
                 if (radioButtonImportExport.Checked)
                 {
