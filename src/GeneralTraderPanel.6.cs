@@ -43,9 +43,10 @@ namespace DrameTro.OQ.GSP
         {
             foreach (var o in this.Trader.Strategy.Orders)
             {
-                // Only orders still in New status are cancelled. The cancel time is stamped first
-                // so anything reading LastCancelTime sees it when the cancel goes out.
-                if (o.Status == OrderStatus.New)
+                // Orders still working (PendingNew, New or PartiallyFilled) are cancelled. The
+                // cancel time is stamped first so anything reading LastCancelTime sees it when the
+                // cancel goes out.
+                if (o.Status == OrderStatus.New || o.Status == OrderStatus.PendingNew || o.Status == OrderStatus.PartiallyFilled)
                 {
                     o.ExtraFields["LastCancelTime"] = Clock.Now;
                     o.Cancel();
