@@ -439,8 +439,9 @@ namespace DrameTro.OQ.GSP
                     return;
                 }
                 // Both grids must hold at least hedgeLots on their side before anything is
-                // subtracted. This check keeps the grid lots from going negative.
-                if (Sub.Grids[longGridIndex].LongLots < hedgeLots || Sub.Grids[shortGridIndex].ShortLots < hedgeLots)
+                // subtracted, and hedgeLots must not be negative. This check keeps the grid lots
+                // from going negative and from growing.
+                if (hedgeLots < 0 || Sub.Grids[longGridIndex].LongLots < hedgeLots || Sub.Grids[shortGridIndex].ShortLots < hedgeLots)
                 {
                     MessageBox.Show("指定的Grid上是否有足够Lots才能ManualHedge");
                     return;
