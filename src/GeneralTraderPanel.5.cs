@@ -33,9 +33,12 @@ namespace DrameTro.OQ.GSP {
                 return;
             }
             
-            // Convert.ToInt32 throws on empty or non-numeric text, and this handler has no
-            // try/catch.
-            int newLots = Convert.ToInt32(textBoxMergeNewLots.Text);
+            // Empty or non-numeric text is reported and nothing is merged.
+            int newLots;
+            if (!int.TryParse(textBoxMergeNewLots.Text, out newLots)) {
+                PrintPanelMsg("MergeLots必须输入数字,请检查", true, true);
+                return;
+            }
             foreach (var grid in subTrader.Grids.List) {
                 if (grid.LongLots > 0) {
                     // The grid's lot total is handed out in chunks of newLots. Pairs that get
