@@ -526,9 +526,10 @@ namespace DrameTro.OQ.GSP
   
             // Both indexes are bounded by the grid count of the first sub-trader only. This
             // assumes every account has the same number of grids and at least one sub-trader
-            // exists. gridInterval itself is not range-checked here.
+            // exists. gridInterval must not be negative, since the grids are stepped modulo
+            // gridInterval+1.
             bool inputIsValid = int.TryParse(this.textBoxResetGridUpGridIndex.Text, out upGridIndex) && int.TryParse(this.textBoxResetGridLowGridIndex.Text, out lowGridIndex) && int.TryParse(this.textBoxResetGridValue.Text, out gridValue) && int.TryParse(this.textBoxResetGridValueInterval.Text, out gridInterval)
-                && upGridIndex >= 0 && upGridIndex <= lowGridIndex && lowGridIndex < Trader.SubTraders[0].Grids.List.Count;
+                && upGridIndex >= 0 && upGridIndex <= lowGridIndex && lowGridIndex < Trader.SubTraders[0].Grids.List.Count && gridInterval >= 0;
             return inputIsValid;
         }
         private void SetGridProperty(string propertyName)
