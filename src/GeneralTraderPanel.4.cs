@@ -110,6 +110,7 @@ namespace DrameTro.OQ.GSP
             catch (Exception ex)
             {
                 Console.WriteLine("导入文件错误 error:" + ex);
+                PrintPanelMsg("导入文件错误,此前的Pairs可能已导入,请检查 error:" + ex, true, true);
             }
         }
          
@@ -317,6 +318,7 @@ namespace DrameTro.OQ.GSP
             catch (Exception ex)
             {
                 Console.WriteLine("导入文件错误 error:" + ex);
+                PrintPanelMsg("从文件复制参数错误,此前的参数可能已复制,请检查 error:" + ex, true, true);
             }
         }
         /// <summary>
