@@ -452,8 +452,9 @@ namespace DrameTro.OQ.GSP
             int pairCount = 0;
             foreach (Pair pair in pendingPairs)
             {
-                // A leg is pending when its filled quantity is below its ordered quantity.
-                List<Leg> pendingLegs = pair.Legs.Where(l => l.CumQty < l.Qty).ToList();
+                // A leg is pending when its filled quantity is below its ordered quantity. A pair
+                // with null legs has none.
+                List<Leg> pendingLegs = (pair.Legs ?? new List<Leg>()).Where(l => l.CumQty < l.Qty).ToList();
                 if (pendingLegs.Count > 0)
                 {
                     int pairDirection = pair.Side == PositionSide.Long ? 1 : -1;
@@ -542,7 +543,7 @@ namespace DrameTro.OQ.GSP
         private void RecoverPnLManager(Pair pair, bool isHedgeFilledQty = true)
         {
             SubTrader subTrader = Trader.SubTraders[pair.AccountID];
-            foreach (Leg leg in pair.Legs)
+            foreach (Leg leg in pair.Legs ?? new List<Leg>())
             {
                 if (isHedgeFilledQty)
                 {
