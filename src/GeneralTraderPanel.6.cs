@@ -390,7 +390,8 @@ namespace DrameTro.OQ.GSP
 
         private void comboBoxSendCancelTestContract_DropDown(object sender, EventArgs e)
         {
-            // Adds the symbols on every drop-down, so entries repeat each time the list is opened.
+            // The list is filled anew with the symbols on every drop-down.
+            comboBoxSendCancelTestContract.Items.Clear();
             foreach (Instrument instrument in this.Trader.Strategy.Instruments)
             {
                 comboBoxSendCancelTestContract.Items.Add(instrument.Symbol);
