@@ -315,9 +315,12 @@ namespace DrameTro.OQ.GSP
                 sendCancelTestOrderCount = 0;
                 sendCancelTestTickCount = 0;
                 var contract = this.Trader.Contracts[comboBoxSendCancelTestContract.Text];
-                // Subscribes on every start. The handler unsubscribes itself only from the
-                // contract chosen in the combo box at that moment, so changing the selection
-                // mid-test leaves the first subscription attached.
+                // Subscribes on every start, after dropping any subscription an earlier run left
+                // on any contract, so the handler is attached once.
+                foreach (Instrument instrument in this.Trader.Strategy.Instruments)
+                {
+                    instrument.NewQuote -= Instrument_NewQuote;
+                }
                 contract.Instrument.NewQuote += Instrument_NewQuote;
             }
             else
@@ -343,7 +346,11 @@ namespace DrameTro.OQ.GSP
             // 100 with interval 5 sends about 20 orders.
             if (!isStartSendCancelTest || this.Trader.Strategy.IsOrderRejected || sendCancelTestTickCount >= sendCancelTestTotalNumber)
             {
-                contract.Instrument.NewQuote -= Instrument_NewQuote;
+                // Unsubscribes from every contract, as the selection may have changed mid-test.
+                foreach (Instrument instrument in this.Trader.Strategy.Instruments)
+                {
+                    instrument.NewQuote -= Instrument_NewQuote;
+                }
                 isStartSendCancelTest = false;
                 buttonSendCancelTest.Text = "SendCancel_开始";
                 return;
