@@ -59,9 +59,9 @@ namespace DrameTro.OQ.GSP
         private void buttonAdjustGridLotsLimit_Click(object sender, EventArgs e)
         {
             double d = 0;
-            if (!double.TryParse(this.textBoxAdjustGridLotsLimit.Text, out d))
+            if (!double.TryParse(this.textBoxAdjustGridLotsLimit.Text, out d) || d == 0)
             {
-                PrintPanelMsg(String.Format("必须输入数字!!"), true, true);
+                PrintPanelMsg(String.Format("必须输入非零数字!!"), true, true);
                 return;
             }
             if (MessageBox.Show(String.Format("根据各账号Balance,除数调整GridLotsLimit\r\nBalance请按上方Refesh按钮刷新,刷新后可以修改"), "请确认", MessageBoxButtons.OKCancel) == System.Windows.Forms.DialogResult.OK)
@@ -71,8 +71,7 @@ namespace DrameTro.OQ.GSP
                 {
                     var acc = t.AccInfo;
                     // Limit = Balance / divisor, rounded to the nearest lot, e.g. 25,000 / 10,000
-                    // = 2.5 → 2 (banker's rounding in Math.Round). A divisor of 0 gives infinity,
-                    // which the int cast does not turn into a usable limit.
+                    // = 2.5 → 2 (banker's rounding in Math.Round). A divisor of 0 is refused above.
                     var newLimit = (int)Math.Round(acc.Balance / d, 0);
                     PrintPanelMsg(string.Format("{0}\t{1}\t调整GridLotsLimit {2}->{3}", acc.AccountID, acc.Alias, acc.GridLotsLimit, newLimit), true, true);
                     acc.GridLotsLimit = newLimit;
