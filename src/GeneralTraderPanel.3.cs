@@ -37,7 +37,7 @@ namespace DrameTro.OQ.GSP
                     dataGridViewGrid.DataSource = subTrader.Grids.List;
                     // Provisional scroll position near the middle of the grid list. It is replaced
                     // at the end of the method once working pairs are known.
-                    dataGridViewGrid.FirstDisplayedScrollingRowIndex = dataGridViewGrid.RowCount / 2 - 8;
+                    dataGridViewGrid.FirstDisplayedScrollingRowIndex = Math.Max(0, dataGridViewGrid.RowCount / 2 - 8);
 
                     //dataGridViewPositionManager
                     List<PositionManager> pms = new List<PositionManager>();
@@ -54,8 +54,8 @@ namespace DrameTro.OQ.GSP
 
                     //labelGridInfo
                     labelGridInfo.Text = "Account:" + selectedItem + " Alias:" + subTrader.AccInfo.Alias + "\r\n" +
-                                            "Grids.Count=" + Trader.SubTraders[0].Grids.List.Count + 
-                                            " Grid_Bench=" + Trader.SubTraders[0].Grids.GridBench.ToString("F2") +
+                                            "Grids.Count=" + subTrader.Grids.List.Count + 
+                                            " Grid_Bench=" + subTrader.Grids.GridBench.ToString("F2") +
                                             " Pairs=" + pairs.Count;
 
                 }
@@ -162,7 +162,7 @@ namespace DrameTro.OQ.GSP
                 // Pairs that are Cancelled or TPFilled are finished. All other pairs count as
                 // working for the summary and for scrolling.
                 List<Pair> workingPairs = pairs.Where(p => p.PairStatus != PairStatus.Cancelled && p.PairStatus != PairStatus.TPFilled).ToList();
-                int displayRow = dataGridViewGrid.RowCount / 2 - 8;
+                int displayRow = Math.Max(0, dataGridViewGrid.RowCount / 2 - 8);
                 if (workingPairs.Count > 0)
                 {
                     // Scroll to one row above the lowest working grid index, but never above row
@@ -299,7 +299,7 @@ namespace DrameTro.OQ.GSP
         //整理Pairs
         private void buttonConvertNewToRejected_Click(object sender, EventArgs e)
         {
-            if (DialogResult.OK == MessageBox.Show("将所有New/PendNew的Pair设置为Rejected?", ""))
+            if (DialogResult.OK == MessageBox.Show("将所有New/PendNew的Pair设置为Rejected?", "", MessageBoxButtons.OKCancel))
             {
                 // Only New and PendingNew pairs are changed, and only their status is set. No grid
                 // or P&L data is touched.
@@ -355,7 +355,7 @@ namespace DrameTro.OQ.GSP
                 {
                     foreach (Leg leg in pair.Legs)
                     {
-                        if (leg.Order != null && leg.Order.IsFilled)
+                        if (leg.Order != null && leg.CumQty > 0)
                         {
                             string key = pair.AccountID + "_" + leg.Contract.Symbol;
                             // Net filled quantity per account and symbol: Buy counts as plus and
@@ -452,8 +452,9 @@ namespace DrameTro.OQ.GSP
             int pairCount = 0;
             foreach (Pair pair in pendingPairs)
             {
-                // A leg is pending when its filled quantity is below its ordered quantity.
-                List<Leg> pendingLegs = pair.Legs.Where(l => l.CumQty < l.Qty).ToList();
+                // A leg is pending when its filled quantity is below its ordered quantity. A pair
+                // with null legs has none.
+                List<Leg> pendingLegs = (pair.Legs ?? new List<Leg>()).Where(l => l.CumQty < l.Qty).ToList();
                 if (pendingLegs.Count > 0)
                 {
                     int pairDirection = pair.Side == PositionSide.Long ? 1 : -1;
@@ -542,7 +543,7 @@ namespace DrameTro.OQ.GSP
         private void RecoverPnLManager(Pair pair, bool isHedgeFilledQty = true)
         {
             SubTrader subTrader = Trader.SubTraders[pair.AccountID];
-            foreach (Leg leg in pair.Legs)
+            foreach (Leg leg in pair.Legs ?? new List<Leg>())
             {
                 if (isHedgeFilledQty)
                 {

@@ -80,7 +80,7 @@ namespace DrameTro.OQ.GSP
             try
             {
                 string fName = textBoxImportFileName.Text;
-                if(File.Exists(fName) && MessageBox.Show("导入文件:"+fName,"确认",MessageBoxButtons.OK)==DialogResult.OK)
+                if(File.Exists(fName) && MessageBox.Show("导入文件:"+fName,"确认",MessageBoxButtons.OKCancel)==DialogResult.OK)
                 {
                     if (radioButtonImportExport.Checked)
                     {
@@ -110,6 +110,7 @@ namespace DrameTro.OQ.GSP
             catch (Exception ex)
             {
                 Console.WriteLine("导入文件错误 error:" + ex);
+                PrintPanelMsg("导入文件错误,此前的Pairs可能已导入,请检查 error:" + ex, true, true);
             }
         }
          
@@ -257,9 +258,9 @@ namespace DrameTro.OQ.GSP
 
         private string CopyConfigFromExportFile(string fName)
         {
-            // The confirm box offers only OK, so closing it is the only way to skip. Grid values
-            // are overwritten even when the current grids hold inventory.
-            if (File.Exists(fName) && MessageBox.Show("从文件复制参数,注意如果当前Grid已有库存,请核对新旧Grid是否一致:" + fName, "确认", MessageBoxButtons.OK) == DialogResult.OK)
+            // Only OK in the confirm box copies; Cancel or closing it skips. Grid values are
+            // overwritten even when the current grids hold inventory.
+            if (File.Exists(fName) && MessageBox.Show("从文件复制参数,注意如果当前Grid已有库存,请核对新旧Grid是否一致:" + fName, "确认", MessageBoxButtons.OKCancel) == DialogResult.OK)
             {
                 if (radioButtonImportExport.Checked)
                 {
@@ -317,6 +318,7 @@ namespace DrameTro.OQ.GSP
             catch (Exception ex)
             {
                 Console.WriteLine("导入文件错误 error:" + ex);
+                PrintPanelMsg("从文件复制参数错误,此前的参数可能已复制,请检查 error:" + ex, true, true);
             }
         }
         /// <summary>
@@ -439,8 +441,9 @@ namespace DrameTro.OQ.GSP
                     return;
                 }
                 // Both grids must hold at least hedgeLots on their side before anything is
-                // subtracted. This check keeps the grid lots from going negative.
-                if (Sub.Grids[longGridIndex].LongLots < hedgeLots || Sub.Grids[shortGridIndex].ShortLots < hedgeLots)
+                // subtracted, and hedgeLots must not be negative. This check keeps the grid lots
+                // from going negative and from growing.
+                if (hedgeLots < 0 || Sub.Grids[longGridIndex].LongLots < hedgeLots || Sub.Grids[shortGridIndex].ShortLots < hedgeLots)
                 {
                     MessageBox.Show("指定的Grid上是否有足够Lots才能ManualHedge");
                     return;

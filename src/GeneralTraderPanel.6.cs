@@ -43,9 +43,10 @@ namespace DrameTro.OQ.GSP
         {
             foreach (var o in this.Trader.Strategy.Orders)
             {
-                // Only orders still in New status are cancelled. The cancel time is stamped first
-                // so anything reading LastCancelTime sees it when the cancel goes out.
-                if (o.Status == OrderStatus.New)
+                // Orders still working (PendingNew, New or PartiallyFilled) are cancelled. The
+                // cancel time is stamped first so anything reading LastCancelTime sees it when the
+                // cancel goes out.
+                if (o.Status == OrderStatus.New || o.Status == OrderStatus.PendingNew || o.Status == OrderStatus.PartiallyFilled)
                 {
                     o.ExtraFields["LastCancelTime"] = Clock.Now;
                     o.Cancel();
@@ -58,9 +59,9 @@ namespace DrameTro.OQ.GSP
         private void buttonAdjustGridLotsLimit_Click(object sender, EventArgs e)
         {
             double d = 0;
-            if (!double.TryParse(this.textBoxAdjustGridLotsLimit.Text, out d))
+            if (!double.TryParse(this.textBoxAdjustGridLotsLimit.Text, out d) || d == 0)
             {
-                PrintPanelMsg(String.Format("必须输入数字!!"), true, true);
+                PrintPanelMsg(String.Format("必须输入非零数字!!"), true, true);
                 return;
             }
             if (MessageBox.Show(String.Format("根据各账号Balance,除数调整GridLotsLimit\r\nBalance请按上方Refesh按钮刷新,刷新后可以修改"), "请确认", MessageBoxButtons.OKCancel) == System.Windows.Forms.DialogResult.OK)
@@ -70,8 +71,7 @@ namespace DrameTro.OQ.GSP
                 {
                     var acc = t.AccInfo;
                     // Limit = Balance / divisor, rounded to the nearest lot, e.g. 25,000 / 10,000
-                    // = 2.5 → 2 (banker's rounding in Math.Round). A divisor of 0 gives infinity,
-                    // which the int cast does not turn into a usable limit.
+                    // = 2.5 → 2 (banker's rounding in Math.Round). A divisor of 0 is refused above.
                     var newLimit = (int)Math.Round(acc.Balance / d, 0);
                     PrintPanelMsg(string.Format("{0}\t{1}\t调整GridLotsLimit {2}->{3}", acc.AccountID, acc.Alias, acc.GridLotsLimit, newLimit), true, true);
                     acc.GridLotsLimit = newLimit;
@@ -314,9 +314,12 @@ namespace DrameTro.OQ.GSP
                 sendCancelTestOrderCount = 0;
                 sendCancelTestTickCount = 0;
                 var contract = this.Trader.Contracts[comboBoxSendCancelTestContract.Text];
-                // Subscribes on every start. The handler unsubscribes itself only from the
-                // contract chosen in the combo box at that moment, so changing the selection
-                // mid-test leaves the first subscription attached.
+                // Subscribes on every start, after dropping any subscription an earlier run left
+                // on any contract, so the handler is attached once.
+                foreach (Instrument instrument in this.Trader.Strategy.Instruments)
+                {
+                    instrument.NewQuote -= Instrument_NewQuote;
+                }
                 contract.Instrument.NewQuote += Instrument_NewQuote;
             }
             else
@@ -342,7 +345,11 @@ namespace DrameTro.OQ.GSP
             // 100 with interval 5 sends about 20 orders.
             if (!isStartSendCancelTest || this.Trader.Strategy.IsOrderRejected || sendCancelTestTickCount >= sendCancelTestTotalNumber)
             {
-                contract.Instrument.NewQuote -= Instrument_NewQuote;
+                // Unsubscribes from every contract, as the selection may have changed mid-test.
+                foreach (Instrument instrument in this.Trader.Strategy.Instruments)
+                {
+                    instrument.NewQuote -= Instrument_NewQuote;
+                }
                 isStartSendCancelTest = false;
                 buttonSendCancelTest.Text = "SendCancel_开始";
                 return;
@@ -389,7 +396,8 @@ namespace DrameTro.OQ.GSP
 
         private void comboBoxSendCancelTestContract_DropDown(object sender, EventArgs e)
         {
-            // Adds the symbols on every drop-down, so entries repeat each time the list is opened.
+            // The list is filled anew with the symbols on every drop-down.
+            comboBoxSendCancelTestContract.Items.Clear();
             foreach (Instrument instrument in this.Trader.Strategy.Instruments)
             {
                 comboBoxSendCancelTestContract.Items.Add(instrument.Symbol);

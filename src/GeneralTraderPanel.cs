@@ -43,9 +43,8 @@ namespace DrameTro.OQ.GSP
         //http://stackoverflow.com/questions/10775367/cross-thread-operation-not-valid-control-textbox1-accessed-from-a-thread-othe
         public GeneralTraderPanel(GeneralTrader trader)
         {
-            // The timer's Elapsed handler runs on a thread-pool thread and writes to controls
-            // directly, so the cross-thread check is switched off for the whole process, not just
-            // this form.
+            // The send/cancel test's quote handler still writes to controls from the quote thread,
+            // so the cross-thread check is switched off for the whole process, not just this form.
             Control.CheckForIllegalCrossThreadCalls = false;
             //trader init within startegy -> new GeneralTraderPanel(this)
             Trader = trader;
@@ -54,6 +53,8 @@ namespace DrameTro.OQ.GSP
             // controls must exist before the first Elapsed, which is at least 5 s later.
             timerAutoUpdateMsg = new System.Timers.Timer(5000); 
             timerAutoUpdateMsg.Elapsed += timerAutoUpdateMsg_Elapsed;
+            // Once the form has a handle, Elapsed is raised on its UI thread.
+            timerAutoUpdateMsg.SynchronizingObject = this;
             timerAutoUpdateMsg.AutoReset = true; //sets whether the timer should raise the Elapsed event each time the interval elapses or only after the first time
             timerAutoUpdateMsg.Enabled = true;
             
@@ -525,9 +526,10 @@ namespace DrameTro.OQ.GSP
   
             // Both indexes are bounded by the grid count of the first sub-trader only. This
             // assumes every account has the same number of grids and at least one sub-trader
-            // exists. gridInterval itself is not range-checked here.
+            // exists. gridInterval must not be negative, since the grids are stepped modulo
+            // gridInterval+1.
             bool inputIsValid = int.TryParse(this.textBoxResetGridUpGridIndex.Text, out upGridIndex) && int.TryParse(this.textBoxResetGridLowGridIndex.Text, out lowGridIndex) && int.TryParse(this.textBoxResetGridValue.Text, out gridValue) && int.TryParse(this.textBoxResetGridValueInterval.Text, out gridInterval)
-                && upGridIndex >= 0 && upGridIndex <= lowGridIndex && lowGridIndex < Trader.SubTraders[0].Grids.List.Count;
+                && upGridIndex >= 0 && upGridIndex <= lowGridIndex && lowGridIndex < Trader.SubTraders[0].Grids.List.Count && gridInterval >= 0;
             return inputIsValid;
         }
         private void SetGridProperty(string propertyName)
@@ -630,8 +632,9 @@ namespace DrameTro.OQ.GSP
         private void buttonResetCertainLotsLimitByAccountInfo_Click(object sender, EventArgs e)
         {
             int upGridIndex = 0, lowGridIndex =0;
-            // Unlike SetGridProperty, no range check is made on the indexes before distribution.
-            if (int.TryParse(this.textBoxResetGridUpGridIndex.Text, out upGridIndex) && int.TryParse(this.textBoxResetGridLowGridIndex.Text, out lowGridIndex))
+            // As in SetGridProperty, both indexes must lie within the first sub-trader's grids.
+            if (int.TryParse(this.textBoxResetGridUpGridIndex.Text, out upGridIndex) && int.TryParse(this.textBoxResetGridLowGridIndex.Text, out lowGridIndex)
+                && upGridIndex >= 0 && lowGridIndex < Trader.SubTraders[0].Grids.List.Count)
             {
                 var dr = MessageBox.Show(string.Format("将根据AccInfo.GridLotsLimit重设指定区间的GridLotsLimit（单次）,GridLotsLimit将平均分配在指定区域\r\n upGrid:{0},lowGrid:{1}",upGridIndex,lowGridIndex), "请确认", MessageBoxButtons.OKCancel);
                 if (dr == DialogResult.OK)
@@ -653,7 +656,8 @@ namespace DrameTro.OQ.GSP
             }
             // repeatPeriod > 0 is required because the loop advances by repeatPeriod, so zero
             // would never end.
-            if (int.TryParse(this.textBoxResetGridUpGridIndex.Text, out upGridIndex) && int.TryParse(this.textBoxResetGridLowGridIndex.Text, out lowGridIndex) && int.TryParse(this.textBoxRepeatGridNumber.Text, out repeatPeriod) && repeatPeriod > 0)
+            if (int.TryParse(this.textBoxResetGridUpGridIndex.Text, out upGridIndex) && int.TryParse(this.textBoxResetGridLowGridIndex.Text, out lowGridIndex) && int.TryParse(this.textBoxRepeatGridNumber.Text, out repeatPeriod) && repeatPeriod > 0
+                && upGridIndex >= 0 && lowGridIndex < Trader.SubTraders[0].Grids.List.Count)
             {
                 var dr = MessageBox.Show(string.Format("将根据AccInfo.GridLotsLimit重设指定区间的GridLotsLimit（重复）,GridLotsLimit将平均分配在指定区域\r\n upGrid:{0},lowGrid:{1},repeatPreiod:{2}", upGridIndex, lowGridIndex,repeatPeriod), "请确认", MessageBoxButtons.OKCancel);
                 if (dr == DialogResult.OK)

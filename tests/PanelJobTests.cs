@@ -47,8 +47,10 @@ namespace DrameTro.OQ.GSP.Tests
 
         private static readonly Queue<DialogResult> Answers = new Queue<DialogResult>();
         private static readonly List<string> Boxes = new List<string>();
+        /// <summary>The file that the next file dialog opens.</summary>
+        private static string FileToOpen;
 
-        /// <summary>Runs the action; each MessageBox it shows gets the next answer (Cancel once they run out). Returns the boxes' texts.</summary>
+        /// <summary>Runs the action; each MessageBox it shows gets the next answer (Cancel once they run out; a box with only OK closes with OK, as on Windows). Returns the boxes' texts.</summary>
         private static List<string> Answer(Action action, params DialogResult[] answers)
         {
             Assert.Empty(Boxes);
@@ -63,7 +65,7 @@ namespace DrameTro.OQ.GSP.Tests
         /// <summary>
         /// Opens the panel on a running trader and runs the test. Mono's MessageBox is a modal form
         /// in Application.OpenForms: a WinForms timer, ticking in its modal loop, answers it, so no
-        /// box can hang the run; one shown outside Answer fails the test.
+        /// box can hang the run; one shown outside Answer fails the test. A file dialog opens FileToOpen.
         /// </summary>
         private static void Run(string title, Action<Trader, GeneralTraderPanel> test)
         {
@@ -76,7 +78,14 @@ namespace DrameTro.OQ.GSP.Tests
                     foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm" && f.Visible && f.DialogResult == DialogResult.None).ToList())
                     {
                         Boxes.Add((string)box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box));
-                        box.DialogResult = Answers.Count > 0 ? Answers.Dequeue() : DialogResult.Cancel;
+                        var answer = Answers.Count > 0 ? Answers.Dequeue() : DialogResult.Cancel;
+                        box.DialogResult = (MessageBoxButtons)box.GetType().GetField("msgbox_buttons", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box) == MessageBoxButtons.OK ? OK : answer;
+                    }
+                    foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "DialogForm" && f.Visible && f.DialogResult == DialogResult.None).ToList())
+                    {
+                        var owner = dialog.GetType().GetField("owner", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
+                        ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner)).Text = FileToOpen;
+                        ((Button)typeof(FileDialog).GetField("openSaveButton", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner)).PerformClick();
                     }
                 };
                 timer.Start();
@@ -129,6 +138,15 @@ namespace DrameTro.OQ.GSP.Tests
                 var timer = Field<System.Timers.Timer>(panel, "timerAutoUpdateMsg");
                 Field<NumericUpDown>(panel, "numericUpDownRefreshInterval").Value = 2;
                 Assert.Equal(2000, timer.Interval);
+
+                // Its ticks run on the panel's thread, and so do the handlers of the switches it sets.
+                int thread = 0;
+                Field<CheckBox>(panel, "checkBoxIsOrderRejected").CheckedChanged += (s, e) => thread = Thread.CurrentThread.ManagedThreadId;
+                t.GT.Strategy.IsOrderRejected = true;
+                timer.Interval = 50;
+                for (var until = DateTime.Now.AddSeconds(5); thread == 0 && DateTime.Now < until; Thread.Sleep(20))
+                    Application.DoEvents();
+                Assert.Equal(Thread.CurrentThread.ManagedThreadId, thread);
                 Field<CheckBox>(panel, "checkBoxAutoUpdateMsg").Checked = false;
                 Assert.False(timer.Enabled);
             });
@@ -288,6 +306,11 @@ namespace DrameTro.OQ.GSP.Tests
                 Assert.Contains("参数输入有误", Answer(() => Click(panel, "buttonResetTPPoints"), OK).Single());
                 Assert.All(t.Account.Grids.List, g => Assert.Equal(4, g.TPPoints));
 
+                // A range past the last grid is refused before any limit is zeroed.
+                Set(panel, "textBoxResetGridLowGridIndex", t.Account.Grids.Count.ToString());
+                Assert.Empty(Answer(() => Click(panel, "buttonResetCertainLotsLimitByAccountInfo"), OK));
+                Assert.Equal(new[] { 3, 1, 3, 1, 3, 1 }, t.Account.Grids.List.Take(6).Select(g => g.GridLotsLimit));
+
                 t.Account.AccInfo.GridLotsLimit = 2;
                 Answer(() => Click(panel, "buttonResetAllLotsLimitByAccountInfo"), OK);
                 Assert.All(t.Account.Grids.List, g => Assert.Equal(2, g.GridLotsLimit));
@@ -302,6 +325,12 @@ namespace DrameTro.OQ.GSP.Tests
                 var limits = t.Account.Grids.List.Select(g => g.GridLotsLimit).ToList();
                 Assert.Equal(new[] { 3, 3 }, new[] { limits.Skip(10).Take(4).Sum(), limits.Skip(14).Take(4).Sum() });
                 Assert.Equal(new[] { 2, 2 }, new[] { limits[9], limits[18] });
+
+                // Method "4" deals more lots than the band has grids round after round.
+                var band = t.Account.Grids.List.Skip(10).Take(3).ToList();
+                band.ForEach(g => g.GridLotsLimit = 0);
+                typeof(GeneralTraderPanel).GetMethod("SetLotsToGrid2", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(panel, new object[] { t.Account.Grids.List, 10, 12, 5, "4" });
+                Assert.Equal(new[] { 2, 1, 2 }, band.Select(g => g.GridLotsLimit));
             });
         }
 
@@ -358,6 +387,18 @@ namespace DrameTro.OQ.GSP.Tests
                 Assert.Equal(new[] { close }, t.Account.Pairs.HistoryList);
                 Click(panel, "buttonClearHistoryPair");
                 Assert.Empty(t.Account.Pairs.HistoryList);
+
+                // A partly filled leg of a rejected pair counts in the suggested closes too.
+                t.GT.Strategy.IsOrderRejected = false;
+                t.Account.AccInfo.MaxLotsPerPair = 2;
+                t.Account.Grids.List.ForEach(g => g.GridLotsLimit = 2);
+                t.Quotes(3557, 3501);
+                t.Broker.Fill(t.Broker.Sent.Last(), 3501);
+                var hedge = t.Broker.Sent.Last();
+                hedge.OnExecutionReport(new ExecutionReport(Clock.Now, ExecutionReportType.PartiallyFilled, OrderStatus.PartiallyFilled, 2, 1, 1, 1, 3556, 3556, "partly"));
+                hedge.OnExecutionReport(new ExecutionReport(Clock.Now, ExecutionReportType.Rejected, OrderStatus.Rejected, 2, 1, 1, 0, 0, 3556, "rejected"));
+                Click(panel, "buttonRefreshRejectedPairs");
+                Assert.Contains("Account_Symbol=888_rb2501,平仓方向=Buy,数量=1", Msg(panel));
             });
         }
 
@@ -368,6 +409,8 @@ namespace DrameTro.OQ.GSP.Tests
             {
                 t.Quotes(3555, 3501);
                 var resting = t.Account.Pairs.List.Single();
+                Assert.Single(Answer(() => Click(panel, "buttonConvertNewToRejected"), DialogResult.Cancel));
+                Assert.NotEqual(PairStatus.Rejected, resting.PairStatus);
                 Assert.Single(Answer(() => Click(panel, "buttonConvertNewToRejected"), OK));
                 Assert.Equal(PairStatus.Rejected, resting.PairStatus);
 
@@ -416,6 +459,13 @@ namespace DrameTro.OQ.GSP.Tests
                 Assert.Empty(Answer(() => Click(panel, "buttonManualHedgeByLots"), OK));
                 Assert.Equal(new[] { 0, 0 }, new[] { t.Account.Grids.Position.LongLots, t.Account.Grids.Position.ShortLots });
                 Assert.True(IsHealthy(t));
+
+                // A hedge file row of an unknown account is skipped; the rows after it are hedged.
+                var pair = t.Account.Pairs.List.Last();
+                FileToOpen = Path.Combine(t.Dir, "hedge.csv");
+                File.WriteAllText(FileToOpen, "_,AccountID,PairID\n_,999,1\n_,888," + pair.ID + "\n");
+                Click(panel, "buttonHedgeFromFile");
+                Assert.Equal(PairStatus.HedgeReady, pair.PairStatus);
             });
         }
 
