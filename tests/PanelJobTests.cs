@@ -90,6 +90,9 @@ namespace DrameTro.OQ.GSP.Tests
                 };
                 timer.Start();
                 Boxes.Clear();
+                // Mono's file dialog opens in the folder remembered in ~/.mono/mwf_config; a removed one there
+                // makes the dialog show a box of its own inside the tick, which nothing answers.
+                typeof(Form).Assembly.GetType("System.Windows.Forms.MWFConfig").GetMethod("SetValue").Invoke(null, new object[] { "FileDialog", "LastFolder", t.Dir });
                 try
                 {
                     panel.Show();
