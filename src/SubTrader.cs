@@ -1169,18 +1169,11 @@ namespace DrameTro.OQ.GSP
             Statistics.OnPairFilled(pair);
             Pairs.UpdatePairsOnFilled(pair);
 
-            bool flag = false;
-            try
+            lock (FilledPairs)
             {
                 // FilledPairs is locked because SavePairBackupFile drains it on the minute
                 // callback.
-                System.Threading.Monitor.Enter(FilledPairs, ref flag);
                 FilledPairs.Enqueue(pair);
-            }
-            finally
-            {
-                if (flag)
-                    System.Threading.Monitor.Exit(FilledPairs);
             }
 
             LastDiffSetup = pair.DiffSetup;
@@ -1856,20 +1849,13 @@ namespace DrameTro.OQ.GSP
         {
             StringBuilder sb = new StringBuilder();
             Pair pair;
-            bool lockTaken = false;
-            try
+            lock (FilledPairs)
             {
-                Monitor.Enter(FilledPairs, ref lockTaken);
                 while (FilledPairs.Count > 0)
                 {
                     pair = FilledPairs.Dequeue();
                     sb.AppendLine(pair.ToString());
                 }
-            }
-            finally
-            {
-                if (lockTaken)
-                    Monitor.Exit(FilledPairs);
             }
             if (sb.Length > 0)
             {
