@@ -168,9 +168,8 @@ namespace DrameTro.OQ.GSP
             {
                 //格式:spread1~spread2,Count,Direction,GridLotLimit,TPPoints;
                 //先设置每一个Grid为GridLotLimit为0
-                foreach (Grid grid in Grids.List)
+                foreach (Grid g in Grids.List)
                 {
-                    Grid g = grid;
                     g.Direction = 0;
                     g.GridLotsLimit = 0;
                     g.TPPoints = 0;
@@ -338,9 +337,8 @@ namespace DrameTro.OQ.GSP
                             //重设IsStopLossDone = true,避免重复触发
                             AccInfo.IsStopLossDone = true;
                             AccInfo.IsOnlyClose = true;
-                            foreach (Pair p in Pairs.SetupPairsLong)
+                            foreach (Pair pair in Pairs.SetupPairsLong)
                             {
-                                Pair pair = p;
                                 if (pair.PairStatus == PairStatus.WaitTP)
                                 {
                                     // This sets TPPoints so that the take-profit level sits 20
@@ -377,9 +375,8 @@ namespace DrameTro.OQ.GSP
                             //重设IsStopLossDone = true,避免重复触发
                             AccInfo.IsStopLossDone = true;
                             AccInfo.IsOnlyClose = true;
-                            foreach (Pair p in Pairs.SetupPairsShort)
+                            foreach (Pair pair in Pairs.SetupPairsShort)
                             {
-                                Pair pair = p;
                                 if (pair.PairStatus == PairStatus.WaitTP)
                                 {
                                     // This mirrors the long case for short pairs. TPPoints becomes
@@ -520,9 +517,8 @@ namespace DrameTro.OQ.GSP
             // same factor.
             int pairLots = lots * contract.LotsFactor;
 
-            foreach (double p in prices)
+            foreach (double price in prices)
             {
-                double price = p;
                 // A single price level over its limit blocks the whole pair.
                 if (contract.IsOrderDicOK(side, price, pairLots, TraderParam.ORDERNUMBER_CONTROL_LIMIT * contract.LotsFactor) == false)
                 {
@@ -577,9 +573,8 @@ namespace DrameTro.OQ.GSP
                 if (lots > 0)
                 {
                     bool isPendPairExist = false;
-                    foreach (Pair p in Pairs.NewOpenPairs)
+                    foreach (Pair pair in Pairs.NewOpenPairs)
                     {
-                        Pair pair = p;
                         // Only the pairs for this grid and side are looked at. Pairs no longer in
                         // New status are flagged so the list can be pruned after the loop.
                         if (pair.GridIndex != grid.Index || pair.Side != side)
@@ -657,9 +652,8 @@ namespace DrameTro.OQ.GSP
             try
             {
                 bool isPendPairExist = false;
-                foreach (Pair p in Pairs.NewClosePairs)
+                foreach (Pair pair in Pairs.NewClosePairs)
                 {
-                    Pair pair = p;
                     if (pair.PairStatus != PairStatus.NonWorking)
                     {
                         isPendPairExist = true;
@@ -2179,9 +2173,8 @@ namespace DrameTro.OQ.GSP
                     || grid.CloseShortPendingLots != 0).ToList();
                 if (pendingGrids.Count > 0)
                 {
-                    foreach (Grid item in pendingGrids)
+                    foreach (Grid pendingGrid in pendingGrids)
                     {
-                        Grid pendingGrid = item;
                         AppendGridErrorMsg(pendingGrid.Index, "Grid处于Pending状态", gridErrorMsg);
                     }
                     sb.AppendLine("Grid检查:有PendingGrid,PendingGrid已标黄");
@@ -2205,9 +2198,8 @@ namespace DrameTro.OQ.GSP
                 List<Pair> pendingPairs = Pairs.GetPendingPairs();
                 if (pendingPairs.Count > 0)
                 {
-                    foreach (Pair item in pendingPairs)
+                    foreach (Pair pendingPair in pendingPairs)
                     {
-                        Pair pendingPair = item;
                         AppendGridErrorMsg(pendingPair.ID, "Pair处于Pending状态", pairErrorMsg);
                     }
                     sb.AppendLine("Pairs检查:有PendingPair,总数=" + pendingPairs.Count + ",Grids=" + string.Join(",", pendingPairs.ConvertAll(p => p.GridIndex).Distinct()) + ",PendingPair已标黄");
@@ -2225,9 +2217,8 @@ namespace DrameTro.OQ.GSP
 
                 //Pair和Grid的统计一致
                 bool isGridError = false;
-                foreach (Pair item in Pairs)
+                foreach (Pair pair in Pairs)
                 {
-                    Pair pair = item;
                     if (pair.PairStatus == PairStatus.WaitTP)
                     {
                         if (Grids[pair.GridIndex].LongLots == 0 && pair.Side == PositionSide.Long)
@@ -2243,18 +2234,16 @@ namespace DrameTro.OQ.GSP
                     }
                 }
 
-                foreach (Grid item in Grids)
+                foreach (Grid g in Grids)
                 {
-                    Grid g = item;
                     if (g.LongLots != 0)
                     {
                         var pairs = Pairs.GetPairsByGridIndex(g.Index, PositionSide.Long, PairStatus.WaitTP);
                         int pairLots = pairs.Select(pair => pair.Lots).Sum();
                         if (g.LongLots != pairLots)
                         {
-                            foreach (Pair pairItem in pairs)
+                            foreach (Pair pair in pairs)
                             {
-                                Pair pair = pairItem;
                                 AppendGridErrorMsg(pair.ID, "Pair和Grid的Lots不一致", pairErrorMsg);
                             }
                             AppendGridErrorMsg(g.Index, "Pair和Grid的Lots不一致", gridErrorMsg);
@@ -2267,9 +2256,8 @@ namespace DrameTro.OQ.GSP
                         int pairLots = pairs.Select(pair => pair.Lots).Sum();
                         if (g.ShortLots != pairLots)
                         {
-                            foreach (Pair pairItem in pairs)
+                            foreach (Pair pair in pairs)
                             {
-                                Pair pair = pairItem;
                                 AppendGridErrorMsg(pair.ID, "Pair和Grid的Lots不一致", pairErrorMsg);
                             }
                             AppendGridErrorMsg(g.Index, "Pair和Grid的Lots不一致", gridErrorMsg);
