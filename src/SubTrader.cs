@@ -221,8 +221,7 @@ namespace DrameTro.OQ.GSP
                 Dictionary<int,string> pairErrorMsg;
                 // A request to re-enable trading (IsTradeDisable=false) is accepted only when the
                 // grid/pair/PnL consistency check passes. Every other property change is allowed.
-                bool isHealthy = IsGridHealthy(out outputMsg, out gridErrorMsg, out pairErrorMsg);
-                return isHealthy;
+                return IsGridHealthy(out outputMsg, out gridErrorMsg, out pairErrorMsg);
             }
             else
             {
@@ -759,7 +758,7 @@ namespace DrameTro.OQ.GSP
             // pair events.
             if (pair.TryGetPairStatusLock())
             {
-                Pair closePair = ClosePair(pair, firstLegContract, AccInfo.SharedData);
+                ClosePair(pair, firstLegContract, AccInfo.SharedData);
                 LastCloseTime = Clock.Now;
                 pair.ReleasePairStatusLock();
                 //仅仅是尝试发出报单而已
@@ -805,7 +804,7 @@ namespace DrameTro.OQ.GSP
                 return false;
             }
 
-            Pair openPair = OpenPair(side, grid, maxLots, firstLegContract, AccInfo.SharedData);
+            OpenPair(side, grid, maxLots, firstLegContract, AccInfo.SharedData);
             LastOpenTime = Clock.Now;
             return true;
         }
@@ -2332,8 +2331,7 @@ namespace DrameTro.OQ.GSP
         {
             // This rounds to the nearest tick multiple, and the result may carry floating-point
             // error. Example: 10.26 with tick 0.2 gives 10.2.
-            number = Math.Round(number / ticksize) * ticksize;
-            return number;
+            return Math.Round(number / ticksize) * ticksize;
         }
 
         private List<Instrument> GetInstrumentList()
