@@ -849,7 +849,7 @@ namespace DrameTro.OQ.GSP
 
                 // Close is tried before open, and both can send on the same tick. True is returned
                 // if either one sent an order.
-                return isClosePaired ? true : isOpenPaired;
+                return isClosePaired || isOpenPaired;
                 #endregion
             }
             else
