@@ -514,12 +514,12 @@ namespace DrameTro.OQ.GSP
             }
             // Leg volume is pair lots times LotsFactor, and the per-price limit is scaled by the
             // same factor.
-            int pairLots = lots * contract.LotsFactor;
+            int lotsInLeg = lots * contract.LotsFactor;
 
             foreach (double price in prices)
             {
                 // A single price level over its limit blocks the whole pair.
-                if (contract.IsOrderDicOK(side, price, pairLots, TraderParam.ORDERNUMBER_CONTROL_LIMIT * contract.LotsFactor) == false)
+                if (contract.IsOrderDicOK(side, price, lotsInLeg, TraderParam.ORDERNUMBER_CONTROL_LIMIT * contract.LotsFactor) == false)
                 {
                     return false;
                 }
@@ -1627,10 +1627,10 @@ namespace DrameTro.OQ.GSP
                 DateTime lastday = Statistics.LastTradingDay;
                 // Daily statistics are reset only when the stored trading day differs from today.
                 // A restart on the same day keeps the counters.
-                bool IsNewTradingDay = lastday != SharedData.TradingDay;
-                Print("DayOpenProcess:IsNewTradingDay=" + IsNewTradingDay + ",LastTradingDay=" + lastday + 
+                bool isNewTradingDay = lastday != SharedData.TradingDay;
+                Print("DayOpenProcess:IsNewTradingDay=" + isNewTradingDay + ",LastTradingDay=" + lastday + 
                     ",TradingDay="+SharedData.TradingDay+",LatestContract="+(LatestContract != null ? LatestContract.Symbol : "NA"));
-                if (IsNewTradingDay == true)
+                if (isNewTradingDay == true)
                 {
                     Statistics.DailyReset(SharedData.TradingDay);
                     PnLManager.DailyReset(SharedData.TradingDay, null);
@@ -1652,8 +1652,8 @@ namespace DrameTro.OQ.GSP
                     string onlyclosetime = query["onlyclose"];
                     if (onlyclosetime != null)
                     {
-                        DateTime t_onlyclosetime = DateTime.Parse(onlyclosetime);
-                        if (Clock.Now > t_onlyclosetime)
+                        DateTime onlyCloseFrom = DateTime.Parse(onlyclosetime);
+                        if (Clock.Now > onlyCloseFrom)
                         {
                             if (AccInfo.IsOnlyClose == false)
                             {
@@ -2011,8 +2011,8 @@ namespace DrameTro.OQ.GSP
             List<string> pCategoryName = pCategory.ConvertAll<string>(c => c == null ? "" : ((CategoryAttribute)c).Category);
 
             int i;
-            int Length = pNames.Count();
-            for (i = 0; i < Length; i++)
+            int count = pNames.Count();
+            for (i = 0; i < count; i++)
             {
                 string name = pNames[i];
                 object value = pValues.Count() > i ? pValues[i] : null;
@@ -2157,8 +2157,8 @@ namespace DrameTro.OQ.GSP
                 }
                 // An empty grid list or a non-positive TPPoints returns at once, and no further
                 // checks are made.
-                int cc = Grids.List.Where(g => g.TPPoints <= 0).Count();
-                if (cc > 0)
+                int nonPositiveTPCount = Grids.List.Where(g => g.TPPoints <= 0).Count();
+                if (nonPositiveTPCount > 0)
                 {
                     sb.AppendLine("Grid检查: 存在Grid的TPPoints为0或负值");
                     result = false;
