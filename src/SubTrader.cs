@@ -341,9 +341,9 @@ namespace DrameTro.OQ.GSP
                                 if (pair.PairStatus == PairStatus.WaitTP)
                                 {
                                     // This sets TPPoints so that the take-profit level sits 20
-                                    // spread ticks beyond the current spread, which makes the pair
+                                    // spread ticks below the current spread, which makes the pair
                                     // close right away. Example: SpreadOnAdjust 100, Last 90, tick
-                                    // 1 gives TPPoints -30, so a close needs Adjust-spread >= -30
+                                    // 1 gives TPPoints -30, so a close needs spread-Adjust >= -30
                                     // ticks, which is already true at 90.
                                     pair.TPPoints = (GTrader.SellSpread.Last - pair.SpreadOnAdjust) / pair.SpreadTickSize - 20;
                                 }
@@ -575,7 +575,7 @@ namespace DrameTro.OQ.GSP
                     foreach (Pair pair in Pairs.NewOpenPairs)
                     {
                         // Only the pairs for this grid and side are looked at. Pairs no longer in
-                        // New status are flagged so the list can be pruned after the loop.
+                        // NonWorking status are flagged so the list can be pruned after the loop.
                         if (pair.GridIndex != grid.Index || pair.Side != side)
                         {
                             continue;
@@ -674,7 +674,7 @@ namespace DrameTro.OQ.GSP
                     Contract firstLegContract = SelectFirstLegContract(side);
                     double currSpread = GTrader.GetSpreadByFirstLegContract(firstLegContract, Contracts.List, side);
                     // This is the profit in spread units that would be realised at the current
-                    // spread, signed by the pair direction. Example: a long pair opened at 100
+                    // spread, signed by the pair direction. Example: a short pair opened at 100
                     // with the current spread at 96 gives 4.
                     double currTPPoints = TickSizeRound(pairDirection * (openPair.SpreadOnAdjust - currSpread), openPair.SpreadTickSize);
                     bool isCurrTPspreaGoodEnough = currTPPoints >= (openPair.TPPoints * openPair.SpreadTickSize);

@@ -14,7 +14,7 @@ namespace DrameTro.OQ.GSP
     public class SubTraderManager : IEnumerable<SubTrader>
 	{
         /// <summary>
-        /// Sequence of accounts, kept in Sort order for stable iteration.
+        /// The traders in the order they were added, until Sort() orders them by SeqNo and AccountID.
         /// </summary>
         public List<SubTrader> SubTraders = new List<SubTrader>();
 		public string AccountIDs
