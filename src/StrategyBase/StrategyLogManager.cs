@@ -153,9 +153,9 @@ namespace DrameTro.OQ.StrategyBase
                 writer.WriteLine();
                 writer.WriteLine("[Instruments]");
                 writer.WriteLine("Symbol\tExchange\tTickSize\tFactor\tPriceFormat");
-                foreach (InstrumentEntry i in instruments)
+                foreach (InstrumentEntry instrument in instruments)
                 {
-                    writer.WriteLine(Join(i.Symbol, i.Exchange, i.TickSize, i.Factor, i.PriceFormat));
+                    writer.WriteLine(Join(instrument.Symbol, instrument.Exchange, instrument.TickSize, instrument.Factor, instrument.PriceFormat));
                 }
 
                 foreach (KeyValuePair<string, List<Quote>> pair in quotes)
