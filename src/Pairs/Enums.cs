@@ -1,10 +1,10 @@
 namespace DrameTro.OQ.Pairs
 {
     /// <summary>
-    /// State of a pair. The names come from more than one generation of the library: the order
-    /// state machine uses Created, Sending, NonWorking, WorkingPartialSent, Cancelling, WaitTP
-    /// (filled), Cancelled, Closed and Error; the other names are kept for the files that still
-    /// use them.
+    /// State of a pair. The order state machine (Pair, PairBT) uses Created, Sending, NonWorking,
+    /// WorkingPartialSent, Cancelling, WaitTP (filled), Closed, Filled (closed out; in a backtest
+    /// DONE_BY_DIVERGE_CONVERGE and DONE_BY_REV_DIVERGE_CONVERGE), Cancelled and Error; the pair
+    /// lists and the panel's tools also use some of the other names.
     /// </summary>
     public enum PairStatus
     {

@@ -14,7 +14,7 @@ namespace DrameTro.OQ.Pairs
     /// Life cycle: Created, Sending (first order built), NonWorking (first order acknowledged),
     /// WorkingPartialSent (something filled, hedges working), then WaitTP when every leg has
     /// filled, or Cancelled / Error. An open pair becomes Closed when its closing pair is set up;
-    /// when that closing pair fills, both become Filled.
+    /// when that closing pair fills, both become Filled (in a backtest, the DONE_BY_ states).
     /// </summary>
     public class Pair
     {
