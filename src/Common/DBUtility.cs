@@ -7,7 +7,7 @@ using DrameTro.OQ.GSP.Properties;
 namespace DrameTro.OQ.Common
 {
     /// <summary>
-    /// Access to the MySQL-style database (schema "trading", see db/trading.sql). The user and
+    /// Access to the MariaDB (MySQL) database (schema "trading", see db/trading.sql). The user and
     /// password come from the settings DBUser and DBPassword.
     /// </summary>
     public static class DBUtility
