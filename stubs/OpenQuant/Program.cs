@@ -269,8 +269,8 @@ namespace OpenQuant
             }
         }
 
-        /// <summary>CSV with header: symbol, exchange, tick size, factor, margin, price format, type, description.</summary>
-        /// <summary>The instruments of the run, also put into InstrumentManager.Instruments.</summary>
+        /// <summary>CSV with header: symbol, exchange, tick size, factor, margin, price format, type, description.
+        /// The instruments of the run, also put into InstrumentManager.Instruments.</summary>
         private static InstrumentList LoadInstruments(string fileName)
         {
             InstrumentList all = new InstrumentList();
