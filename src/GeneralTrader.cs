@@ -1013,12 +1013,12 @@ namespace DrameTro.OQ.GSP
             {
                 bool quotesValid = false;//quotes是否有效
                 StrategyLogManager log = new StrategyLogManager();
-                foreach (Instrument inst in ((OpenQuant.API.Strategy)Strategy).Instruments)
+                foreach (Instrument inst in Strategy.Instruments)
                 {
                     quotesValid = quotesValid || (Clock.Now - inst.Quote.DateTime) < TimeSpan.FromHours(24);
                     log.AddInstrument(inst);
-                    log.AddQuotes(inst.Symbol, ((OpenQuant.API.Strategy)Strategy).GetQuotes(inst), true);
-                    log.AddTrades(inst.Symbol, ((OpenQuant.API.Strategy)Strategy).GetTrades(inst), true);
+                    log.AddQuotes(inst.Symbol, Strategy.GetQuotes(inst), true);
+                    log.AddTrades(inst.Symbol, Strategy.GetTrades(inst), true);
 
                 }
 
@@ -1037,7 +1037,7 @@ namespace DrameTro.OQ.GSP
 
                 if (quotesValid)
                 {
-                    foreach (var order in ((OpenQuant.API.Strategy)Strategy).Orders)
+                    foreach (var order in Strategy.Orders)
                     {
                         // Takes orders after 20:00 of the previous calendar day, so a night
                         // session is logged with the following day.
@@ -1187,10 +1187,10 @@ namespace DrameTro.OQ.GSP
 
                 Directory.CreateDirectory(dataFileDirectory);
 
-                foreach (Instrument instrument in ((OpenQuant.API.Strategy)Strategy).Instruments)
+                foreach (Instrument instrument in Strategy.Instruments)
                 {
                     //输出Quote
-                    QuoteSeries quotes = ((OpenQuant.API.Strategy)Strategy).GetQuotes(instrument);
+                    QuoteSeries quotes = Strategy.GetQuotes(instrument);
                     if (quotes.Count > 0)
                     {
                         var sb = new StringBuilder();
@@ -1210,7 +1210,7 @@ namespace DrameTro.OQ.GSP
                     }
 
                     //输出Trade
-                    TradeSeries trades = ((OpenQuant.API.Strategy)Strategy).GetTrades(instrument);
+                    TradeSeries trades = Strategy.GetTrades(instrument);
                     if (trades.Count > 0)
                     {
                         var sb = new StringBuilder();
@@ -1382,8 +1382,8 @@ namespace DrameTro.OQ.GSP
                 string extStr = "";
                 if (m.ExtraFields.Count > 0)
                 {
-                    string[] strings = (from p in m.ExtraFields.ToList<KeyValuePair<string, object>>()
-                                        select p.Key + "=" + p.Value).ToArray<string>();
+                    string[] strings = (from p in m.ExtraFields.ToList()
+                                        select p.Key + "=" + p.Value).ToArray();
                     extStr = string.Join("&", strings);
                 }
                 else
@@ -1903,7 +1903,7 @@ namespace DrameTro.OQ.GSP
         public List<Instrument> GetInstrumentList()
         {
             List<Instrument> instList = new List<Instrument>();
-            foreach (Instrument inst in ((OpenQuant.API.Strategy)Strategy).Instruments)
+            foreach (Instrument inst in Strategy.Instruments)
             {
                 instList.Add(inst);
             }
