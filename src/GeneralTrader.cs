@@ -211,7 +211,7 @@ namespace DrameTro.OQ.GSP
                 double instTickSize = this.Contracts[0].Instrument.TickSize;
                 // Exact double equality. Any difference, including rounding, brings up the
                 // warning, but startup continues.
-                if (!(this.TraderParam.SpreadTickSize == instTickSize))
+                if (this.TraderParam.SpreadTickSize != instTickSize)
                 {
                     string msg = "{0} SpreadTickSize设置可能有误请检查,TraderParam.SpreadTickSize={1}, {2} Ticksize={3}";
                     System.Windows.Forms.MessageBox.Show(string.Format(msg, this.TraderID.StrategyName, this.TraderParam.SpreadTickSize, Contracts[0].Instrument.Symbol, instTickSize));
