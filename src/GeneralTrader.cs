@@ -394,7 +394,7 @@ namespace DrameTro.OQ.GSP
                 string spreadFormat = "";
                 foreach (var c in this.Contracts)
                 {
-                    var tmp =  (c.SpreadFactor * c.Direction);
+                    var tmp =  c.SpreadFactor * c.Direction;
                     if(tmp > 0 && spreadFormat.Length >0)
                     {
                         spreadFormat += "+" + tmp.ToString("N0") + "*" + c.Symbol;
@@ -1481,7 +1481,7 @@ namespace DrameTro.OQ.GSP
                 pairsInfo.Add(subTrader.Pairs.List[0].TitleToString().Replace('\t', ',').Replace("ID", "id"));
                 foreach (var pair in subTrader.Pairs.List)
                 {
-                    if ((pair.PairStatus == PairStatus.DONE_BY_DIVERGE_CONVERGE || pair.PairStatus == PairStatus.DONE_BY_REV_DIVERGE_CONVERGE))
+                    if (pair.PairStatus == PairStatus.DONE_BY_DIVERGE_CONVERGE || pair.PairStatus == PairStatus.DONE_BY_REV_DIVERGE_CONVERGE)
                         pairsInfo.Add(pair.ToString().Replace('\t', ','));
                 }
                 File.WriteAllLines(logPath + "/" + this.TraderID.StrategyName + ".pairs.csv", pairsInfo.ToArray());
@@ -1527,7 +1527,7 @@ namespace DrameTro.OQ.GSP
             //输出pnlManager
             var pnlList = this.SubTraders[0].PnLManagerList;
             List<string> pnlManagerLog = new List<string>();
-            pnlManagerLog.Add(("DateTime,PnL,Cost,NAV,Margin"));
+            pnlManagerLog.Add("DateTime,PnL,Cost,NAV,Margin");
             foreach (var pm in pnlList)
             {
                 pnlManagerLog.Add(string.Join(",",pm.DateTime,pm.TotalPnL,pm.TotalCost,pm.Nav,pm.Margin));
@@ -1675,7 +1675,7 @@ namespace DrameTro.OQ.GSP
             string spreadFormat = "";
             foreach (var c in this.Contracts)
             {
-                var tmp = (c.SpreadFactor * c.Direction);
+                var tmp = c.SpreadFactor * c.Direction;
                 if (tmp > 0 && spreadFormat.Length > 0)
                 {
                     spreadFormat += "+" + tmp.ToString("N0") + "*" + c.Symbol;
