@@ -224,7 +224,6 @@ namespace DrameTro.OQ.GSP
                 else
                 {
                     //回测字符的ctpspi账户currentValue为空
-                    SharedData SD = SharedData.GetSharedData("CTPFutureProvider", "888");
                     this.SubTraders = new SubTraderManager();
                     this.SubTraders.Initialize(this, SharedData.GetAllSharedData().ToList(), tempAccs);
                     // In backtest the account keyed "888" is forced to trading enabled and not
@@ -1326,8 +1325,7 @@ namespace DrameTro.OQ.GSP
                 DirectoryInfo info = new DirectoryInfo(logPath);
                 info.Create();
             }
-            var csvContent = this.OrderFilledLogs;
-            File.AppendAllLines(logPath + "/" + this.TraderID.StrategyTitle + "_OrderFilledLog_" + timeStamp + ".csv", csvContent);
+            File.AppendAllLines(logPath + "/" + this.TraderID.StrategyTitle + "_OrderFilledLog_" + timeStamp + ".csv", this.OrderFilledLogs);
             this.OrderFilledLogs.Clear();
         }
 
@@ -1396,8 +1394,7 @@ namespace DrameTro.OQ.GSP
 
                 sb.AppendLine(content);
             }
-            string value = sb.ToString();
-            return value;
+            return sb.ToString();
         }
 
         private string GetOrderExReportLog(OrderList orderList)
@@ -1569,7 +1566,6 @@ namespace DrameTro.OQ.GSP
                 // runs unless it falls in the 00:00 minute.
                 if (!isAtSameMinuteOfDay(DateTime.Now, this.timerSchedulerLastElapsedMintue))
                 {
-                    var lastElapsedMinute = this.timerSchedulerLastElapsedMintue;
                     this.timerSchedulerLastElapsedMintue = DateTime.Now;
 
                     foreach (var subTrader in this.SubTraders)
@@ -1616,10 +1612,7 @@ namespace DrameTro.OQ.GSP
 
                         if (this.TraderParam.StrategyLogEnable)
                         {
-                            new Action(() =>
-                            {
-                                this.SaveStrategyLogToFile();
-                            }).Invoke();
+                            this.SaveStrategyLogToFile();
                         }
 
                         this.ErrorMsgs.Clear();
@@ -1896,8 +1889,7 @@ namespace DrameTro.OQ.GSP
         /// </summary>
         public double TickSizeRound(double number, double ticksize)
         {
-            number = Math.Round(number / ticksize) * ticksize;
-            return number;
+            return Math.Round(number / ticksize) * ticksize;
         }
 
         public List<Instrument> GetInstrumentList()
