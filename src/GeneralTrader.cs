@@ -236,8 +236,8 @@ namespace DrameTro.OQ.GSP
                     {
                         // backTestParam is read as a URL query string, for example "grid=..."; it
                         // is used only when that key is present.
-                        NameValueCollection scheduler = HttpUtility.ParseQueryString(backTestParam);
-                        string grid = scheduler["grid"];
+                        NameValueCollection query = HttpUtility.ParseQueryString(backTestParam);
+                        string grid = query["grid"];
                         if (grid != null)
                         {
                             this.SubTraders["888"].ResetGridByParam(grid);
@@ -393,13 +393,13 @@ namespace DrameTro.OQ.GSP
                 string spreadFormat = "";
                 foreach (var c in this.Contracts)
                 {
-                    var tmp =  c.SpreadFactor * c.Direction;
-                    if(tmp > 0 && spreadFormat.Length >0)
+                    var factor =  c.SpreadFactor * c.Direction;
+                    if(factor > 0 && spreadFormat.Length >0)
                     {
-                        spreadFormat += "+" + tmp.ToString("N0") + "*" + c.Symbol;
+                        spreadFormat += "+" + factor.ToString("N0") + "*" + c.Symbol;
                     }else
                     {
-                        spreadFormat += tmp.ToString("N0") + "*" + c.Symbol;
+                        spreadFormat += factor.ToString("N0") + "*" + c.Symbol;
                     }
                 }
                 spreadFormat = "Spread=" + spreadFormat;
@@ -511,12 +511,12 @@ namespace DrameTro.OQ.GSP
             // SpreadTickSize 0.2 and FakeTickThreshold 5 the threshold is 1, so 4 > 1 and the
             // result is true.
             double spreadMove = pairDirection * (oldSpread - newSpread);
-            // Direct picks which side of the first leg's book this spread uses: Ask when the pair
+            // legSide picks which side of the first leg's book this spread uses: Ask when the pair
             // direction and the leg direction agree, Bid when they do not.
-            int Direct = pairDirection * this.FirstLegContract.Direction;
-            double firstLegQuote = Direct == 1 ? newFirstLegQuote.Ask : newFirstLegQuote.Bid;
-            double oldFirstlegQuote = Direct == 1 ? oldFirstLegQuote.Ask : oldFirstLegQuote.Bid;
-            double spreadMoveByHedgeLegQuote = Direct * (oldFirstlegQuote - firstLegQuote) * FirstLegContract.SpreadFactor;
+            int legSide = pairDirection * this.FirstLegContract.Direction;
+            double newFirstLegPrice = legSide == 1 ? newFirstLegQuote.Ask : newFirstLegQuote.Bid;
+            double oldFirstLegPrice = legSide == 1 ? oldFirstLegQuote.Ask : oldFirstLegQuote.Bid;
+            double spreadMoveByHedgeLegQuote = legSide * (oldFirstLegPrice - newFirstLegPrice) * FirstLegContract.SpreadFactor;
             double remain = spreadMove - spreadMoveByHedgeLegQuote;
             double spreadThreshold = this.TraderParam.SpreadTickSize * this.TraderParam.FakeTickThreshold;
             // All three conditions must hold. A small move, a move the first leg fully explains,
@@ -1088,8 +1088,8 @@ namespace DrameTro.OQ.GSP
                     }
                     // Live log names carry the minutes since start, for example "_95m"; other
                     // modes use "sim".
-                    string sssLogTag = this.Strategy.IsLiveMode ? (Clock.Now-this.StrategyStartTime).TotalMinutes.ToString("F0")+"m": "sim";
-                    string fileName = logPath + "/" + this.TraderID.StrategyName + this.StrategyStartTime.ToString("_yyMMdd_HHmmss_") + sssLogTag + ".slog";
+                    string logTag = this.Strategy.IsLiveMode ? (Clock.Now-this.StrategyStartTime).TotalMinutes.ToString("F0")+"m": "sim";
+                    string fileName = logPath + "/" + this.TraderID.StrategyName + this.StrategyStartTime.ToString("_yyMMdd_HHmmss_") + logTag + ".slog";
                     log.WriteLogFile(fileName);
 
                 }
@@ -1373,8 +1373,8 @@ namespace DrameTro.OQ.GSP
         private string GetOrderListLog(OrderList orderList)
         {
             StringBuilder sb = new StringBuilder();
-            string cvsHeader = "HashCode,DateTime,Symbol,Side,Type,TimeInForce,Qty,CumQty,LeavesQty,AvgPrice,Price,Status,OrderID,Account,Text,ExtraFields";
-            sb.AppendLine(cvsHeader);
+            string csvHeader = "HashCode,DateTime,Symbol,Side,Type,TimeInForce,Qty,CumQty,LeavesQty,AvgPrice,Price,Status,OrderID,Account,Text,ExtraFields";
+            sb.AppendLine(csvHeader);
             foreach (Order m in orderList)
             {
                 string extStr = "";
@@ -1400,8 +1400,8 @@ namespace DrameTro.OQ.GSP
         private string GetOrderExReportLog(OrderList orderList)
         {
             StringBuilder sb = new StringBuilder();
-            string cvsHeader = "HashCode,TransactTime,OrderStatus,ReportStatus,OrderQty,CumQty,LeavesQty,LastQty,LastPx,AvgPx,Text";
-            sb.AppendLine(cvsHeader);
+            string csvHeader = "HashCode,TransactTime,OrderStatus,ReportStatus,OrderQty,CumQty,LeavesQty,LastQty,LastPx,AvgPx,Text";
+            sb.AppendLine(csvHeader);
             foreach (Order m in orderList)
             {
                 foreach (ExecutionReport exR in m.ExecutionReports)
@@ -1492,14 +1492,14 @@ namespace DrameTro.OQ.GSP
             // closed by DONE_BY_DIVERGE_CONVERGE.
             double avgSpread = Math.Abs(netLots) > 0 ?subTrader.Pairs.List.Where(p => p.PairStatus == PairStatus.DONE_BY_DIVERGE_CONVERGE).Select(p => p.SpreadOnAdjust).DefaultIfEmpty(0).Average():0;
             double endingBuySpread = 0, endingSellSpread = 0;
-            DateTime endestDate = DateTime.MinValue;
+            DateTime endingTime = DateTime.MinValue;
             // The ending spreads are medians over the last window of each series. They are
             // computed only when both series hold more than 40 points, and otherwise stay 0.
             if (this.BuySpread.Count > 40 && this.SellSpread.Count > 40)
             {
                 endingBuySpread = this.BuySpread.GetMedian(this.BuySpread.Count - 30, this.BuySpread.Count - 1);
                 endingSellSpread = this.SellSpread.GetMedian(this.SellSpread.Count - 30, this.SellSpread.Count - 1);
-                endestDate = this.BuySpread.GetDateTime(this.BuySpread.Count -1);
+                endingTime = this.BuySpread.GetDateTime(this.BuySpread.Count -1);
             }
            
 
@@ -1516,7 +1516,7 @@ namespace DrameTro.OQ.GSP
                                                                     ,avgSpread
                                                                     ,endingBuySpread
                                                                     ,endingSellSpread
-                                                                    ,endestDate});
+                                                                    ,endingTime});
             
 
             File.WriteAllText(logPath + "/" + this.TraderID.StrategyName + ".statistics.csv",title+"\r\n"+content);
@@ -1668,14 +1668,14 @@ namespace DrameTro.OQ.GSP
             string spreadFormat = "";
             foreach (var c in this.Contracts)
             {
-                var tmp = c.SpreadFactor * c.Direction;
-                if (tmp > 0 && spreadFormat.Length > 0)
+                var factor = c.SpreadFactor * c.Direction;
+                if (factor > 0 && spreadFormat.Length > 0)
                 {
-                    spreadFormat += "+" + tmp.ToString("N0") + "*" + c.Symbol;
+                    spreadFormat += "+" + factor.ToString("N0") + "*" + c.Symbol;
                 }
                 else
                 {
-                    spreadFormat += tmp.ToString("N0") + "*" + c.Symbol;
+                    spreadFormat += factor.ToString("N0") + "*" + c.Symbol;
                 }
             }
             spreadFormat = "Spread=" + spreadFormat + "\t" + "FirstLeg=" + this.FirstLegContract.Symbol;
@@ -1755,8 +1755,8 @@ namespace DrameTro.OQ.GSP
                 List<PositionInfo> posListInTrader = new List<PositionInfo>();
                 foreach (var p in SharedData.TraderPositionDict.Values)
                 {
-                    var tmp = p as ITraderPositionInfo;
-                    posListInTrader.AddRange(tmp.GetPositionInfoInTrader());
+                    var trader = p as ITraderPositionInfo;
+                    posListInTrader.AddRange(trader.GetPositionInfoInTrader());
                 }
                 var symbolsInTrader = posListInTrader.ConvertAll<string>(p => p.Symbol).Distinct().ToList();
                 symbolsInTrader.Sort();
@@ -1764,8 +1764,8 @@ namespace DrameTro.OQ.GSP
                 List<string> accIDsInTrader = new List<string>();
                 foreach (var p in SharedData.TraderPositionDict.Values)
                 {
-                    var tmp = p as ITraderPositionInfo;
-                    accIDsInTrader.AddRange(tmp.GetAccountIDInTrader());
+                    var trader = p as ITraderPositionInfo;
+                    accIDsInTrader.AddRange(trader.GetAccountIDInTrader());
                 }
                 accIDsInTrader = accIDsInTrader.Distinct().ToList();
 
@@ -1799,10 +1799,10 @@ namespace DrameTro.OQ.GSP
                 foreach (var posInAccount in posListInAccount)
                 {
                     var netLotInAccount = posInAccount.LongQty - posInAccount.ShortQty;
-                    var tmps = posListInTrader.Where(p => p.AccountID == posInAccount.AccountID && p.Symbol == posInAccount.Symbol);
+                    var traderPositions = posListInTrader.Where(p => p.AccountID == posInAccount.AccountID && p.Symbol == posInAccount.Symbol);
                     // A flat account position with no trader entry is accepted; only a non-zero
                     // position the traders do not know about is reported.
-                    if (netLotInAccount != 0 && tmps.FirstOrDefault() == null)
+                    if (netLotInAccount != 0 && traderPositions.FirstOrDefault() == null)
                     {
                         ret = false;
                         sb.AppendLine(string.Format("#{0},{1},仓位有误,QtyInAccount={2},QtyInTrader={3},Diff={4},", posInAccount.AccountID, posInAccount.Symbol
@@ -1813,7 +1813,7 @@ namespace DrameTro.OQ.GSP
                         // When several traders hold the same symbol in one account, their lots are
                         // summed before comparing. Example: two traders at +2 and -1 give 1, and
                         // an account at 1 matches.
-                        var netLotInTrader = tmps.Sum(p => p.LongQty) - tmps.Sum(p => p.ShortQty);
+                        var netLotInTrader = traderPositions.Sum(p => p.LongQty) - traderPositions.Sum(p => p.ShortQty);
                         if (netLotInAccount != netLotInTrader)
                         {
                             ret = false;
@@ -1828,14 +1828,14 @@ namespace DrameTro.OQ.GSP
                 {
                     foreach (var accountID in accIDsInTrader)
                     {
-                        var tmp = posListInTrader.Where(p => p.Symbol == symbol && p.AccountID == accountID);
-                        if (tmp.Count() > 0)
+                        var traderPositions = posListInTrader.Where(p => p.Symbol == symbol && p.AccountID == accountID);
+                        if (traderPositions.Count() > 0)
                         {
                             // Symbols and accounts come from the traders, so a pair that only the
                             // account holds is caught by the loop above, not here.
-                            var netLotInTrader = tmp.Sum(p => p.LongQty - p.ShortQty);
-                            var tmpInAccount = posListInAccount.Where(p => p.Symbol == symbol && p.AccountID == accountID);
-                            if (netLotInTrader != 0 && tmpInAccount.Count() == 0)
+                            var netLotInTrader = traderPositions.Sum(p => p.LongQty - p.ShortQty);
+                            var accountPositions = posListInAccount.Where(p => p.Symbol == symbol && p.AccountID == accountID);
+                            if (netLotInTrader != 0 && accountPositions.Count() == 0)
                             {
                                 ret = false;
                                 sb.AppendLine(string.Format("#{0}在Account[{1}]中不存在,在Trader中总仓位为{2}", symbol, accountID, netLotInTrader));
@@ -1908,8 +1908,8 @@ namespace DrameTro.OQ.GSP
         /// </summary>
         public string GetInstrumentTitle(string instrumentID)
         {
-            var letterDigital = "0123456789";
-            int index = instrumentID.IndexOfAny(letterDigital.ToCharArray());
+            var digits = "0123456789";
+            int index = instrumentID.IndexOfAny(digits.ToCharArray());
             if (index > 0)
             {
                 return instrumentID.Remove(index);
@@ -2052,9 +2052,9 @@ namespace DrameTro.OQ.GSP
 
         public static T GetPrivateField<T>(object instance, string fieldname)
         {
-            BindingFlags flag = BindingFlags.Instance | BindingFlags.NonPublic;
+            BindingFlags bindingFlags = BindingFlags.Instance | BindingFlags.NonPublic;
             Type type = instance.GetType();
-            FieldInfo field = type.GetField(fieldname, flag);
+            FieldInfo field = type.GetField(fieldname, bindingFlags);
             return (T)field.GetValue(instance);
         }
 
