@@ -50,7 +50,7 @@ namespace DrameTro.OQ.GSP
         private System.Timers.Timer timerStatusCheck;
 
         public TradingTimeManager TradingTimeManager = new TradingTimeManager();
-        private DateTime timerSchedulerLastElapsedMintue = DateTime.MinValue;
+        private DateTime timerSchedulerLastElapsedMinute = DateTime.MinValue;
 
         private long timerStatusCheckCount = 0;
         public bool IsBuySpreadFakeTick = false;
@@ -61,7 +61,7 @@ namespace DrameTro.OQ.GSP
         public string BackTestParam = "";
         private int TraderIndex = 0;
         private List<string> OrderFilledLogs = new List<string>();
-        private int AccountRountOffset = 0;
+        private int AccountRoundOffset = 0;
         private DateTime LastSaveQuotesAndTradesTime = DateTime.Now;
         public GeneralTrader()
         {
@@ -861,7 +861,7 @@ namespace DrameTro.OQ.GSP
 
         /// <summary>
         /// Hands the tick to every sub-trader once, starting at a rotating index so no account is
-        /// always served first. Example: with 3 accounts and AccountRountOffset 5, the order is 2,
+        /// always served first. Example: with 3 accounts and AccountRoundOffset 5, the order is 2,
         /// 0, 1.
         /// </summary>
         private void OnTickProcess(Instrument instrument)
@@ -869,13 +869,13 @@ namespace DrameTro.OQ.GSP
             int count = this.SubTraders.Count;
             for(int i = 0; i < count ;i++)
             {
-                int accIndex = (this.AccountRountOffset + i) % count;
+                int accIndex = (this.AccountRoundOffset + i) % count;
                 SubTrader subTrader = this.SubTraders[accIndex];
                 subTrader.OnTickProcess(instrument);
             }
             // Advances the starting account for the next tick; the modulo above keeps the index
             // inside the list.
-            this.AccountRountOffset ++ ;
+            this.AccountRoundOffset ++ ;
             
         }
 
@@ -1564,9 +1564,9 @@ namespace DrameTro.OQ.GSP
                 // Only the time of day is compared, so the same minute on a different day counts
                 // as the same minute. The MinValue start is minute 0, so the first elapsed event
                 // runs unless it falls in the 00:00 minute.
-                if (!isAtSameMinuteOfDay(DateTime.Now, this.timerSchedulerLastElapsedMintue))
+                if (!isAtSameMinuteOfDay(DateTime.Now, this.timerSchedulerLastElapsedMinute))
                 {
-                    this.timerSchedulerLastElapsedMintue = DateTime.Now;
+                    this.timerSchedulerLastElapsedMinute = DateTime.Now;
 
                     foreach (var subTrader in this.SubTraders)
                     {
