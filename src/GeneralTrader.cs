@@ -50,7 +50,7 @@ namespace DrameTro.OQ.GSP
         private System.Timers.Timer timerStatusCheck;
 
         public TradingTimeManager TradingTimeManager = new TradingTimeManager();
-        private DateTime timerSchedulerLastElapsedMintue = DateTime.MinValue;
+        private DateTime timerSchedulerLastElapsedMinute = DateTime.MinValue;
 
         private long timerStatusCheckCount = 0;
         public bool IsBuySpreadFakeTick = false;
@@ -61,7 +61,7 @@ namespace DrameTro.OQ.GSP
         public string BackTestParam = "";
         private int TraderIndex = 0;
         private List<string> OrderFilledLogs = new List<string>();
-        private int AccountRountOffset = 0;
+        private int AccountRoundOffset = 0;
         private DateTime LastSaveQuotesAndTradesTime = DateTime.Now;
         public GeneralTrader()
         {
@@ -211,7 +211,7 @@ namespace DrameTro.OQ.GSP
                 double instTickSize = this.Contracts[0].Instrument.TickSize;
                 // Exact double equality. Any difference, including rounding, brings up the
                 // warning, but startup continues.
-                if (!(this.TraderParam.SpreadTickSize == instTickSize))
+                if (this.TraderParam.SpreadTickSize != instTickSize)
                 {
                     string msg = "{0} SpreadTickSize设置可能有误请检查,TraderParam.SpreadTickSize={1}, {2} Ticksize={3}";
                     System.Windows.Forms.MessageBox.Show(string.Format(msg, this.TraderID.StrategyName, this.TraderParam.SpreadTickSize, Contracts[0].Instrument.Symbol, instTickSize));
@@ -224,7 +224,6 @@ namespace DrameTro.OQ.GSP
                 else
                 {
                     //回测字符的ctpspi账户currentValue为空
-                    SharedData SD = SharedData.GetSharedData("CTPFutureProvider", "888");
                     this.SubTraders = new SubTraderManager();
                     this.SubTraders.Initialize(this, SharedData.GetAllSharedData().ToList(), tempAccs);
                     // In backtest the account keyed "888" is forced to trading enabled and not
@@ -237,8 +236,8 @@ namespace DrameTro.OQ.GSP
                     {
                         // backTestParam is read as a URL query string, for example "grid=..."; it
                         // is used only when that key is present.
-                        NameValueCollection scheduler = HttpUtility.ParseQueryString(backTestParam);
-                        string grid = scheduler["grid"];
+                        NameValueCollection query = HttpUtility.ParseQueryString(backTestParam);
+                        string grid = query["grid"];
                         if (grid != null)
                         {
                             this.SubTraders["888"].ResetGridByParam(grid);
@@ -394,13 +393,13 @@ namespace DrameTro.OQ.GSP
                 string spreadFormat = "";
                 foreach (var c in this.Contracts)
                 {
-                    var tmp =  (c.SpreadFactor * c.Direction);
-                    if(tmp > 0 && spreadFormat.Length >0)
+                    var factor =  c.SpreadFactor * c.Direction;
+                    if(factor > 0 && spreadFormat.Length >0)
                     {
-                        spreadFormat += "+" + tmp.ToString("N0") + "*" + c.Symbol;
+                        spreadFormat += "+" + factor.ToString("N0") + "*" + c.Symbol;
                     }else
                     {
-                        spreadFormat += tmp.ToString("N0") + "*" + c.Symbol;
+                        spreadFormat += factor.ToString("N0") + "*" + c.Symbol;
                     }
                 }
                 spreadFormat = "Spread=" + spreadFormat;
@@ -512,12 +511,12 @@ namespace DrameTro.OQ.GSP
             // SpreadTickSize 0.2 and FakeTickThreshold 5 the threshold is 1, so 4 > 1 and the
             // result is true.
             double spreadMove = pairDirection * (oldSpread - newSpread);
-            // Direct picks which side of the first leg's book this spread uses: Ask when the pair
+            // legSide picks which side of the first leg's book this spread uses: Ask when the pair
             // direction and the leg direction agree, Bid when they do not.
-            int Direct = pairDirection * this.FirstLegContract.Direction;
-            double firstLegQuote = Direct == 1 ? newFirstLegQuote.Ask : newFirstLegQuote.Bid;
-            double oldFirstlegQuote = Direct == 1 ? oldFirstLegQuote.Ask : oldFirstLegQuote.Bid;
-            double spreadMoveByHedgeLegQuote = Direct * (oldFirstlegQuote - firstLegQuote) * FirstLegContract.SpreadFactor;
+            int legSide = pairDirection * this.FirstLegContract.Direction;
+            double newFirstLegPrice = legSide == 1 ? newFirstLegQuote.Ask : newFirstLegQuote.Bid;
+            double oldFirstLegPrice = legSide == 1 ? oldFirstLegQuote.Ask : oldFirstLegQuote.Bid;
+            double spreadMoveByHedgeLegQuote = legSide * (oldFirstLegPrice - newFirstLegPrice) * FirstLegContract.SpreadFactor;
             double remain = spreadMove - spreadMoveByHedgeLegQuote;
             double spreadThreshold = this.TraderParam.SpreadTickSize * this.TraderParam.FakeTickThreshold;
             // All three conditions must hold. A small move, a move the first leg fully explains,
@@ -862,7 +861,7 @@ namespace DrameTro.OQ.GSP
 
         /// <summary>
         /// Hands the tick to every sub-trader once, starting at a rotating index so no account is
-        /// always served first. Example: with 3 accounts and AccountRountOffset 5, the order is 2,
+        /// always served first. Example: with 3 accounts and AccountRoundOffset 5, the order is 2,
         /// 0, 1.
         /// </summary>
         private void OnTickProcess(Instrument instrument)
@@ -870,13 +869,13 @@ namespace DrameTro.OQ.GSP
             int count = this.SubTraders.Count;
             for(int i = 0; i < count ;i++)
             {
-                int accIndex = (this.AccountRountOffset + i) % count;
+                int accIndex = (this.AccountRoundOffset + i) % count;
                 SubTrader subTrader = this.SubTraders[accIndex];
                 subTrader.OnTickProcess(instrument);
             }
             // Advances the starting account for the next tick; the modulo above keeps the index
             // inside the list.
-            this.AccountRountOffset ++ ;
+            this.AccountRoundOffset ++ ;
             
         }
 
@@ -1013,12 +1012,12 @@ namespace DrameTro.OQ.GSP
             {
                 bool quotesValid = false;//quotes是否有效
                 StrategyLogManager log = new StrategyLogManager();
-                foreach (Instrument inst in ((OpenQuant.API.Strategy)Strategy).Instruments)
+                foreach (Instrument inst in Strategy.Instruments)
                 {
                     quotesValid = quotesValid || (Clock.Now - inst.Quote.DateTime) < TimeSpan.FromHours(24);
                     log.AddInstrument(inst);
-                    log.AddQuotes(inst.Symbol, ((OpenQuant.API.Strategy)Strategy).GetQuotes(inst), true);
-                    log.AddTrades(inst.Symbol, ((OpenQuant.API.Strategy)Strategy).GetTrades(inst), true);
+                    log.AddQuotes(inst.Symbol, Strategy.GetQuotes(inst), true);
+                    log.AddTrades(inst.Symbol, Strategy.GetTrades(inst), true);
 
                 }
 
@@ -1037,7 +1036,7 @@ namespace DrameTro.OQ.GSP
 
                 if (quotesValid)
                 {
-                    foreach (var order in ((OpenQuant.API.Strategy)Strategy).Orders)
+                    foreach (var order in Strategy.Orders)
                     {
                         // Takes orders after 20:00 of the previous calendar day, so a night
                         // session is logged with the following day.
@@ -1089,8 +1088,8 @@ namespace DrameTro.OQ.GSP
                     }
                     // Live log names carry the minutes since start, for example "_95m"; other
                     // modes use "sim".
-                    string sssLogTag = this.Strategy.IsLiveMode ? (Clock.Now-this.StrategyStartTime).TotalMinutes.ToString("F0")+"m": "sim";
-                    string fileName = logPath + "/" + this.TraderID.StrategyName + this.StrategyStartTime.ToString("_yyMMdd_HHmmss_") + sssLogTag + ".slog";
+                    string logTag = this.Strategy.IsLiveMode ? (Clock.Now-this.StrategyStartTime).TotalMinutes.ToString("F0")+"m": "sim";
+                    string fileName = logPath + "/" + this.TraderID.StrategyName + this.StrategyStartTime.ToString("_yyMMdd_HHmmss_") + logTag + ".slog";
                     log.WriteLogFile(fileName);
 
                 }
@@ -1187,10 +1186,10 @@ namespace DrameTro.OQ.GSP
 
                 Directory.CreateDirectory(dataFileDirectory);
 
-                foreach (Instrument instrument in ((OpenQuant.API.Strategy)Strategy).Instruments)
+                foreach (Instrument instrument in Strategy.Instruments)
                 {
                     //输出Quote
-                    QuoteSeries quotes = ((OpenQuant.API.Strategy)Strategy).GetQuotes(instrument);
+                    QuoteSeries quotes = Strategy.GetQuotes(instrument);
                     if (quotes.Count > 0)
                     {
                         var sb = new StringBuilder();
@@ -1210,7 +1209,7 @@ namespace DrameTro.OQ.GSP
                     }
 
                     //输出Trade
-                    TradeSeries trades = ((OpenQuant.API.Strategy)Strategy).GetTrades(instrument);
+                    TradeSeries trades = Strategy.GetTrades(instrument);
                     if (trades.Count > 0)
                     {
                         var sb = new StringBuilder();
@@ -1326,8 +1325,7 @@ namespace DrameTro.OQ.GSP
                 DirectoryInfo info = new DirectoryInfo(logPath);
                 info.Create();
             }
-            var csvContent = this.OrderFilledLogs;
-            File.AppendAllLines(logPath + "/" + this.TraderID.StrategyTitle + "_OrderFilledLog_" + timeStamp + ".csv", csvContent);
+            File.AppendAllLines(logPath + "/" + this.TraderID.StrategyTitle + "_OrderFilledLog_" + timeStamp + ".csv", this.OrderFilledLogs);
             this.OrderFilledLogs.Clear();
         }
 
@@ -1375,15 +1373,15 @@ namespace DrameTro.OQ.GSP
         private string GetOrderListLog(OrderList orderList)
         {
             StringBuilder sb = new StringBuilder();
-            string cvsHeader = "HashCode,DateTime,Symbol,Side,Type,TimeInForce,Qty,CumQty,LeavesQty,AvgPrice,Price,Status,OrderID,Account,Text,ExtraFields";
-            sb.AppendLine(cvsHeader);
+            string csvHeader = "HashCode,DateTime,Symbol,Side,Type,TimeInForce,Qty,CumQty,LeavesQty,AvgPrice,Price,Status,OrderID,Account,Text,ExtraFields";
+            sb.AppendLine(csvHeader);
             foreach (Order m in orderList)
             {
                 string extStr = "";
                 if (m.ExtraFields.Count > 0)
                 {
-                    string[] strings = (from p in m.ExtraFields.ToList<KeyValuePair<string, object>>()
-                                        select p.Key + "=" + p.Value).ToArray<string>();
+                    string[] strings = (from p in m.ExtraFields.ToList()
+                                        select p.Key + "=" + p.Value).ToArray();
                     extStr = string.Join("&", strings);
                 }
                 else
@@ -1396,15 +1394,14 @@ namespace DrameTro.OQ.GSP
 
                 sb.AppendLine(content);
             }
-            string value = sb.ToString();
-            return value;
+            return sb.ToString();
         }
 
         private string GetOrderExReportLog(OrderList orderList)
         {
             StringBuilder sb = new StringBuilder();
-            string cvsHeader = "HashCode,TransactTime,OrderStatus,ReportStatus,OrderQty,CumQty,LeavesQty,LastQty,LastPx,AvgPx,Text";
-            sb.AppendLine(cvsHeader);
+            string csvHeader = "HashCode,TransactTime,OrderStatus,ReportStatus,OrderQty,CumQty,LeavesQty,LastQty,LastPx,AvgPx,Text";
+            sb.AppendLine(csvHeader);
             foreach (Order m in orderList)
             {
                 foreach (ExecutionReport exR in m.ExecutionReports)
@@ -1481,7 +1478,7 @@ namespace DrameTro.OQ.GSP
                 pairsInfo.Add(subTrader.Pairs.List[0].TitleToString().Replace('\t', ',').Replace("ID", "id"));
                 foreach (var pair in subTrader.Pairs.List)
                 {
-                    if ((pair.PairStatus == PairStatus.DONE_BY_DIVERGE_CONVERGE || pair.PairStatus == PairStatus.DONE_BY_REV_DIVERGE_CONVERGE))
+                    if (pair.PairStatus == PairStatus.DONE_BY_DIVERGE_CONVERGE || pair.PairStatus == PairStatus.DONE_BY_REV_DIVERGE_CONVERGE)
                         pairsInfo.Add(pair.ToString().Replace('\t', ','));
                 }
                 File.WriteAllLines(logPath + "/" + this.TraderID.StrategyName + ".pairs.csv", pairsInfo.ToArray());
@@ -1495,14 +1492,14 @@ namespace DrameTro.OQ.GSP
             // closed by DONE_BY_DIVERGE_CONVERGE.
             double avgSpread = Math.Abs(netLots) > 0 ?subTrader.Pairs.List.Where(p => p.PairStatus == PairStatus.DONE_BY_DIVERGE_CONVERGE).Select(p => p.SpreadOnAdjust).DefaultIfEmpty(0).Average():0;
             double endingBuySpread = 0, endingSellSpread = 0;
-            DateTime endestDate = DateTime.MinValue;
+            DateTime endingTime = DateTime.MinValue;
             // The ending spreads are medians over the last window of each series. They are
             // computed only when both series hold more than 40 points, and otherwise stay 0.
             if (this.BuySpread.Count > 40 && this.SellSpread.Count > 40)
             {
                 endingBuySpread = this.BuySpread.GetMedian(this.BuySpread.Count - 30, this.BuySpread.Count - 1);
                 endingSellSpread = this.SellSpread.GetMedian(this.SellSpread.Count - 30, this.SellSpread.Count - 1);
-                endestDate = this.BuySpread.GetDateTime(this.BuySpread.Count -1);
+                endingTime = this.BuySpread.GetDateTime(this.BuySpread.Count -1);
             }
            
 
@@ -1519,7 +1516,7 @@ namespace DrameTro.OQ.GSP
                                                                     ,avgSpread
                                                                     ,endingBuySpread
                                                                     ,endingSellSpread
-                                                                    ,endestDate});
+                                                                    ,endingTime});
             
 
             File.WriteAllText(logPath + "/" + this.TraderID.StrategyName + ".statistics.csv",title+"\r\n"+content);
@@ -1527,7 +1524,7 @@ namespace DrameTro.OQ.GSP
             //输出pnlManager
             var pnlList = this.SubTraders[0].PnLManagerList;
             List<string> pnlManagerLog = new List<string>();
-            pnlManagerLog.Add(("DateTime,PnL,Cost,NAV,Margin"));
+            pnlManagerLog.Add("DateTime,PnL,Cost,NAV,Margin");
             foreach (var pm in pnlList)
             {
                 pnlManagerLog.Add(string.Join(",",pm.DateTime,pm.TotalPnL,pm.TotalCost,pm.Nav,pm.Margin));
@@ -1567,10 +1564,9 @@ namespace DrameTro.OQ.GSP
                 // Only the time of day is compared, so the same minute on a different day counts
                 // as the same minute. The MinValue start is minute 0, so the first elapsed event
                 // runs unless it falls in the 00:00 minute.
-                if (!isAtSameMinuteOfDay(DateTime.Now, this.timerSchedulerLastElapsedMintue))
+                if (!isAtSameMinuteOfDay(DateTime.Now, this.timerSchedulerLastElapsedMinute))
                 {
-                    var lastElapsedMinute = this.timerSchedulerLastElapsedMintue;
-                    this.timerSchedulerLastElapsedMintue = DateTime.Now;
+                    this.timerSchedulerLastElapsedMinute = DateTime.Now;
 
                     foreach (var subTrader in this.SubTraders)
                     {
@@ -1616,10 +1612,7 @@ namespace DrameTro.OQ.GSP
 
                         if (this.TraderParam.StrategyLogEnable)
                         {
-                            new Action(() =>
-                            {
-                                this.SaveStrategyLogToFile();
-                            }).Invoke();
+                            this.SaveStrategyLogToFile();
                         }
 
                         this.ErrorMsgs.Clear();
@@ -1675,14 +1668,14 @@ namespace DrameTro.OQ.GSP
             string spreadFormat = "";
             foreach (var c in this.Contracts)
             {
-                var tmp = (c.SpreadFactor * c.Direction);
-                if (tmp > 0 && spreadFormat.Length > 0)
+                var factor = c.SpreadFactor * c.Direction;
+                if (factor > 0 && spreadFormat.Length > 0)
                 {
-                    spreadFormat += "+" + tmp.ToString("N0") + "*" + c.Symbol;
+                    spreadFormat += "+" + factor.ToString("N0") + "*" + c.Symbol;
                 }
                 else
                 {
-                    spreadFormat += tmp.ToString("N0") + "*" + c.Symbol;
+                    spreadFormat += factor.ToString("N0") + "*" + c.Symbol;
                 }
             }
             spreadFormat = "Spread=" + spreadFormat + "\t" + "FirstLeg=" + this.FirstLegContract.Symbol;
@@ -1762,8 +1755,8 @@ namespace DrameTro.OQ.GSP
                 List<PositionInfo> posListInTrader = new List<PositionInfo>();
                 foreach (var p in SharedData.TraderPositionDict.Values)
                 {
-                    var tmp = p as ITraderPositionInfo;
-                    posListInTrader.AddRange(tmp.GetPositionInfoInTrader());
+                    var trader = p as ITraderPositionInfo;
+                    posListInTrader.AddRange(trader.GetPositionInfoInTrader());
                 }
                 var symbolsInTrader = posListInTrader.ConvertAll<string>(p => p.Symbol).Distinct().ToList();
                 symbolsInTrader.Sort();
@@ -1771,8 +1764,8 @@ namespace DrameTro.OQ.GSP
                 List<string> accIDsInTrader = new List<string>();
                 foreach (var p in SharedData.TraderPositionDict.Values)
                 {
-                    var tmp = p as ITraderPositionInfo;
-                    accIDsInTrader.AddRange(tmp.GetAccountIDInTrader());
+                    var trader = p as ITraderPositionInfo;
+                    accIDsInTrader.AddRange(trader.GetAccountIDInTrader());
                 }
                 accIDsInTrader = accIDsInTrader.Distinct().ToList();
 
@@ -1806,10 +1799,10 @@ namespace DrameTro.OQ.GSP
                 foreach (var posInAccount in posListInAccount)
                 {
                     var netLotInAccount = posInAccount.LongQty - posInAccount.ShortQty;
-                    var tmps = posListInTrader.Where(p => p.AccountID == posInAccount.AccountID && p.Symbol == posInAccount.Symbol);
+                    var traderPositions = posListInTrader.Where(p => p.AccountID == posInAccount.AccountID && p.Symbol == posInAccount.Symbol);
                     // A flat account position with no trader entry is accepted; only a non-zero
                     // position the traders do not know about is reported.
-                    if (netLotInAccount != 0 && tmps.FirstOrDefault() == null)
+                    if (netLotInAccount != 0 && traderPositions.FirstOrDefault() == null)
                     {
                         ret = false;
                         sb.AppendLine(string.Format("#{0},{1},仓位有误,QtyInAccount={2},QtyInTrader={3},Diff={4},", posInAccount.AccountID, posInAccount.Symbol
@@ -1820,7 +1813,7 @@ namespace DrameTro.OQ.GSP
                         // When several traders hold the same symbol in one account, their lots are
                         // summed before comparing. Example: two traders at +2 and -1 give 1, and
                         // an account at 1 matches.
-                        var netLotInTrader = tmps.Sum(p => p.LongQty) - tmps.Sum(p => p.ShortQty);
+                        var netLotInTrader = traderPositions.Sum(p => p.LongQty) - traderPositions.Sum(p => p.ShortQty);
                         if (netLotInAccount != netLotInTrader)
                         {
                             ret = false;
@@ -1835,14 +1828,14 @@ namespace DrameTro.OQ.GSP
                 {
                     foreach (var accountID in accIDsInTrader)
                     {
-                        var tmp = posListInTrader.Where(p => p.Symbol == symbol && p.AccountID == accountID);
-                        if (tmp.Count() > 0)
+                        var traderPositions = posListInTrader.Where(p => p.Symbol == symbol && p.AccountID == accountID);
+                        if (traderPositions.Count() > 0)
                         {
                             // Symbols and accounts come from the traders, so a pair that only the
                             // account holds is caught by the loop above, not here.
-                            var netLotInTrader = tmp.Sum(p => p.LongQty - p.ShortQty);
-                            var tmpInAccount = posListInAccount.Where(p => p.Symbol == symbol && p.AccountID == accountID);
-                            if (netLotInTrader != 0 && tmpInAccount.Count() == 0)
+                            var netLotInTrader = traderPositions.Sum(p => p.LongQty - p.ShortQty);
+                            var accountPositions = posListInAccount.Where(p => p.Symbol == symbol && p.AccountID == accountID);
+                            if (netLotInTrader != 0 && accountPositions.Count() == 0)
                             {
                                 ret = false;
                                 sb.AppendLine(string.Format("#{0}在Account[{1}]中不存在,在Trader中总仓位为{2}", symbol, accountID, netLotInTrader));
@@ -1896,14 +1889,13 @@ namespace DrameTro.OQ.GSP
         /// </summary>
         public double TickSizeRound(double number, double ticksize)
         {
-            number = Math.Round(number / ticksize) * ticksize;
-            return number;
+            return Math.Round(number / ticksize) * ticksize;
         }
 
         public List<Instrument> GetInstrumentList()
         {
             List<Instrument> instList = new List<Instrument>();
-            foreach (Instrument inst in ((OpenQuant.API.Strategy)Strategy).Instruments)
+            foreach (Instrument inst in Strategy.Instruments)
             {
                 instList.Add(inst);
             }
@@ -1916,8 +1908,8 @@ namespace DrameTro.OQ.GSP
         /// </summary>
         public string GetInstrumentTitle(string instrumentID)
         {
-            var letterDigital = "0123456789";
-            int index = instrumentID.IndexOfAny(letterDigital.ToCharArray());
+            var digits = "0123456789";
+            int index = instrumentID.IndexOfAny(digits.ToCharArray());
             if (index > 0)
             {
                 return instrumentID.Remove(index);
@@ -2060,9 +2052,9 @@ namespace DrameTro.OQ.GSP
 
         public static T GetPrivateField<T>(object instance, string fieldname)
         {
-            BindingFlags flag = BindingFlags.Instance | BindingFlags.NonPublic;
+            BindingFlags bindingFlags = BindingFlags.Instance | BindingFlags.NonPublic;
             Type type = instance.GetType();
-            FieldInfo field = type.GetField(fieldname, flag);
+            FieldInfo field = type.GetField(fieldname, bindingFlags);
             return (T)field.GetValue(instance);
         }
 
