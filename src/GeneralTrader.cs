@@ -224,6 +224,7 @@ namespace DrameTro.OQ.GSP
                 else
                 {
                     //回测字符的ctpspi账户currentValue为空
+                    SharedData SD = SharedData.GetSharedData("CTPFutureProvider", "888");
                     this.SubTraders = new SubTraderManager();
                     this.SubTraders.Initialize(this, SharedData.GetAllSharedData().ToList(), tempAccs);
                     // In backtest the account keyed "888" is forced to trading enabled and not
