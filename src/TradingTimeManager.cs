@@ -131,14 +131,12 @@ namespace DrameTro.OQ.GSP
 			// Resetting to MinValue makes the first IsDayOpenTick call report a new day.
 			this.LastDayOpenCheckTime = DateTime.MinValue;
 			this.CurrentTimeTable = this.GetTradingTimeTable(instrumentTitle, exchange);
-			bool flag = false;
 			if (this.CurrentTimeTable != null)
 			{
-				flag = true;
 				// Throws if the matched table has no sessions.
 				this.CurrentTimeSession = this.CurrentTimeTable.TradingSessions[0];
 			}
-			return flag;
+			return this.CurrentTimeTable != null;
 		}
 
 		/// <summary>
@@ -148,15 +146,13 @@ namespace DrameTro.OQ.GSP
 		public bool IsDayOpenTick(DateTime time)
 		{
 			bool flag = false;
-			DateTime time2 = time;
-			bool hasNightTrading = this.CurrentTimeTable.HasNightTrading;
-			if (hasNightTrading)
+			if (this.CurrentTimeTable.HasNightTrading)
 			{
-				if (time2.Date == this.LastDayOpenCheckTime.Date)
+				if (time.Date == this.LastDayOpenCheckTime.Date)
 				{
 					// With night trading the day rolls over at DayEndTimeSpan, not midnight: on
 					// the same date, a tick crossing e.g. 17:30 starts the next trading day.
-					if (this.LastDayOpenCheckTime.TimeOfDay <= this.CurrentTimeTable.DayEndTimeSpan && time2.TimeOfDay > this.CurrentTimeTable.DayEndTimeSpan)
+					if (this.LastDayOpenCheckTime.TimeOfDay <= this.CurrentTimeTable.DayEndTimeSpan && time.TimeOfDay > this.CurrentTimeTable.DayEndTimeSpan)
 					{
 						flag = true;
 					}
@@ -174,12 +170,12 @@ namespace DrameTro.OQ.GSP
 			}
 			else
 			{
-				if (time2.Date > this.LastDayOpenCheckTime.Date)
+				if (time.Date > this.LastDayOpenCheckTime.Date)
 				{
 					flag = true;
 				}
 			}
-			this.LastDayOpenCheckTime = time2;
+			this.LastDayOpenCheckTime = time;
 			return flag;
 		}
 
