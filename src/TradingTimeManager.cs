@@ -352,9 +352,9 @@ namespace DrameTro.OQ.GSP
 		{
 			// The start is pushed later by openOffsetSeconds, e.g. 09:00:00 with 3 becomes
 			// 09:00:03, and the shifted time is also what gets saved.
-			this.BeginTickOfDay = TimeSpan.Parse(beginTimeOfDay).Ticks + TimeSpan.FromSeconds((double)beginOffsetSeconds).Ticks;
+			this.BeginTickOfDay = TimeSpan.Parse(beginTimeOfDay).Ticks + TimeSpan.FromSeconds(beginOffsetSeconds).Ticks;
 			this.EndTickOfDay = TimeSpan.Parse(endTimeOfDay).Ticks;
-			this.BeginTimeOfDay = (TimeSpan.Parse(beginTimeOfDay) + TimeSpan.FromSeconds((double)beginOffsetSeconds)).ToString();
+			this.BeginTimeOfDay = (TimeSpan.Parse(beginTimeOfDay) + TimeSpan.FromSeconds(beginOffsetSeconds)).ToString();
 			this.EndTimeOfDay = endTimeOfDay;
 			this.TradingTimeStatus = status;
 		}
