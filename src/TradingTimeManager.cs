@@ -145,7 +145,7 @@ namespace DrameTro.OQ.GSP
 		/// </summary>
 		public bool IsDayOpenTick(DateTime time)
 		{
-			bool flag = false;
+			bool isNewDay = false;
 			if (this.CurrentTimeTable.HasNightTrading)
 			{
 				if (time.Date == this.LastDayOpenCheckTime.Date)
@@ -154,7 +154,7 @@ namespace DrameTro.OQ.GSP
 					// the same date, a tick crossing e.g. 17:30 starts the next trading day.
 					if (this.LastDayOpenCheckTime.TimeOfDay <= this.CurrentTimeTable.DayEndTimeSpan && time.TimeOfDay > this.CurrentTimeTable.DayEndTimeSpan)
 					{
-						flag = true;
+						isNewDay = true;
 					}
 				}
 				else
@@ -164,7 +164,7 @@ namespace DrameTro.OQ.GSP
 					// that evening.
 					if (this.LastDayOpenCheckTime.TimeOfDay <= this.CurrentTimeTable.DayEndTimeSpan)
 					{
-						flag = true;
+						isNewDay = true;
 					}
 				}
 			}
@@ -172,11 +172,11 @@ namespace DrameTro.OQ.GSP
 			{
 				if (time.Date > this.LastDayOpenCheckTime.Date)
 				{
-					flag = true;
+					isNewDay = true;
 				}
 			}
 			this.LastDayOpenCheckTime = time;
-			return flag;
+			return isNewDay;
 		}
 
 		public TradingTimeStatus GetTradingTimeStatus(DateTime time)
@@ -235,9 +235,9 @@ namespace DrameTro.OQ.GSP
 				return set.GetInfo();
 
 			StringBuilder builder = new StringBuilder();
-			foreach (TradingTimeTable set2 in this.TradingTimeTables)
+			foreach (TradingTimeTable table in this.TradingTimeTables)
 			{
-				builder.AppendLine(set2.GetInfo());
+				builder.AppendLine(table.GetInfo());
 			}
 			return builder.ToString();
 		}
@@ -247,17 +247,17 @@ namespace DrameTro.OQ.GSP
 			TradingTimeTable result = null;
 			// An exact title match on the same exchange wins; otherwise the first table for that
 			// exchange is used, or null if none.
-			TradingTimeTable fitTS = this.TradingTimeTables.Where(ts => ts.InstrumentTitles.Contains(instrumentTitle) && (!string.IsNullOrEmpty(instrumentTitle) && (ts.Exchange == exchange))).FirstOrDefault();
-			if (fitTS != null)
+			TradingTimeTable titleTable = this.TradingTimeTables.Where(ts => ts.InstrumentTitles.Contains(instrumentTitle) && (!string.IsNullOrEmpty(instrumentTitle) && (ts.Exchange == exchange))).FirstOrDefault();
+			if (titleTable != null)
 			{
-				result = fitTS;
+				result = titleTable;
 			}
 			else
 			{
-				TradingTimeTable mts = this.TradingTimeTables.Where(ts => ts.Exchange == exchange).FirstOrDefault();
-				if (mts != null)
+				TradingTimeTable exchangeTable = this.TradingTimeTables.Where(ts => ts.Exchange == exchange).FirstOrDefault();
+				if (exchangeTable != null)
 				{
-					result = mts;
+					result = exchangeTable;
 				}
 			}
 			return result;
@@ -303,9 +303,9 @@ namespace DrameTro.OQ.GSP
 			if (str != "")
 			{
 				string[] strArray = str.Split(new char[] { ',' });
-				foreach (string str2 in strArray)
+				foreach (string sessionText in strArray)
 				{
-					string[] cs = str2.Split('-');
+					string[] cs = sessionText.Split('-');
 					list.Add(new TimeSession(cs[0], cs[1], status, beginOffsetSeconds));
 				}
 			}
