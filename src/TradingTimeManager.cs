@@ -350,7 +350,7 @@ namespace DrameTro.OQ.GSP
 
 		public TimeSession(string beginTimeOfDay, string endTimeOfDay, TradingTimeStatus status, int beginOffsetSeconds)
 		{
-			// The start is pushed later by openOffsetSeconds, e.g. 09:00:00 with 3 becomes
+			// The start is pushed later by beginOffsetSeconds, e.g. 09:00:00 with 3 becomes
 			// 09:00:03, and the shifted time is also what gets saved.
 			this.BeginTickOfDay = TimeSpan.Parse(beginTimeOfDay).Ticks + TimeSpan.FromSeconds(beginOffsetSeconds).Ticks;
 			this.EndTickOfDay = TimeSpan.Parse(endTimeOfDay).Ticks;
