@@ -346,10 +346,8 @@ namespace DrameTro.OQ.GSP
 				order.ExecutionReport -= OnOrderExecutionReport;
 
 				bool isPairFilled = true;
-				Leg leg;
-				foreach (Leg legTemp in Legs)
+				foreach (Leg leg in Legs)
 				{
-					leg = legTemp;
 					// The pair counts as filled only when every leg has an order and that order is
 					// fully filled. A leg that has not been sent yet keeps the pair in the working
 					// state.
@@ -376,9 +374,8 @@ namespace DrameTro.OQ.GSP
 				PairStatus = PairStatus.WorkingPartialSent;
 			}
 			OrderSendType sendType;
-			foreach (Leg legTemp in Legs)
+			foreach (Leg leg in Legs)
 			{
-				Leg leg = legTemp;
 				// A leg with no order yet is a hedge leg still to be sent. Legs that already have
 				// an order are skipped, so repeated partial-fill reports do not send duplicate
 				// hedges.
@@ -646,8 +643,7 @@ namespace DrameTro.OQ.GSP
 				// is handled by the AskBid check below.
 				if (newOffset <= firstLeg.Contract.TickSize * Param.CANCELPAIR_SPREAD_NOTONBEST_OFFSET)
 				{
-					double temp = GetSpreadBySendLeg(firstLeg);
-					double spread = TickSizeRound(temp, SpreadTickSize);
+					double spread = TickSizeRound(GetSpreadBySendLeg(firstLeg), SpreadTickSize);
 					// The spread implied by the resting first leg, adjusted by SpreadOffset and
 					// rounded to the spread tick, is compared with the trigger spread. When it has
 					// moved more than CANCELPAIR_SPREAD_OFFSET spread ticks away, the order is
@@ -705,9 +701,8 @@ namespace DrameTro.OQ.GSP
 			if (leg.Order != null && IsCTPOrderCancellable(leg.Order))
 			{
 				string reason = "";
-				bool isBeOut = false;
 				double newOffset = GetDistanceToBestPrice(leg.Order);
-				isBeOut = newOffset > leg.Contract.TickSize * Param.CANCELACTIVEORDER_ASKBID_OFFSET;
+				bool isBeOut = newOffset > leg.Contract.TickSize * Param.CANCELACTIVEORDER_ASKBID_OFFSET;
 				if (isBeOut)
 				{
 					reason = reason + "NotOnBest:" + leg.Order.Side + " " + leg.Order.Price + " A" + leg.Order.Instrument.Quote.Ask + " B" + leg.Order.Instrument.Quote.Bid;
