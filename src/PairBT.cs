@@ -259,8 +259,8 @@ namespace DrameTro.OQ.GSP
 
         private bool IsCTPOrderCancellable(Order order)
         {
-            object LastCancelTime;
-            bool flag = false;
+            object lastCancelTime;
+            bool isCancellable = false;
 
             if (order.Status == OrderStatus.New || order.Status == OrderStatus.PartiallyFilled)
             {
@@ -273,22 +273,22 @@ namespace DrameTro.OQ.GSP
 
                 // Cancels on the same order are throttled to at least one every minCancelInterval
                 // ms (200). An order with no recorded cancel time can be cancelled at once.
-                if (order.ExtraFields.TryGetValue("LastCancelTime", out LastCancelTime))
+                if (order.ExtraFields.TryGetValue("LastCancelTime", out lastCancelTime))
                 {
-                    var last = (DateTime)LastCancelTime;
+                    var last = (DateTime)lastCancelTime;
                     if (Clock.Now - last > TimeSpan.FromMilliseconds(minCancelInterval))
                     {
-                        flag = true;
+                        isCancellable = true;
                     }
                 }
                 else
                 {
-                    flag = true;
+                    isCancellable = true;
                 }
 
             }
 
-            return flag;
+            return isCancellable;
         }
 
         private object lockOrderExecutionReport = new object();
