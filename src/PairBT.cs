@@ -271,7 +271,7 @@ namespace DrameTro.OQ.GSP
                     && !order.OrderID.Contains("ordersysid="))
                     return false;
 
-                // Cancels on the same order are throttled to at least one every minCancelInterval
+                // Cancels on the same order are throttled to at most one every minCancelInterval
                 // ms (200). An order with no recorded cancel time can be cancelled at once.
                 if (order.ExtraFields.TryGetValue("LastCancelTime", out lastCancelTime))
                 {
