@@ -47,8 +47,7 @@ namespace DrameTro.OQ.GSP
             // account can be stopped even when no validator is attached.
             set
             {
-                bool propertyValue = value;
-                if (!propertyValue)
+                if (!value)
                 {
                     // With no validator subscribed, a request to enable trading is silently
                     // ignored and the account stays disabled.
@@ -57,15 +56,14 @@ namespace DrameTro.OQ.GSP
                         // The validator decides whether trading may be re-enabled; a false result
                         // keeps the old value and shows a message box, so this setter must run on
                         // a UI-capable thread.
-                        bool isCorrectPropertyValue = _onPropertyValidate("IsTradeDisable", propertyValue);
-                        if (isCorrectPropertyValue)
-                        { isTradeDisable = propertyValue; }
+                        if (_onPropertyValidate("IsTradeDisable", value))
+                        { isTradeDisable = value; }
                         else
                         { MessageBox.Show("[" + AccountID + "]设置IsTradeDisable时验证不正确,请检查后再操作"); }
                     }
                 }
                 else
-                { isTradeDisable = propertyValue; }
+                { isTradeDisable = value; }
             }
         }
 

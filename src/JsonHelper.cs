@@ -16,9 +16,7 @@ namespace DrameTro.OQ.GSP
 
             // The same date converter is used as in Deserialize, so that the output can be read
             // back.
-            string strdate = JsonConvert.SerializeObject(json, Formatting.Indented, new JsonConverter[] { GetConverter() });
-
-            return strdate;
+            return JsonConvert.SerializeObject(json, Formatting.Indented, new JsonConverter[] { GetConverter() });
         }
 
         /// <summary>
@@ -26,9 +24,7 @@ namespace DrameTro.OQ.GSP
         /// </summary>
         public static T Deserialize<T>(string jsonString)
         {
-            T t = JsonConvert.DeserializeObject<T>(jsonString, new JsonConverter[] { GetConverter() });
-
-            return t;
+            return JsonConvert.DeserializeObject<T>(jsonString, new JsonConverter[] { GetConverter() });
         }
 
         public static IsoDateTimeConverter GetConverter()

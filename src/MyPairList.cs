@@ -64,7 +64,6 @@ namespace DrameTro.OQ.GSP
         {
             List<Pair> pairsToGet = pairsToGetInfo == null ? this.List : pairsToGetInfo;
 
-            string pairsMap = "";
             StringBuilder builder = new StringBuilder();
             var groups =
                 from p in pairsToGet.OrderBy(p => p.GridIndex)
@@ -76,8 +75,7 @@ namespace DrameTro.OQ.GSP
                     + " | " + group.Where(p => p.Side == PositionSide.Short).Sum(p => p.Lots)
                     );
             }
-            pairsMap += builder.ToString();
-            return pairsMap;
+            return builder.ToString();
         }
 
         /// <summary>

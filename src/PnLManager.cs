@@ -88,8 +88,7 @@ namespace DrameTro.OQ.GSP
         {
             // This copy is shallow: the ContractPnLs list is shared, so later contract updates
             // show through in the copy.
-            PnLManager pnlm = this.MemberwiseClone() as PnLManager;
-            return pnlm;
+            return this.MemberwiseClone() as PnLManager;
         }
 
         public double GetNAV(InstrumentList instruments)

@@ -122,8 +122,7 @@ namespace DrameTro.OQ.GSP
         /// </summary>
         public Statistics Copy()
         {
-            Statistics stat = this.MemberwiseClone() as Statistics;
-            return stat;
+            return this.MemberwiseClone() as Statistics;
         }
 
         public override string ToString()
@@ -316,8 +315,7 @@ namespace DrameTro.OQ.GSP
 
 
                 int direction = side * leg.Contract.Direction;
-                double pl = (leg.FirstPrice - leg.AvgPrice) * direction * pair.Lots;
-                return pl;
+                return (leg.FirstPrice - leg.AvgPrice) * direction * pair.Lots;
             } else
             {
                 return 0;
