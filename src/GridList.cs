@@ -172,7 +172,7 @@ namespace DrameTro.OQ.GSP
 
     public IEnumerator GetEnumerator()
     {
-      return (IEnumerator)List.GetEnumerator();
+      return List.GetEnumerator();
     }
 
     public Grid this[int index]
