@@ -33,12 +33,12 @@ namespace DrameTro.OQ.GSP
       // Lowest-priced short (-1) grid and highest-priced long (1) grid; the bench is their
       // midpoint. Example: shorts at 15 and 12.5, longs at 5 and 7.5 give low 12.5, up 7.5, bench
       // 10.
-      var n = List.Where(grid => grid.Direction == -1).OrderBy(grid => grid.EntrySpread).FirstOrDefault();
-      var m = List.Where(grid => grid.Direction == 1).OrderByDescending(grid => grid.EntrySpread).FirstOrDefault();
+      var lowestShort = List.Where(grid => grid.Direction == -1).OrderBy(grid => grid.EntrySpread).FirstOrDefault();
+      var highestLong = List.Where(grid => grid.Direction == 1).OrderByDescending(grid => grid.EntrySpread).FirstOrDefault();
       // With no short grid the top grid is used, and with no long grid the bottom one. An empty
       // List throws here.
-      double low = n == null ? List[0].EntrySpread : n.EntrySpread;
-      double up = m == null ? List[List.Count - 1].EntrySpread : m.EntrySpread;
+      double low = lowestShort == null ? List[0].EntrySpread : lowestShort.EntrySpread;
+      double up = highestLong == null ? List[List.Count - 1].EntrySpread : highestLong.EntrySpread;
       double gridBench = TickSizeRound((low + up) / 2, SpreadTickSize);
       return gridBench;
     }

@@ -11,12 +11,12 @@ namespace DrameTro.OQ.GSP
         /// <summary>
         /// 对象系列化为JSON字符串
         /// </summary>
-        public static string SerializeObject2String(object json)
+        public static string SerializeObject2String(object value)
         {
 
             // The same date converter is used as in Deserialize, so that the output can be read
             // back.
-            return JsonConvert.SerializeObject(json, Formatting.Indented, new JsonConverter[] { GetConverter() });
+            return JsonConvert.SerializeObject(value, Formatting.Indented, new JsonConverter[] { GetConverter() });
         }
 
         /// <summary>

@@ -123,7 +123,7 @@ namespace DrameTro.OQ.GSP
             List<Pair> setupPairs = (closePairSide == PositionSide.Short) ? SetupPairsLong : SetupPairsShort;
             if (setupPairs.Count == 0)
                 return null;
-            List<Pair> setupPairs_removed = new List<Pair>();
+            List<Pair> removedPairs = new List<Pair>();
 
 
             Pair bestPair = null;
@@ -142,10 +142,10 @@ namespace DrameTro.OQ.GSP
                     }
                     else if (IsPairNeedToRemoveFromSetup(pair))
                     {
-                        setupPairs_removed.Add(pair);
+                        removedPairs.Add(pair);
                     }
                 }
-                foreach (Pair pair in setupPairs_removed)
+                foreach (Pair pair in removedPairs)
                 {
                     setupPairs.Remove(pair);
                 }
@@ -298,21 +298,21 @@ namespace DrameTro.OQ.GSP
         public bool TryHedgeSetupPairs(Pair newPair, int hedgeTickNum, out Pair hedgedPair, out int hedgedLots)
         {
 
-            int newPair_Direction = newPair.Side == PositionSide.Long ? 1 : -1;
+            int newPairDirection = newPair.Side == PositionSide.Long ? 1 : -1;
 
             Pair bestHedgePair = TryGetBestHedgePairByAccountID(newPair.Side, newPair.AccountID);
             // A hedge needs the opposite pair's spread to be at least hedgeTickNum ticks better in
             // the new pair's direction, after rounding to ticks. Example: long new at 10.0, short
             // waiting at 10.3, tick 0.1, hedgeTickNum 2: round(0.3/0.1)*0.1 = 0.3 >= 0.2, so they
             // hedge.
-            bool isDifferentBigAccountPos_OtherSidePos = bestHedgePair != null
-                    && TickSizeRound(newPair_Direction * (bestHedgePair.SpreadOnAdjust - newPair.SpreadOnAdjust), bestHedgePair.SpreadTickSize)
+            bool isFarEnoughToHedge = bestHedgePair != null
+                    && TickSizeRound(newPairDirection * (bestHedgePair.SpreadOnAdjust - newPair.SpreadOnAdjust), bestHedgePair.SpreadTickSize)
                         >= hedgeTickNum * bestHedgePair.SpreadTickSize;
 
             // The status lock on the waiting pair is taken last, so it is only taken once every
             // other condition holds; it is released below on every path that took it.
             if (newPair.PairStatus == PairStatus.WaitTP && newPair.PairOffset == PairOffset.Open
-                && isDifferentBigAccountPos_OtherSidePos
+                && isFarEnoughToHedge
                 && bestHedgePair.TryGetPairStatusLock()
                 )
             {

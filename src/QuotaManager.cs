@@ -49,17 +49,17 @@ namespace DrameTro.OQ.GSP
                 {
                     //检查账户该品种当前额度
 
-                    var ll = this.SubTrader.GetInstrumentTitle(item.Item1);
+                    var instrumentTitle = this.SubTrader.GetInstrumentTitle(item.Item1);
 
                     // Legs that map to the same instrument title are summed, so both legs of a
                     // calendar pair count against one limit.
-                    if (instrumentQuotaDictionary.ContainsKey(ll))
+                    if (instrumentQuotaDictionary.ContainsKey(instrumentTitle))
                     {
-                        instrumentQuotaDictionary[ll] += item.Item2;
+                        instrumentQuotaDictionary[instrumentTitle] += item.Item2;
                     }
                     else
                     {
-                        instrumentQuotaDictionary[ll] = item.Item2;
+                        instrumentQuotaDictionary[instrumentTitle] = item.Item2;
                     }
                 }
                 StringBuilder s = new StringBuilder();
@@ -175,20 +175,20 @@ namespace DrameTro.OQ.GSP
         }
 
 
-        private string GetAlertAccountOpenQtyMsg(SharedData sharedData, string InstrumentTitle)
+        private string GetAlertAccountOpenQtyMsg(SharedData sharedData, string instrumentTitle)
         {
             //检查今天持仓数量
             string msg = null;
             int dailyOpenedQty;
-            if (sharedData.DailyOpenQtyCFFEX.TryGetValue(InstrumentTitle, out dailyOpenedQty))
+            if (sharedData.DailyOpenQtyCFFEX.TryGetValue(instrumentTitle, out dailyOpenedQty))
             {
                 // Alert threshold sits ALERT_BEFORE_CFFEX_OPEN_QTY below the limit, e.g. 20 - 5
                 // gives an alert from 15 opened. Returns null when below the threshold or when the
                 // title has no entry.
-                int AlertOpendQty = TraderParam.MAX_CFFEX_OPEN_QTY - TraderParam.ALERT_BEFORE_CFFEX_OPEN_QTY;
-                if (dailyOpenedQty >= AlertOpendQty)
+                int alertOpenedQty = TraderParam.MAX_CFFEX_OPEN_QTY - TraderParam.ALERT_BEFORE_CFFEX_OPEN_QTY;
+                if (dailyOpenedQty >= alertOpenedQty)
                 {
-                    msg = string.Format("账户{0}品种{1}开仓数量为{2},达到或超过告警阈值{3}", new object[] { sharedData.AccountID, InstrumentTitle, dailyOpenedQty, AlertOpendQty });
+                    msg = string.Format("账户{0}品种{1}开仓数量为{2},达到或超过告警阈值{3}", new object[] { sharedData.AccountID, instrumentTitle, dailyOpenedQty, alertOpenedQty });
                 }
             }
             return msg;
