@@ -117,18 +117,18 @@ namespace DrameTro.OQ.GSP
     }
 
     /// <summary>根据直接设置的方向，重新设置grid方向</summary>
-    /// <param name="GridLowLine">此价差以下是Long grids</param>
-    /// <param name="GridUpLine">此价差以上是Short grids</param>
-    public void SetGridByUpAndLowLine(double GridLowLine, double GridUpLine)
+    /// <param name="gridLowLine">此价差以下是Long grids</param>
+    /// <param name="gridUpLine">此价差以上是Short grids</param>
+    public void SetGridByUpAndLowLine(double gridLowLine, double gridUpLine)
     {
       try
       {
         for (int i = 0; i < List.Count; ++i)
         {
           // The low line is tested first, so when the lines overlap a grid becomes long.
-          if (List[i].EntrySpread <= GridLowLine)
+          if (List[i].EntrySpread <= gridLowLine)
             List[i].Direction = 1;
-          else if (List[i].EntrySpread >= GridUpLine)
+          else if (List[i].EntrySpread >= gridUpLine)
             List[i].Direction = -1;
           else
             List[i].Direction = 0;
