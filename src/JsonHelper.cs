@@ -11,14 +11,12 @@ namespace DrameTro.OQ.GSP
         /// <summary>
         /// 对象系列化为JSON字符串
         /// </summary>
-        public static string SerializeObject2String(object json)
+        public static string SerializeObject2String(object value)
         {
 
             // The same date converter is used as in Deserialize, so that the output can be read
             // back.
-            string strdate = JsonConvert.SerializeObject(json, Formatting.Indented, new JsonConverter[] { GetConverter() });
-
-            return strdate;
+            return JsonConvert.SerializeObject(value, Formatting.Indented, new JsonConverter[] { GetConverter() });
         }
 
         /// <summary>
@@ -26,9 +24,7 @@ namespace DrameTro.OQ.GSP
         /// </summary>
         public static T Deserialize<T>(string jsonString)
         {
-            T t = JsonConvert.DeserializeObject<T>(jsonString, new JsonConverter[] { GetConverter() });
-
-            return t;
+            return JsonConvert.DeserializeObject<T>(jsonString, new JsonConverter[] { GetConverter() });
         }
 
         public static IsoDateTimeConverter GetConverter()

@@ -131,14 +131,12 @@ namespace DrameTro.OQ.GSP
 			// Resetting to MinValue makes the first IsDayOpenTick call report a new day.
 			this.LastDayOpenCheckTime = DateTime.MinValue;
 			this.CurrentTimeTable = this.GetTradingTimeTable(instrumentTitle, exchange);
-			bool flag = false;
 			if (this.CurrentTimeTable != null)
 			{
-				flag = true;
 				// Throws if the matched table has no sessions.
 				this.CurrentTimeSession = this.CurrentTimeTable.TradingSessions[0];
 			}
-			return flag;
+			return this.CurrentTimeTable != null;
 		}
 
 		/// <summary>
@@ -147,18 +145,16 @@ namespace DrameTro.OQ.GSP
 		/// </summary>
 		public bool IsDayOpenTick(DateTime time)
 		{
-			bool flag = false;
-			DateTime time2 = time;
-			bool hasNightTrading = this.CurrentTimeTable.HasNightTrading;
-			if (hasNightTrading)
+			bool isNewDay = false;
+			if (this.CurrentTimeTable.HasNightTrading)
 			{
-				if (time2.Date == this.LastDayOpenCheckTime.Date)
+				if (time.Date == this.LastDayOpenCheckTime.Date)
 				{
 					// With night trading the day rolls over at DayEndTimeSpan, not midnight: on
 					// the same date, a tick crossing e.g. 17:30 starts the next trading day.
-					if (this.LastDayOpenCheckTime.TimeOfDay <= this.CurrentTimeTable.DayEndTimeSpan && time2.TimeOfDay > this.CurrentTimeTable.DayEndTimeSpan)
+					if (this.LastDayOpenCheckTime.TimeOfDay <= this.CurrentTimeTable.DayEndTimeSpan && time.TimeOfDay > this.CurrentTimeTable.DayEndTimeSpan)
 					{
-						flag = true;
+						isNewDay = true;
 					}
 				}
 				else
@@ -168,19 +164,19 @@ namespace DrameTro.OQ.GSP
 					// that evening.
 					if (this.LastDayOpenCheckTime.TimeOfDay <= this.CurrentTimeTable.DayEndTimeSpan)
 					{
-						flag = true;
+						isNewDay = true;
 					}
 				}
 			}
 			else
 			{
-				if (time2.Date > this.LastDayOpenCheckTime.Date)
+				if (time.Date > this.LastDayOpenCheckTime.Date)
 				{
-					flag = true;
+					isNewDay = true;
 				}
 			}
-			this.LastDayOpenCheckTime = time2;
-			return flag;
+			this.LastDayOpenCheckTime = time;
+			return isNewDay;
 		}
 
 		public TradingTimeStatus GetTradingTimeStatus(DateTime time)
@@ -239,9 +235,9 @@ namespace DrameTro.OQ.GSP
 				return set.GetInfo();
 
 			StringBuilder builder = new StringBuilder();
-			foreach (TradingTimeTable set2 in this.TradingTimeTables)
+			foreach (TradingTimeTable table in this.TradingTimeTables)
 			{
-				builder.AppendLine(set2.GetInfo());
+				builder.AppendLine(table.GetInfo());
 			}
 			return builder.ToString();
 		}
@@ -251,17 +247,17 @@ namespace DrameTro.OQ.GSP
 			TradingTimeTable result = null;
 			// An exact title match on the same exchange wins; otherwise the first table for that
 			// exchange is used, or null if none.
-			TradingTimeTable fitTS = this.TradingTimeTables.Where(ts => ts.InstrumentTitles.Contains(instrumentTitle) && (!string.IsNullOrEmpty(instrumentTitle) && (ts.Exchange == exchange))).FirstOrDefault();
-			if (fitTS != null)
+			TradingTimeTable titleTable = this.TradingTimeTables.Where(ts => ts.InstrumentTitles.Contains(instrumentTitle) && (!string.IsNullOrEmpty(instrumentTitle) && (ts.Exchange == exchange))).FirstOrDefault();
+			if (titleTable != null)
 			{
-				result = fitTS;
+				result = titleTable;
 			}
 			else
 			{
-				TradingTimeTable mts = this.TradingTimeTables.Where(ts => ts.Exchange == exchange).FirstOrDefault();
-				if (mts != null)
+				TradingTimeTable exchangeTable = this.TradingTimeTables.Where(ts => ts.Exchange == exchange).FirstOrDefault();
+				if (exchangeTable != null)
 				{
-					result = mts;
+					result = exchangeTable;
 				}
 			}
 			return result;
@@ -307,9 +303,9 @@ namespace DrameTro.OQ.GSP
 			if (str != "")
 			{
 				string[] strArray = str.Split(new char[] { ',' });
-				foreach (string str2 in strArray)
+				foreach (string sessionText in strArray)
 				{
-					string[] cs = str2.Split('-');
+					string[] cs = sessionText.Split('-');
 					list.Add(new TimeSession(cs[0], cs[1], status, beginOffsetSeconds));
 				}
 			}
@@ -354,11 +350,11 @@ namespace DrameTro.OQ.GSP
 
 		public TimeSession(string beginTimeOfDay, string endTimeOfDay, TradingTimeStatus status, int beginOffsetSeconds)
 		{
-			// The start is pushed later by openOffsetSeconds, e.g. 09:00:00 with 3 becomes
+			// The start is pushed later by beginOffsetSeconds, e.g. 09:00:00 with 3 becomes
 			// 09:00:03, and the shifted time is also what gets saved.
-			this.BeginTickOfDay = TimeSpan.Parse(beginTimeOfDay).Ticks + TimeSpan.FromSeconds((double)beginOffsetSeconds).Ticks;
+			this.BeginTickOfDay = TimeSpan.Parse(beginTimeOfDay).Ticks + TimeSpan.FromSeconds(beginOffsetSeconds).Ticks;
 			this.EndTickOfDay = TimeSpan.Parse(endTimeOfDay).Ticks;
-			this.BeginTimeOfDay = (TimeSpan.Parse(beginTimeOfDay) + TimeSpan.FromSeconds((double)beginOffsetSeconds)).ToString();
+			this.BeginTimeOfDay = (TimeSpan.Parse(beginTimeOfDay) + TimeSpan.FromSeconds(beginOffsetSeconds)).ToString();
 			this.EndTimeOfDay = endTimeOfDay;
 			this.TradingTimeStatus = status;
 		}
