@@ -431,7 +431,7 @@ namespace DrameTro.OQ.GSP {
                     var accountInfos = data.SubTraders.SubTraders.Select(trader => trader.AccInfo).ToList();
                     foreach (var subTrader in Trader.SubTraders) {
                         var originalInfo = subTrader.AccInfo;
-                        // Accounts are matched by AccInfo.ID. Only MaxLotsTotal, MinAccAvailable
+                        // Accounts are matched by AccountID. Only MaxLotsTotal, MinAccAvailable
                         // and GridLotsLimit are copied, and each change is logged as old->new.
                         var newInfo = accountInfos.Where(info => info.AccountID == originalInfo.AccountID).FirstOrDefault();
                         if (newInfo != null) {

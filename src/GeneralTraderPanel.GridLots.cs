@@ -23,7 +23,7 @@ namespace DrameTro.OQ.GSP
             // by descending, so the outermost grids empty first.
             int direction = side == PositionSide.Long ? 1 : -1;
             // Source grids lie outside the target band: below upGridIndex for longs and above
-            // lowGridIndex for shorts. Only grids holding pair lots above their limit are taken.
+            // lowGridIndex for shorts. Only grids holding lots above their GridLotsLimit are taken.
             List<Grid> usingMoveOutGrids = subTrader.Grids.List.Where(g => (g.GetLots(side) > 0 && g.GetLots(side) > g.GridLotsLimit) && (side == PositionSide.Long ? (g.Index < upGridIndex) : (g.Index > lowGridIndex)))
                 .OrderBy(g => direction * g.Index)
                 .ToList();
@@ -36,8 +36,7 @@ namespace DrameTro.OQ.GSP
 
                 foreach (var pairToMove in movePairs)
                 {
-                    // Stops once the grid is back within GridLotsLimit. This compares against
-                    // GridLotsLimit, while the selection above used LotsLimit.
+                    // Stops once the grid is back within GridLotsLimit.
                     if (moveOutGrid.GetLots(side) <= moveOutGrid.GridLotsLimit)
                         break;
 

@@ -301,8 +301,8 @@ namespace DrameTro.OQ.GSP
         {
             if (DialogResult.OK == MessageBox.Show("将所有New/PendNew的Pair设置为Rejected?", "", MessageBoxButtons.OKCancel))
             {
-                // Only New and PendingNew pairs are changed, and only their status is set. No grid
-                // or P&L data is touched.
+                // Only New, PendingNew and NonWorking pairs are changed, and only their status is
+                // set. No grid or P&L data is touched.
                 IEnumerable<Pair> pairs = Trader.GetAllPairsInSubTraders().Where(p => p.PairStatus == PairStatus.New || p.PairStatus == PairStatus.PendingNew || p.PairStatus == PairStatus.NonWorking);
                 foreach (Pair pair in pairs)
                 {
@@ -408,7 +408,7 @@ namespace DrameTro.OQ.GSP
                     {
                             PrintPanelMsg(string.Format("Rejected->Cancel:Pair.ID={0},Account={1}", pair.ID, pair.AccountID), true, true);
                             // P&L is rebuilt before the status change. RecoverPairToCancel acts
-                            // only while the pair is still Rejected.
+                            // only while the pair is still Rejected or Error.
                             RecoverPnLManager(pair);
                             RecoverPairToCancel(pair);
                     }
@@ -431,7 +431,8 @@ namespace DrameTro.OQ.GSP
             {
                 selectedPairs.Add(rejectedPairs[rowSelected.Index]);
             }
-            // Only selected pairs in WaitSet are recovered. Other selected rows are ignored.
+            // Only selected pairs in WaitSet or WorkingPartialSent are recovered. Other selected
+            // rows are ignored.
             List<Pair> waitSetRejectedPairs = selectedPairs.Where(p => p.PairStatus == PairStatus.WaitSet || p.PairStatus == PairStatus.WorkingPartialSent).ToList();
             if (waitSetRejectedPairs.Count > 0 && MessageBox.Show("请确认是否将选中的Pairs置为Setup,如有Leg实际成交不足,需手动补足\r\n" + GetPendingPairsInfo(waitSetRejectedPairs), "请确认", MessageBoxButtons.OKCancel) == DialogResult.OK)
             {
@@ -518,7 +519,7 @@ namespace DrameTro.OQ.GSP
                 }
                 else
                 {
-                    // Cancelling a closing pair returns its opening pair to WorkingTP, because
+                    // Cancelling a closing pair returns its opening pair to WaitTP, because
                     // that position is still open.
                     pair.PairStatus = PairStatus.Cancelled;
 
