@@ -233,8 +233,7 @@ namespace DrameTro.OQ.GSP
         {
             // A true result from StartStrategy disables the start button so the strategy cannot be
             // started twice.
-            bool shouldCheckLossOrderDic = this.Trader.StartStrategy();
-            if (shouldCheckLossOrderDic)
+            if (this.Trader.StartStrategy())
             {
                 this.buttonStartStrategy.Enabled = false;
             }
@@ -315,8 +314,7 @@ namespace DrameTro.OQ.GSP
                     this.labelAccountStatus.ForeColor = Color.Black;
                 }
 
-                string TradeC0ntrolMsg = string.Format("{0} ({1}腿) {2}", Trader.TraderID.StrategyName, Trader.Contracts.Count,accountStatus);
-                this.Text = TradeC0ntrolMsg;
+                this.Text = string.Format("{0} ({1}腿) {2}", Trader.TraderID.StrategyName, Trader.Contracts.Count,accountStatus);
 
                 // Monitor text is rebuilt only while its tab is selected, keeping the timer cheap
                 // otherwise.
@@ -528,9 +526,8 @@ namespace DrameTro.OQ.GSP
             // assumes every account has the same number of grids and at least one sub-trader
             // exists. gridInterval must not be negative, since the grids are stepped modulo
             // gridInterval+1.
-            bool inputIsValid = int.TryParse(this.textBoxResetGridUpGridIndex.Text, out upGridIndex) && int.TryParse(this.textBoxResetGridLowGridIndex.Text, out lowGridIndex) && int.TryParse(this.textBoxResetGridValue.Text, out gridValue) && int.TryParse(this.textBoxResetGridValueInterval.Text, out gridInterval)
+            return int.TryParse(this.textBoxResetGridUpGridIndex.Text, out upGridIndex) && int.TryParse(this.textBoxResetGridLowGridIndex.Text, out lowGridIndex) && int.TryParse(this.textBoxResetGridValue.Text, out gridValue) && int.TryParse(this.textBoxResetGridValueInterval.Text, out gridInterval)
                 && upGridIndex >= 0 && upGridIndex <= lowGridIndex && lowGridIndex < Trader.SubTraders[0].Grids.List.Count && gridInterval >= 0;
-            return inputIsValid;
         }
         private void SetGridProperty(string propertyName)
         {
@@ -550,8 +547,7 @@ namespace DrameTro.OQ.GSP
             }
 
             int upGridIndex, lowGridIndex, gridValue,gridInterval;
-            bool isInputValid = ValidateSetGridPropertyInput(out upGridIndex, out lowGridIndex, out gridValue,out gridInterval);
-            if(!isInputValid)
+            if(!ValidateSetGridPropertyInput(out upGridIndex, out lowGridIndex, out gridValue,out gridInterval))
             {
                 MessageBox.Show("参数输入有误,请检查");
                 return;
