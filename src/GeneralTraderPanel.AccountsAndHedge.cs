@@ -53,8 +53,7 @@ namespace DrameTro.OQ.GSP {
                         // The average is taken before any Lots change, and every surviving pair
                         // gets the same SpreadOnAdjust.
                         double avgSpread = longPairs.Average(p => p.SpreadOnAdjust);
-                        foreach (var pair in longPairs) {
-                            var sPair = pair;
+                        foreach (var sPair in longPairs) {
                             if (leaveLotsOnGrid >= newLots) {
                                 sPair.Lots = newLots;
                                 leaveLotsOnGrid -= sPair.Lots;
@@ -80,8 +79,7 @@ namespace DrameTro.OQ.GSP {
                             (p.PairStatus == PairStatus.WaitTP || p.PairStatus == PairStatus.CloseSetupFilled || p.PairStatus == PairStatus.Rebase));
                     if (shortPairs.Count() > 0) {
                         double avgSpread = shortPairs.Average(p => p.SpreadOnAdjust);
-                        foreach (var pair in shortPairs) {
-                            var sPair = pair;
+                        foreach (var sPair in shortPairs) {
                             if (leaveLotsOnGrid >= newLots) {
                                 sPair.Lots = newLots;
                                 leaveLotsOnGrid -= sPair.Lots;
@@ -111,8 +109,7 @@ namespace DrameTro.OQ.GSP {
                 }
                 StringBuilder builder = new StringBuilder();
                 //输出Long PairsList
-                foreach (var pair in subTrader.Pairs.SetupPairsLong) {
-                    var sPair = pair;
+                foreach (var sPair in subTrader.Pairs.SetupPairsLong) {
                     // The header goes in only once, while the builder is still empty. If there are
                     // no long pairs, the short list is printed with no header.
                     if (builder.Length == 0) {
@@ -123,8 +120,7 @@ namespace DrameTro.OQ.GSP {
                 }
                 builder.AppendLine("---");
                 //输出Short PairsList
-                foreach (var pair in subTrader.Pairs.SetupPairsShort) {
-                    var sPair = pair;
+                foreach (var sPair in subTrader.Pairs.SetupPairsShort) {
                     builder.AppendLine(sPair.ToString());
                 }
                 PrintPanelMsg(string.Format("---SetupPairs:Long={0}升序,Short={1}降序---", subTrader.Pairs.SetupPairsLong.Count, subTrader.Pairs.SetupPairsShort.Count), true, true);
