@@ -32,7 +32,7 @@ namespace DrameTro.OQ.GSP
 
                 List<Pair> movePairs = subTrader.Pairs.List
                     .Where(p => p.GridIndex == moveOutGrid.Index && p.Side == side)//在Grid上的头寸
-                    .OrderBy(p => (double)direction * p.SpreadOnTrigger).ToList();
+                    .OrderBy(p => direction * p.SpreadOnTrigger).ToList();
 
                 foreach (var pairToMove in movePairs)
                 {

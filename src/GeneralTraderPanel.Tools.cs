@@ -418,7 +418,7 @@ namespace DrameTro.OQ.GSP
             var newFirstLegContract = this.Trader.Contracts[this.Trader.TraderParam.FirsetLegContactIndex];
             // Compared by reference, so this returns only when the same contract object is already
             // first leg.
-            if ((object)this.Trader.FirstLegContract == (object)newFirstLegContract)
+            if (this.Trader.FirstLegContract == newFirstLegContract)
                 return;
 
             string msg = string.Format("TraderParam.FirsetLegContactIndex修改为{0}\r\nFirstLegContract{1}=>{2}\r\n确定修改按OK,放弃按Cancel", this.Trader.TraderParam.FirsetLegContactIndex, this.Trader.FirstLegContract.Symbol, newFirstLegContract.Symbol);
