@@ -24,10 +24,10 @@ namespace DrameTro.OQ.GSP
             int direction = side == PositionSide.Long ? 1 : -1;
             // Source grids lie outside the target band: below upGridIndex for longs and above
             // lowGridIndex for shorts. Only grids holding lots above their GridLotsLimit are taken.
-            List<Grid> usingMoveOutGrids = subTrader.Grids.List.Where(g => (g.GetLots(side) > 0 && g.GetLots(side) > g.GridLotsLimit) && (side == PositionSide.Long ? (g.Index < upGridIndex) : (g.Index > lowGridIndex)))
+            List<Grid> moveOutGrids = subTrader.Grids.List.Where(g => (g.GetLots(side) > 0 && g.GetLots(side) > g.GridLotsLimit) && (side == PositionSide.Long ? (g.Index < upGridIndex) : (g.Index > lowGridIndex)))
                 .OrderBy(g => direction * g.Index)
                 .ToList();
-            foreach (var moveOutGrid in usingMoveOutGrids)
+            foreach (var moveOutGrid in moveOutGrids)
             {
 
                 List<Pair> movePairs = subTrader.Pairs.List
@@ -130,9 +130,9 @@ namespace DrameTro.OQ.GSP
             return idealGridLotsMap;
         }
 
-        private void SetLotsToGrid2(List<Grid> gridList, int upGridIndex, int lowGridIndex, int lotsLimit, string method_type = "0")
+        private void SetLotsToGrid2(List<Grid> gridList, int upGridIndex, int lowGridIndex, int lotsLimit, string methodType = "0")
         {
-            if (method_type == "0")
+            if (methodType == "0")
             {
                 List<Grid> idealGridLotsMap = GetIdealGridLotsMap(gridList, upGridIndex, lowGridIndex, lotsLimit);
                 List<Grid> filterIdealGridLotsMap = idealGridLotsMap.Where(g => g.GridLotsLimit > 0).ToList();
@@ -156,8 +156,8 @@ namespace DrameTro.OQ.GSP
                     int maxLots = allAccountGridLotsMap.Max(g => g.GridLotsLimit);
                     // Distance between the centre of the shifted pattern and the centre of the
                     // range, used to break ties between equal maxima.
-                    double avgLots = Math.Abs(filterIdealGridLotsMap.ConvertAll<double>(g => g.Index + offset - (upGridIndex + lowGridIndex) / 2.0).Average());
-                    maxLotsAndOffsetMapList.Add(new Tuple<int, int, double>(offset, maxLots, Math.Abs(avgLots)));
+                    double centreDistance = Math.Abs(filterIdealGridLotsMap.ConvertAll<double>(g => g.Index + offset - (upGridIndex + lowGridIndex) / 2.0).Average());
+                    maxLotsAndOffsetMapList.Add(new Tuple<int, int, double>(offset, maxLots, Math.Abs(centreDistance)));
                 }
                 // The choice is the offset with the lowest cross-account peak, then the one most
                 // centred in the range, then the one with the smallest offset magnitude.
@@ -169,7 +169,7 @@ namespace DrameTro.OQ.GSP
                     gridList[gridIndexAfterOffset].GridLotsLimit += grid.GridLotsLimit;
                 }
             }
-            else if (method_type == "4")
+            else if (methodType == "4")
             {
                 for (int index = 0; index < lotsLimit; index++)
                 {
@@ -250,8 +250,8 @@ namespace DrameTro.OQ.GSP
             }
             //输入参数
             int upGridIndex, lowGridIndex;
-            int tpPoints, priorityDelta;
-            ValidateSetGridPropertyInput(out upGridIndex, out lowGridIndex, out tpPoints, out priorityDelta);
+            int tpPoints, gridInterval;
+            ValidateSetGridPropertyInput(out upGridIndex, out lowGridIndex, out tpPoints, out gridInterval);
             // AccountIDs is a comma-joined string, which is split here so that "All" and a single
             // ID go through the same path.
             List<string> accountIDList = accountIDs.Split(new char[] { ',' }).ToList();
@@ -297,9 +297,9 @@ namespace DrameTro.OQ.GSP
         private void buttonCheckContractPosWithProvider_Click(object sender, EventArgs e)
         {
             string errorMessage = "";
-            bool excuted = Trader.CheckTraderPositionWithAccountPosition(out errorMessage);
-            PrintPanelMsg("====策略和账户核对仓位,结果" + (excuted ? "正确" : "错误") + "====", true, true);
-            if (!excuted)
+            bool isPositionMatched = Trader.CheckTraderPositionWithAccountPosition(out errorMessage);
+            PrintPanelMsg("====策略和账户核对仓位,结果" + (isPositionMatched ? "正确" : "错误") + "====", true, true);
+            if (!isPositionMatched)
                 PrintPanelMsg(errorMessage, false, true);
         }
 
