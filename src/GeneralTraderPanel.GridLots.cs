@@ -157,7 +157,7 @@ namespace DrameTro.OQ.GSP
                     // Distance between the centre of the shifted pattern and the centre of the
                     // range, used to break ties between equal maxima.
                     double centreDistance = Math.Abs(filterIdealGridLotsMap.ConvertAll<double>(g => g.Index + offset - (upGridIndex + lowGridIndex) / 2.0).Average());
-                    maxLotsAndOffsetMapList.Add(new Tuple<int, int, double>(offset, maxLots, Math.Abs(centreDistance)));
+                    maxLotsAndOffsetMapList.Add(new Tuple<int, int, double>(offset, maxLots, centreDistance));
                 }
                 // The choice is the offset with the lowest cross-account peak, then the one most
                 // centred in the range, then the one with the smallest offset magnitude.
