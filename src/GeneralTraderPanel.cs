@@ -150,12 +150,12 @@ namespace DrameTro.OQ.GSP
             bool isAccInfoSame = true;
             // Defaults are matched to live accounts by AccountID. Accounts present only in the
             // file are ignored.
-            var subTraders = traderDataToCheck.SubTraders.SubTraders.Select(t=>t.AccInfo).ToList();
+            var savedAccInfos = traderDataToCheck.SubTraders.SubTraders.Select(t=>t.AccInfo).ToList();
             foreach (SubTrader t in Trader.SubTraders)
             {
                 bool isSame = true;
                 var accInfoRead = t.AccInfo;
-                var accInfoToCheck = subTraders.Where(info => info.AccountID == t.AccountID).FirstOrDefault();
+                var accInfoToCheck = savedAccInfos.Where(info => info.AccountID == t.AccountID).FirstOrDefault();
                 if (accInfoToCheck != null)
                 {
                     // Only these AccountInfo properties are compared when a saved default exists.
@@ -693,21 +693,20 @@ namespace DrameTro.OQ.GSP
             foreach (SubTrader subTrader in sortedSubTraders)
             {
 
-                // This is the number of grids in the range, not an average. Example: up=2, low=5
-                // gives 4.
-                int gridLotsAverage = lowGridIndex - upGridIndex + 1;
+                // The number of grids in the range. Example: up=2, low=5 gives 4.
+                int gridCount = lowGridIndex - upGridIndex + 1;
                 int lotsPerGrid = 0;
                 // The per-grid share stays 0 unless the limit exceeds the grid count. The whole
                 // limit then goes through the remainder path. Example: limit 3 over 4 grids gives
                 // 0 per grid with remainder 3, while limit 10 over 4 grids gives 2 per grid with
                 // remainder 2.
-                if (subTrader.AccInfo.GridLotsLimit > gridLotsAverage)
+                if (subTrader.AccInfo.GridLotsLimit > gridCount)
                 {
-                    lotsPerGrid = (int)Math.Floor((double)subTrader.AccInfo.GridLotsLimit / gridLotsAverage);//minimal lotsPerGrid = 1
+                    lotsPerGrid = (int)Math.Floor((double)subTrader.AccInfo.GridLotsLimit / gridCount);//minimal lotsPerGrid = 1
                 }
                 // The remainder is always between 0 and the grid count. Limit equal to the grid
                 // count gives per-grid 0 and remainder equal to the count.
-                int lotsRemainder = subTrader.AccInfo.GridLotsLimit - lotsPerGrid * gridLotsAverage;
+                int lotsRemainder = subTrader.AccInfo.GridLotsLimit - lotsPerGrid * gridCount;
 
              
 
