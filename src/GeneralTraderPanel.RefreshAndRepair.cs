@@ -62,24 +62,24 @@ namespace DrameTro.OQ.GSP
                 else
                 {
                     //多账户汇总情况   STs = "ALL"/"20-40"/40
-                    int from_gid, to_gid;
+                    int fromIndex, toIndex;
                     if (selectedItem.Contains("-"))
                     {
                         // A range such as "20-40" is one-based and inclusive over the alias-sorted
                         // sub-traders. "20-40" selects positions 19 to 39.
-                        from_gid = int.Parse(selectedItem.Split('-')[0]) - 1;
-                        to_gid = int.Parse(selectedItem.Split('-')[1]) - 1;
+                        fromIndex = int.Parse(selectedItem.Split('-')[0]) - 1;
+                        toIndex = int.Parse(selectedItem.Split('-')[1]) - 1;
                     }
                     else
                     {
                         // Any other non-numeric item, such as "All", selects every sub-trader.
-                        from_gid = 0; to_gid = Trader.SubTraders.Count - 1;
+                        fromIndex = 0; toIndex = Trader.SubTraders.Count - 1;
                     }
 
                     List<SubTrader> subTraders = GetSortedSubTraders();
                     
                     List<SubTrader> subTradersSelected = new List<SubTrader>();
-                    for (int idx = from_gid; idx <= to_gid; idx++)
+                    for (int idx = fromIndex; idx <= toIndex; idx++)
                     {
                         // Positions past the end are skipped. A range beyond the sub-trader count
                         // is cut short without any message.
@@ -616,7 +616,7 @@ namespace DrameTro.OQ.GSP
         {
         }
 
-		protected object CallMethod(Control control, String method, params object[] prams)
+		protected object CallMethod(Control control, String method, params object[] args)
 		{
 			// Calls from other threads are re-sent to the UI thread. If this form or the control
 			// is disposed, null is returned.
@@ -629,7 +629,7 @@ namespace DrameTro.OQ.GSP
 					object o = null;
 					try{
 						// Any invoke failure is swallowed and the result is null.
-						o = this.Invoke(temp, new object[] {control, method, prams});
+						o = this.Invoke(temp, new object[] {control, method, args});
 					}catch{/* unable to invoke */}
 					
 					return o;
@@ -645,7 +645,7 @@ namespace DrameTro.OQ.GSP
 				// match that method's signature.
 				MethodInfo methodinfo = type.GetMethod(method);
 				
-				return methodinfo.Invoke(control, prams);
+				return methodinfo.Invoke(control, args);
 			}
 		}
 	}

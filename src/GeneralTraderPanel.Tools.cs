@@ -18,7 +18,7 @@ namespace DrameTro.OQ.GSP
     {
         #region 例.PrintOnPanel
 
-        private delegate object CallMethodCallback(Control control, string method, params object[] prams);
+        private delegate object CallMethodCallback(Control control, string method, params object[] args);
 
         #endregion
 
