@@ -191,7 +191,7 @@ namespace DrameTro.OQ.GSP
                     return;
                 }
 
-                int hedgedLots = 0;
+                int hedgedPairCount = 0;
                 //Hedge Pair
                 var tempPairs = t.Pairs.List.Where(p => p.PairStatus == PairStatus.WaitTP && p.PairOffset == PairOffset.Open);
 
@@ -199,13 +199,11 @@ namespace DrameTro.OQ.GSP
                 {
                     p.PairStatus = PairStatus.HedgeByLots;     //Hedge后,状态变为HedgeByLots
                     t.Grids.OnPairHedged(p, p.Lots);
-                    // Counts pairs, not lots, despite the name; the final message reports a pair
-                    // count.
-                    hedgedLots ++;
+                    hedgedPairCount ++;
                     PrintPanelMsg(string.Format("[{0}]#HedgePairByLots ID={1} Side={2} Lots={3}", p.AccountID, p.ID, p.Side.ToString(), p.Lots), true, true);
                 }
 
-                this.PrintPanelMsg("HedgePairByLots完成,总共HedgePair数量=" + hedgedLots, true, true);
+                this.PrintPanelMsg("HedgePairByLots完成,总共HedgePair数量=" + hedgedPairCount, true, true);
 
                 // Setup pairs are re-sorted after their statuses change, and before the grid is
                 // checked again.
