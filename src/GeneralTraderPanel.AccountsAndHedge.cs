@@ -247,16 +247,16 @@ namespace DrameTro.OQ.GSP {
 
         private void buttonHedgeFromFile_Click(object sender, EventArgs e) {
             //选择需要Hedge的Pair文件
-            var data = new OpenFileDialog();
-            data.RestoreDirectory = true;
-            if (data.ShowDialog() == DialogResult.OK) {
-                string strName = data.FileName;
+            var dialog = new OpenFileDialog();
+            dialog.RestoreDirectory = true;
+            if (dialog.ShowDialog() == DialogResult.OK) {
+                string strName = dialog.FileName;
                 textBoxFixFileName.Text = strName;
                 //新读入外部信号
-                String[] sw = System.IO.File.ReadAllLines(strName);
+                String[] lines = System.IO.File.ReadAllLines(strName);
                 //从第二行开始，为交易信号
-                for (int i = 1; i < sw.Length; i++) {
-                    String[] items = sw[i].Split(',');
+                for (int i = 1; i < lines.Length; i++) {
+                    String[] items = lines[i].Split(',');
                     //AccountID,PairID
                     string accountID = items[1];
                     int pairID = int.Parse(items[2]);
@@ -281,16 +281,16 @@ namespace DrameTro.OQ.GSP {
 
 
         private void buttonFixGridFromFile_Click(object sender, EventArgs e) {
-            var data = new OpenFileDialog();
-            data.RestoreDirectory = true;
-            if (data.ShowDialog() == DialogResult.OK) {
-                string strName = data.FileName;
+            var dialog = new OpenFileDialog();
+            dialog.RestoreDirectory = true;
+            if (dialog.ShowDialog() == DialogResult.OK) {
+                string strName = dialog.FileName;
                 textBoxFixFileName.Text = strName;
                 //新读入外部信号
-                String[] sw = System.IO.File.ReadAllLines(strName);
+                String[] lines = System.IO.File.ReadAllLines(strName);
                 //从第二行开始，为交易信号
-                for (int i = 1; i < sw.Length; i++) {
-                    String[] items = sw[i].Split(',');
+                for (int i = 1; i < lines.Length; i++) {
+                    String[] items = lines[i].Split(',');
                     //AccountID,Direction,SpreadLimint,GridIndex,GridLotsLimit
                     string accountID = items[1];
                     int direction = int.Parse(items[2]);

@@ -172,10 +172,10 @@ namespace DrameTro.OQ.GSP
             // FirstOrDefault gives null when the export has no "Pairs" item. Reading Value then
             // throws, and the click handler catches and logs that exception.
             var pairsValue = propertyItems.Where(i => i.Name == "Pairs").FirstOrDefault().Value.ToString();
-            var msg = Utility.Xml2Obj<MyPairList>(pairsValue); 
+            var pairList = Utility.Xml2Obj<MyPairList>(pairsValue); 
             // Only open, filled pairs are imported, sorted by ID so that import order follows pair
             // creation order.
-            var lstPair = msg.List.Where(p => p.PairOffset == PairOffset.Open && p.PairStatus==PairStatus.WaitTP).OrderBy(p=>p.ID).ToList(); 
+            var lstPair = pairList.List.Where(p => p.PairOffset == PairOffset.Open && p.PairStatus==PairStatus.WaitTP).OrderBy(p=>p.ID).ToList(); 
             return lstPair;
         }
 
