@@ -53,8 +53,7 @@ namespace DrameTro.OQ.GSP {
                         // The average is taken before any Lots change, and every surviving pair
                         // gets the same SpreadOnAdjust.
                         double avgSpread = longPairs.Average(p => p.SpreadOnAdjust);
-                        foreach (var pair in longPairs) {
-                            var sPair = pair;
+                        foreach (var sPair in longPairs) {
                             if (leaveLotsOnGrid >= newLots) {
                                 sPair.Lots = newLots;
                                 leaveLotsOnGrid -= sPair.Lots;
@@ -80,8 +79,7 @@ namespace DrameTro.OQ.GSP {
                             (p.PairStatus == PairStatus.WaitTP || p.PairStatus == PairStatus.CloseSetupFilled || p.PairStatus == PairStatus.Rebase));
                     if (shortPairs.Count() > 0) {
                         double avgSpread = shortPairs.Average(p => p.SpreadOnAdjust);
-                        foreach (var pair in shortPairs) {
-                            var sPair = pair;
+                        foreach (var sPair in shortPairs) {
                             if (leaveLotsOnGrid >= newLots) {
                                 sPair.Lots = newLots;
                                 leaveLotsOnGrid -= sPair.Lots;
@@ -111,8 +109,7 @@ namespace DrameTro.OQ.GSP {
                 }
                 StringBuilder builder = new StringBuilder();
                 //输出Long PairsList
-                foreach (var pair in subTrader.Pairs.SetupPairsLong) {
-                    var sPair = pair;
+                foreach (var sPair in subTrader.Pairs.SetupPairsLong) {
                     // The header goes in only once, while the builder is still empty. If there are
                     // no long pairs, the short list is printed with no header.
                     if (builder.Length == 0) {
@@ -123,8 +120,7 @@ namespace DrameTro.OQ.GSP {
                 }
                 builder.AppendLine("---");
                 //输出Short PairsList
-                foreach (var pair in subTrader.Pairs.SetupPairsShort) {
-                    var sPair = pair;
+                foreach (var sPair in subTrader.Pairs.SetupPairsShort) {
                     builder.AppendLine(sPair.ToString());
                 }
                 PrintPanelMsg(string.Format("---SetupPairs:Long={0}升序,Short={1}降序---", subTrader.Pairs.SetupPairsLong.Count, subTrader.Pairs.SetupPairsShort.Count), true, true);
@@ -251,16 +247,16 @@ namespace DrameTro.OQ.GSP {
 
         private void buttonHedgeFromFile_Click(object sender, EventArgs e) {
             //选择需要Hedge的Pair文件
-            var data = new OpenFileDialog();
-            data.RestoreDirectory = true;
-            if (data.ShowDialog() == DialogResult.OK) {
-                string strName = data.FileName;
+            var dialog = new OpenFileDialog();
+            dialog.RestoreDirectory = true;
+            if (dialog.ShowDialog() == DialogResult.OK) {
+                string strName = dialog.FileName;
                 textBoxFixFileName.Text = strName;
                 //新读入外部信号
-                String[] sw = System.IO.File.ReadAllLines(strName);
+                String[] lines = System.IO.File.ReadAllLines(strName);
                 //从第二行开始，为交易信号
-                for (int i = 1; i < sw.Length; i++) {
-                    String[] items = sw[i].Split(',');
+                for (int i = 1; i < lines.Length; i++) {
+                    String[] items = lines[i].Split(',');
                     //AccountID,PairID
                     string accountID = items[1];
                     int pairID = int.Parse(items[2]);
@@ -285,16 +281,16 @@ namespace DrameTro.OQ.GSP {
 
 
         private void buttonFixGridFromFile_Click(object sender, EventArgs e) {
-            var data = new OpenFileDialog();
-            data.RestoreDirectory = true;
-            if (data.ShowDialog() == DialogResult.OK) {
-                string strName = data.FileName;
+            var dialog = new OpenFileDialog();
+            dialog.RestoreDirectory = true;
+            if (dialog.ShowDialog() == DialogResult.OK) {
+                string strName = dialog.FileName;
                 textBoxFixFileName.Text = strName;
                 //新读入外部信号
-                String[] sw = System.IO.File.ReadAllLines(strName);
+                String[] lines = System.IO.File.ReadAllLines(strName);
                 //从第二行开始，为交易信号
-                for (int i = 1; i < sw.Length; i++) {
-                    String[] items = sw[i].Split(',');
+                for (int i = 1; i < lines.Length; i++) {
+                    String[] items = lines[i].Split(',');
                     //AccountID,Direction,SpreadLimint,GridIndex,GridLotsLimit
                     string accountID = items[1];
                     int direction = int.Parse(items[2]);
@@ -431,7 +427,7 @@ namespace DrameTro.OQ.GSP {
                     var accountInfos = data.SubTraders.SubTraders.Select(trader => trader.AccInfo).ToList();
                     foreach (var subTrader in Trader.SubTraders) {
                         var originalInfo = subTrader.AccInfo;
-                        // Accounts are matched by AccInfo.ID. Only MaxLotsTotal, MinAccAvailable
+                        // Accounts are matched by AccountID. Only MaxLotsTotal, MinAccAvailable
                         // and GridLotsLimit are copied, and each change is logged as old->new.
                         var newInfo = accountInfos.Where(info => info.AccountID == originalInfo.AccountID).FirstOrDefault();
                         if (newInfo != null) {

@@ -62,24 +62,24 @@ namespace DrameTro.OQ.GSP
                 else
                 {
                     //多账户汇总情况   STs = "ALL"/"20-40"/40
-                    int from_gid, to_gid;
+                    int fromIndex, toIndex;
                     if (selectedItem.Contains("-"))
                     {
                         // A range such as "20-40" is one-based and inclusive over the alias-sorted
                         // sub-traders. "20-40" selects positions 19 to 39.
-                        from_gid = int.Parse(selectedItem.Split('-')[0]) - 1;
-                        to_gid = int.Parse(selectedItem.Split('-')[1]) - 1;
+                        fromIndex = int.Parse(selectedItem.Split('-')[0]) - 1;
+                        toIndex = int.Parse(selectedItem.Split('-')[1]) - 1;
                     }
                     else
                     {
                         // Any other non-numeric item, such as "All", selects every sub-trader.
-                        from_gid = 0; to_gid = Trader.SubTraders.Count - 1;
+                        fromIndex = 0; toIndex = Trader.SubTraders.Count - 1;
                     }
 
                     List<SubTrader> subTraders = GetSortedSubTraders();
                     
                     List<SubTrader> subTradersSelected = new List<SubTrader>();
-                    for (int idx = from_gid; idx <= to_gid; idx++)
+                    for (int idx = fromIndex; idx <= toIndex; idx++)
                     {
                         // Positions past the end are skipped. A range beyond the sub-trader count
                         // is cut short without any message.
@@ -301,8 +301,8 @@ namespace DrameTro.OQ.GSP
         {
             if (DialogResult.OK == MessageBox.Show("将所有New/PendNew的Pair设置为Rejected?", "", MessageBoxButtons.OKCancel))
             {
-                // Only New and PendingNew pairs are changed, and only their status is set. No grid
-                // or P&L data is touched.
+                // Only New, PendingNew and NonWorking pairs are changed, and only their status is
+                // set. No grid or P&L data is touched.
                 IEnumerable<Pair> pairs = Trader.GetAllPairsInSubTraders().Where(p => p.PairStatus == PairStatus.New || p.PairStatus == PairStatus.PendingNew || p.PairStatus == PairStatus.NonWorking);
                 foreach (Pair pair in pairs)
                 {
@@ -408,7 +408,7 @@ namespace DrameTro.OQ.GSP
                     {
                             PrintPanelMsg(string.Format("Rejected->Cancel:Pair.ID={0},Account={1}", pair.ID, pair.AccountID), true, true);
                             // P&L is rebuilt before the status change. RecoverPairToCancel acts
-                            // only while the pair is still Rejected.
+                            // only while the pair is still Rejected or Error.
                             RecoverPnLManager(pair);
                             RecoverPairToCancel(pair);
                     }
@@ -431,7 +431,8 @@ namespace DrameTro.OQ.GSP
             {
                 selectedPairs.Add(rejectedPairs[rowSelected.Index]);
             }
-            // Only selected pairs in WaitSet are recovered. Other selected rows are ignored.
+            // Only selected pairs in WaitSet or WorkingPartialSent are recovered. Other selected
+            // rows are ignored.
             List<Pair> waitSetRejectedPairs = selectedPairs.Where(p => p.PairStatus == PairStatus.WaitSet || p.PairStatus == PairStatus.WorkingPartialSent).ToList();
             if (waitSetRejectedPairs.Count > 0 && MessageBox.Show("请确认是否将选中的Pairs置为Setup,如有Leg实际成交不足,需手动补足\r\n" + GetPendingPairsInfo(waitSetRejectedPairs), "请确认", MessageBoxButtons.OKCancel) == DialogResult.OK)
             {
@@ -518,7 +519,7 @@ namespace DrameTro.OQ.GSP
                 }
                 else
                 {
-                    // Cancelling a closing pair returns its opening pair to WorkingTP, because
+                    // Cancelling a closing pair returns its opening pair to WaitTP, because
                     // that position is still open.
                     pair.PairStatus = PairStatus.Cancelled;
 
@@ -615,7 +616,7 @@ namespace DrameTro.OQ.GSP
         {
         }
 
-		protected object CallMethod(Control control, String method, params object[] prams)
+		protected object CallMethod(Control control, String method, params object[] args)
 		{
 			// Calls from other threads are re-sent to the UI thread. If this form or the control
 			// is disposed, null is returned.
@@ -628,7 +629,7 @@ namespace DrameTro.OQ.GSP
 					object o = null;
 					try{
 						// Any invoke failure is swallowed and the result is null.
-						o = this.Invoke(temp, new object[] {control, method, prams});
+						o = this.Invoke(temp, new object[] {control, method, args});
 					}catch{/* unable to invoke */}
 					
 					return o;
@@ -644,7 +645,7 @@ namespace DrameTro.OQ.GSP
 				// match that method's signature.
 				MethodInfo methodinfo = type.GetMethod(method);
 				
-				return methodinfo.Invoke(control, prams);
+				return methodinfo.Invoke(control, args);
 			}
 		}
 	}

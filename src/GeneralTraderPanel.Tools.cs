@@ -18,7 +18,7 @@ namespace DrameTro.OQ.GSP
     {
         #region 例.PrintOnPanel
 
-        private delegate object CallMethodCallback(Control control, string method, params object[] prams);
+        private delegate object CallMethodCallback(Control control, string method, params object[] args);
 
         #endregion
 
@@ -191,7 +191,7 @@ namespace DrameTro.OQ.GSP
                     return;
                 }
 
-                int hedgedLots = 0;
+                int hedgedPairCount = 0;
                 //Hedge Pair
                 var tempPairs = t.Pairs.List.Where(p => p.PairStatus == PairStatus.WaitTP && p.PairOffset == PairOffset.Open);
 
@@ -199,13 +199,11 @@ namespace DrameTro.OQ.GSP
                 {
                     p.PairStatus = PairStatus.HedgeByLots;     //Hedge后,状态变为HedgeByLots
                     t.Grids.OnPairHedged(p, p.Lots);
-                    // Counts pairs, not lots, despite the name; the final message reports a pair
-                    // count.
-                    hedgedLots ++;
+                    hedgedPairCount ++;
                     PrintPanelMsg(string.Format("[{0}]#HedgePairByLots ID={1} Side={2} Lots={3}", p.AccountID, p.ID, p.Side.ToString(), p.Lots), true, true);
                 }
 
-                this.PrintPanelMsg("HedgePairByLots完成,总共HedgePair数量=" + hedgedLots, true, true);
+                this.PrintPanelMsg("HedgePairByLots完成,总共HedgePair数量=" + hedgedPairCount, true, true);
 
                 // Setup pairs are re-sorted after their statuses change, and before the grid is
                 // checked again.
@@ -418,7 +416,7 @@ namespace DrameTro.OQ.GSP
             var newFirstLegContract = this.Trader.Contracts[this.Trader.TraderParam.FirsetLegContactIndex];
             // Compared by reference, so this returns only when the same contract object is already
             // first leg.
-            if ((object)this.Trader.FirstLegContract == (object)newFirstLegContract)
+            if (this.Trader.FirstLegContract == newFirstLegContract)
                 return;
 
             string msg = string.Format("TraderParam.FirsetLegContactIndex修改为{0}\r\nFirstLegContract{1}=>{2}\r\n确定修改按OK,放弃按Cancel", this.Trader.TraderParam.FirsetLegContactIndex, this.Trader.FirstLegContract.Symbol, newFirstLegContract.Symbol);
